@@ -1,0 +1,31 @@
+/*
+ * Moves a lever's image button along x according to a raster index and reports the index through
+ * the delegate; SetPositionRemotely also stores the index in pos.
+ */
+using UnityEngine;
+
+public class RasteredLever{
+
+	public int pos;
+	private mygui.ImageButton imageButton;
+	private DelegateInt valueDelegate;
+
+	public RasteredLever(mygui.ImageButton imageButton_, DelegateInt valueDelegate_)
+	{
+		imageButton = imageButton_;
+		valueDelegate = valueDelegate_;
+	}
+
+	private void SetPosition(int position)
+	{
+		Vector3 v = imageButton.transform.localPosition;
+		v.x = -.5f + position / Monitor.SENSITIVITY_LAMPS_RASTER_STEPS;
+		imageButton.transform.localPosition = v;
+		valueDelegate(position);
+	}
+
+	public void SetPositionRemotely(int position){
+		pos = position;
+		SetPosition (position);
+	}
+}
