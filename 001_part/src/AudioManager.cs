@@ -167,6 +167,7 @@ public class AudioManager : MonoBehaviour {
                 int pos = (int) Mathf.Clamp (Mathf.Round ((xClamped + 0.5f) / Monitor.SENSITIVITY_RASTER), 1, 15);
                 if (pos != monitor.audioSensitivityKnob.pos) {
                     state.PlaySound (State.SoundIndex.click.GetHashCode ());
+                    SendSensitivityKnobPos (pos);
                 }
                 monitor.audioSensitivityKnob.SetPositionRemotely (pos);
             }

@@ -150,6 +150,21 @@ public class Game : MonoBehaviour{
 	public static int VERSION = 2;
 	
 	/// <summary>
+	/// The product id that SwitchToProductAcquired unlocks, bought through the JNI bridge.
+	/// </summary>
+	public static int PRODUCT_PLUS = 0;
+	
+	/// <summary>
+	/// Sound index of the button click, an index into audioClips, as the other screens pass 7.
+	/// </summary>
+	public static int SOUND_GROUP_ALL = 7;
+	
+	/// <summary>
+	/// Sound index for buttons that play no sound of their own, such as the invisible close button.
+	/// </summary>
+	public static int SOUND_GROUP_NONE = 0;
+	
+	/// <summary>
 	/// Switch to let debug messages appear in the Xcode console.
 	/// </summary>
 	public static bool IS_DEBUG_ON = false;
@@ -453,9 +468,9 @@ public class Game : MonoBehaviour{
 	/// Some critical incident occured. Warn user by showing a dialog with the wrong version fault. Primarily, the dialog received by the client. 
 	/// </summary>
 	public void WarningDueToVersion(){
-		// Closes any open dialog by sending a synthetic Touch_Up event, then opens the warning
+		// Closes any open dialog by sending a synthetic TouchDown event, then opens the warning
 		// built from dialog texts 32 and 46.
-		monitor.CloseDialog(new GUIEvent(MyGUI.GUIEventType.Touch_Up));
+		monitor.CloseDialog(new GUIEvent(MyGUI.GUIEventType.TouchDown));
 		monitor.ToDialog(Monitor.DialogType.Warning, state.GetDialog(32), state.GetDialog(46));
 	}
 	

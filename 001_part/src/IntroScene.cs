@@ -3,7 +3,7 @@
  * promotion for another app over a black background. A saved startup counter decides which one: on
  * Android or iPhone, a non-zero multiple of 4 shows a promo, and everything else shows the title.
  * With the title showing, Update loads scene 1 after 2 seconds. With a promo showing, the cancel
- * button hides it and shows the title. A release on the center image starts a timer, and once
+ * button hides it and shows the title. A press on the center image starts a timer, and once
  * PARENTAL_GATE_DURATION passes Update opens the store link for that promo, unless GameInput
  * reports a touch up for the same finger first. The promo index cycles through promoTextures and
  * is saved to PlayerPrefs.
@@ -119,7 +119,7 @@ public class IntroScene : MonoBehaviour {
 		gui.AddImage("Background Image",
 					container,
 					s,
-					MyGUI.GUIImageType.Crop,
+					MyGUI.GUIImageType.Quad,
 					MyGUI.GUIAlignment.Center, 0,
 					MyGUI.GUIAlignment.Center, 0,
 					gui.GetUVPixel1(Game.GUI_UV_BLACK),
@@ -152,7 +152,7 @@ public class IntroScene : MonoBehaviour {
 			}
 			
 		}else if(isParentalGatePressed){
-			// Measured from the release that ToPromo handled, not from when the promo appeared.
+			// Measured from the press that ToPromo handled, not from when the promo appeared.
 			if(Time.time > startTime + Game.PARENTAL_GATE_DURATION){
 				if(Application.platform == RuntimePlatform.IPhonePlayer){
 					Application.OpenURL(PROMO_URLS_IOS[promoID]);
@@ -183,27 +183,27 @@ public class IntroScene : MonoBehaviour {
 		if(lastPromoShown == promoTextures.Length) lastPromoShown = 0;
 		PlayerPrefs.SetInt("lastPromoShown", lastPromoShown);
 	
-		// ToTitle reacts to Touch_Up and swaps the promo for the title.
+		// ToTitle reacts to TouchDown and swaps the promo for the title.
 		TouchDelegateInfo oButton = new TouchDelegateInfo(ToTitle);
 		cancelButton = gui.AddImageButton("Cancel Button",
 					container,
 					oButton,
 					new Vector3(gui.refSize * 0.2f, gui.refSize * 0.2f, 1f),
-					MyGUI.GUIImageType.Crop,
-					MyGUI.GUIAlignment.Float, 0.025f,
-					MyGUI.GUIAlignment.Begin, 0.025f,
+					MyGUI.GUIImageType.Quad,
+					MyGUI.GUIAlignment.Right, 0.025f,
+					MyGUI.GUIAlignment.Top, 0.025f,
 					gui.GetUVPixel1(Game.GUI_EXIT),
 					2,
 					7
 		);
 		
-		// The full-texture button whose release starts the parental gate.
+		// The full-texture button whose press starts the parental gate.
 		TouchDelegateInfo info = new TouchDelegateInfo(ToPromo);
 		centerButton = gui.AddImageButton("Center Button",
 				container,
 				info,
 				new Vector3(gui.GetSize().x * 0.75f, gui.GetSize().x * 0.75f, gui.GetSize().z),
-				MyGUI.GUIImageType.Crop,
+				MyGUI.GUIImageType.Quad,
 				MyGUI.GUIAlignment.Center, 0,
 				MyGUI.GUIAlignment.Center, 0,
 				Game.GUI_FULL,
@@ -222,7 +222,7 @@ public class IntroScene : MonoBehaviour {
 					TextAnchor.MiddleCenter,
 					container,
 					MyGUI.GUIAlignment.Center,	0,
-					MyGUI.GUIAlignment.Initial, 0.2f,
+					MyGUI.GUIAlignment.Bottom, 0.2f,
 					MyGUI.NO_LINE_BREAK
 		);
 	}
@@ -236,7 +236,7 @@ public class IntroScene : MonoBehaviour {
 gui.AddImage("Title Image",
 					container,
 					new Vector3(gui.refSize * 0.75f, gui.refSize * 0.75f, 1f),
-					MyGUI.GUIImageType.Crop,
+					MyGUI.GUIImageType.Quad,
 					MyGUI.GUIAlignment.Center, 0,
 					MyGUI.GUIAlignment.Center, 0.2f,
 					gui.GetUVPixel1(Game.GUI_FULL),
@@ -245,7 +245,7 @@ gui.AddImage("Title Image",
 gui.AddImage("Loading Image",
 					container,
 					new Vector3(gui.refSize * 0.3f, gui.refSize * 0.3f, 1f),
-					MyGUI.GUIImageType.Crop,
+					MyGUI.GUIImageType.Quad,
 					MyGUI.GUIAlignment.Center, 0,
 					MyGUI.GUIAlignment.Center, -0.3f,
 					gui.GetUVPixel1(Game.GUI_FULL),
@@ -260,9 +260,9 @@ gui.AddImage("Loading Image",
 	/// Closes overlay elements and makes the title shown again. Hides print preview. 
 	/// </summary>
 	private void ToTitle( GUIEvent e ){
-		//The event type is neccessary to identyfy the touch up event from anywhere on screen, otherwise the event is send only 
+		//The event type is neccessary to identyfy the TouchDown event from anywhere on screen, otherwise the event is send only 
 		// if someone presses the button in the middle of the screen. 
-		if(e.type == MyGUI.GUIEventType.Touch_Up){
+		if(e.type == MyGUI.GUIEventType.TouchDown){
 			// Hides all three promo elements before the title images are added on top.
 			gui.ImageButton(centerButton).Hide();
 			
@@ -278,9 +278,9 @@ gui.AddImage("Loading Image",
 	/// Shows a promotion and prepares for parental gate. 
 	/// </summary>
 	private void ToPromo( GUIEvent e ){
-		// Only Touch_Up starts the gate. It records the finger and resets startTime for the
+		// Only TouchDown starts the gate. It records the finger and resets startTime for the
 		// duration check in Update.
-		if(e.type == MyGUI.GUIEventType.Touch_Up){
+		if(e.type == MyGUI.GUIEventType.TouchDown){
 			finger = e.fingerID;
 			isParentalGatePressed = true;
 			startTime = Time.time;

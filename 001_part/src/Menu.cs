@@ -135,7 +135,7 @@ public class Menu : MonoBehaviour
 		Vector3 screenSize = gui.GetSize();
 		
 		// Background Image
-		gui.AddImage("Background Image", container, screenSize, MyGUI.GUIImageType.IMAGE, MyGUI.GUIAlignment.CENTER, 0.00f, MyGUI.GUIAlignment.CENTER, 0.00f, gui.GetUVPixel1(Game.GUI_FULL), 0);
+		gui.AddImage("Background Image", container, screenSize, MyGUI.GUIImageType.Quad, MyGUI.GUIAlignment.Center, 0.00f, MyGUI.GUIAlignment.Center, 0.00f, gui.GetUVPixel1(Game.GUI_FULL), 0);
 		gui.Container(container).AddZLevel();
 		
 		// Credits Button
@@ -145,9 +145,9 @@ public class Menu : MonoBehaviour
 			container, 
 			creditsDelegate, 
 			new Vector3(gui.refSize * 0.2f, gui.refSize * 0.2f, 1.00f), 
-			MyGUI.GUIImageType.IMAGE, 
-			MyGUI.GUIAlignment.LEFT, 0.025f, 
-			MyGUI.GUIAlignment.BOTTOM, 0.025f, 
+			MyGUI.GUIImageType.Quad, 
+			MyGUI.GUIAlignment.Left, 0.025f, 
+			MyGUI.GUIAlignment.Bottom, 0.025f, 
 			gui.GetUVPixel1(Game.GUI_UV_CREDITS_BUTTON), 
 			1, 
 			Game.SOUND_GROUP_ALL);
@@ -159,9 +159,9 @@ public class Menu : MonoBehaviour
 			container, 
 			rateitDelegate, 
 			new Vector3(gui.refSize * 0.2f, gui.refSize * 0.2f, 1.00f), 
-			MyGUI.GUIImageType.IMAGE, 
-			MyGUI.GUIAlignment.RIGHT, 0.025f, 
-			MyGUI.GUIAlignment.BOTTOM, 0.025f, 
+			MyGUI.GUIImageType.Quad, 
+			MyGUI.GUIAlignment.Right, 0.025f, 
+			MyGUI.GUIAlignment.Bottom, 0.025f, 
 			gui.GetUVPixel1(Game.GUI_UV_RATEIT_BUTTON), 
 			1, 
 			Game.SOUND_GROUP_ALL);
@@ -173,9 +173,9 @@ public class Menu : MonoBehaviour
 			container, 
 			helpDelegate, 
 			new Vector3(gui.refSize * 0.2f, gui.refSize * 0.2f, 1.00f), 
-			MyGUI.GUIImageType.IMAGE, 
-			MyGUI.GUIAlignment.LEFT, 0.025f, 
-			MyGUI.GUIAlignment.TOP, 0.025f, 
+			MyGUI.GUIImageType.Quad, 
+			MyGUI.GUIAlignment.Left, 0.025f, 
+			MyGUI.GUIAlignment.Top, 0.025f, 
 			gui.GetUVPixel1(Game.GUI_UV_HELP_BUTTON), 
 			1, 
 			Game.SOUND_GROUP_ALL);
@@ -188,15 +188,15 @@ public class Menu : MonoBehaviour
 			container, 
 			upgradeDelegate, 
 			new Vector3(gui.refSize * 0.25f, gui.refSize * 0.25f, 1.00f), 
-			MyGUI.GUIImageType.IMAGE, 
-			MyGUI.GUIAlignment.CENTER, 0.00f, 
-			MyGUI.GUIAlignment.BOTTOM, 0.075f, 
+			MyGUI.GUIImageType.Quad, 
+			MyGUI.GUIAlignment.Center, 0.00f, 
+			MyGUI.GUIAlignment.Bottom, 0.075f, 
 			gui.GetUVPixel1(Game.GUI_UV_UPGRADE), 
 			3, 
 			Game.SOUND_GROUP_ALL);
 		
 		// Title Image
-		gui.AddImage("Title Image", container, new Vector3(gui.refSize / 2.00f, gui.refSize / 2.00f, 1.00f), MyGUI.GUIImageType.IMAGE, MyGUI.GUIAlignment.CENTER, 0.00f, MyGUI.GUIAlignment.CENTER, 0.125f, gui.GetUVPixel1(Game.GUI_FULL), 5);
+		gui.AddImage("Title Image", container, new Vector3(gui.refSize / 2.00f, gui.refSize / 2.00f, 1.00f), MyGUI.GUIImageType.Quad, MyGUI.GUIAlignment.Center, 0.00f, MyGUI.GUIAlignment.Center, 0.125f, gui.GetUVPixel1(Game.GUI_FULL), 5);
 		
 		
 		// Server Button
@@ -206,9 +206,9 @@ public class Menu : MonoBehaviour
 			container, 
 			serverDelegate, 
 			new Vector3(gui.refSize * 0.35f, gui.refSize * 0.35f, 1.00f), 
-			MyGUI.GUIImageType.IMAGE, 
-			MyGUI.GUIAlignment.CENTER, -gui.refSize / 4.00f, 
-			MyGUI.GUIAlignment.CENTER, -screenSize.y / 6.00f, 
+			MyGUI.GUIImageType.Quad, 
+			MyGUI.GUIAlignment.Center, -gui.refSize / 4.00f, 
+			MyGUI.GUIAlignment.Center, -screenSize.y / 6.00f, 
 			gui.GetUVPixel1(Game.GUI_UV_SERVER_BUTTON), 
 			2, 
 			Game.SOUND_GROUP_ALL);
@@ -220,9 +220,9 @@ public class Menu : MonoBehaviour
 			container, 
 			clientDelegate, 
 			new Vector3(gui.refSize * 0.35f, gui.refSize * 0.35f, 1.00f), 
-			MyGUI.GUIImageType.IMAGE, 
-			MyGUI.GUIAlignment.CENTER, gui.refSize / 4.00f, 
-			MyGUI.GUIAlignment.CENTER, -screenSize.y / 6.00f,
+			MyGUI.GUIImageType.Quad, 
+			MyGUI.GUIAlignment.Center, gui.refSize / 4.00f, 
+			MyGUI.GUIAlignment.Center, -screenSize.y / 6.00f,
 			gui.GetUVPixel1(Game.GUI_UV_CLIENT_BUTTON), 
 			2, 
 			Game.SOUND_GROUP_ALL);
@@ -237,9 +237,9 @@ public class Menu : MonoBehaviour
 				container, 
 				preferencesDelegate, 
 				new Vector3(gui.refSize * 0.2f, gui.refSize * 0.2f, 1.00f), 
-				MyGUI.GUIImageType.IMAGE, 
-				MyGUI.GUIAlignment.RIGHT, 0.025f, 
-				MyGUI.GUIAlignment.TOP, 0.025f, 
+				MyGUI.GUIImageType.Quad, 
+				MyGUI.GUIAlignment.Right, 0.025f, 
+				MyGUI.GUIAlignment.Top, 0.025f, 
 				gui.GetUVPixel1(Game.GUI_UV_PREFERENCES_BUTTON), 
 				1, 
 				Game.SOUND_GROUP_ALL);
@@ -251,9 +251,9 @@ public class Menu : MonoBehaviour
 				container, 
 				preferencesDelegate, 
 				new Vector3(gui.refSize * 0.2f, gui.refSize * 0.2f, 1.00f), 
-				MyGUI.GUIImageType.IMAGE, 
-				MyGUI.GUIAlignment.CENTER, 0.00f, 
-				MyGUI.GUIAlignment.TOP, 0.025f, 
+				MyGUI.GUIImageType.Quad, 
+				MyGUI.GUIAlignment.Center, 0.00f, 
+				MyGUI.GUIAlignment.Top, 0.025f, 
 				gui.GetUVPixel1(Game.GUI_UV_PREFERENCES_BUTTON), 
 				1, 
 				Game.SOUND_GROUP_ALL);
@@ -269,9 +269,9 @@ public class Menu : MonoBehaviour
 				container, 
 				quitDelegate, 
 				new Vector3(gui.refSize * 0.2f, gui.refSize * 0.2f, 1.00f), 
-				MyGUI.GUIImageType.IMAGE, 
-				MyGUI.GUIAlignment.RIGHT, 0.025f, 
-				MyGUI.GUIAlignment.TOP, 0.025f, 
+				MyGUI.GUIImageType.Quad, 
+				MyGUI.GUIAlignment.Right, 0.025f, 
+				MyGUI.GUIAlignment.Top, 0.025f, 
 				gui.GetUVPixel1(Game.GUI_UV_EXIT_BUTTON), 
 				1, 
 				Game.SOUND_GROUP_ALL);
@@ -294,7 +294,7 @@ public class Menu : MonoBehaviour
 	
 	public void ToUpgrade(GUIEvent e)
 	{
-		if ((mode == Mode.Ready) && (e.type == MyGUI.GUIEventType.READY))
+		if ((mode == Mode.Ready) && (e.type == MyGUI.GUIEventType.TouchDown))
 		{
 			mode = Mode.OpenUpgrade;
 			e.guiObject.PlaySound();
@@ -317,7 +317,7 @@ public class Menu : MonoBehaviour
 	
 	public void ToUpgradeFromTrial(GUIEvent e)
 	{
-		if ((mode == Mode.Trial) && (e.type == MyGUI.GUIEventType.READY))
+		if ((mode == Mode.Trial) && (e.type == MyGUI.GUIEventType.TouchDown))
 		{
 			mode = Mode.OpenUpgradeTrial;
 			e.guiObject.PlaySound();
@@ -342,7 +342,7 @@ public class Menu : MonoBehaviour
 	
 	private void CloseDialog(GUIEvent e)
 	{
-		if (e.type == MyGUI.GUIEventType.READY)
+		if (e.type == MyGUI.GUIEventType.TouchDown)
 		{
 			gui.CloseDialog(dialogContainer);	// close dialog
 			
@@ -366,11 +366,11 @@ public class Menu : MonoBehaviour
 		dialogContainer = gui.AddContainer(name, container, screenSize, new Vector3(gui.GetCenter().x, gui.GetCenter().y, gui.Container(container).transform.position.z - 4.00f), true);
 		
 		// Dim Dialog Background Image
-		gui.AddImage("Dim Background", dialogContainer, gui.GetSize(), MyGUI.GUIImageType.IMAGE, MyGUI.GUIAlignment.CENTER, 0.00f, MyGUI.GUIAlignment.CENTER, 0.00f, gui.GetUVPixel1(Game.GUI_UV_DIM), 4);	// no sound
+		gui.AddImage("Dim Background", dialogContainer, gui.GetSize(), MyGUI.GUIImageType.Quad, MyGUI.GUIAlignment.Center, 0.00f, MyGUI.GUIAlignment.Center, 0.00f, gui.GetUVPixel1(Game.GUI_UV_DIM), 4);	// no sound
 		
 		// Whole Dialog Invisible Close Button
 		TouchDelegateInfo closeDialogDelegate = new TouchDelegateInfo(CloseDialog);
-		gui.AddButton("Close Dialog Button", dialogContainer, closeDialogDelegate, screenSize, MyGUI.GUIAlignment.CENTER, 0.00f, MyGUI.GUIAlignment.CENTER, 0.00f, Game.SOUND_GROUP_NONE);	// no sound
+		gui.AddButton("Close Dialog Button", dialogContainer, closeDialogDelegate, screenSize, MyGUI.GUIAlignment.Center, 0.00f, MyGUI.GUIAlignment.Center, 0.00f, Game.SOUND_GROUP_NONE);	// no sound
 		
 		gui.Container(dialogContainer).AddZLevel();
 	}
@@ -378,7 +378,7 @@ public class Menu : MonoBehaviour
 	
 	public void ToCredits(GUIEvent e)
 	{
-		if ((mode == Mode.Ready) && (e.type == MyGUI.GUIEventType.READY))
+		if ((mode == Mode.Ready) && (e.type == MyGUI.GUIEventType.TouchDown))
 		{
 			mode = Mode.OpenCredits;
 			e.guiObject.PlaySound();
@@ -393,13 +393,13 @@ public class Menu : MonoBehaviour
 
 		Vector3 screenSize = gui.GetSize();
 		int dialogBoxContainer = gui.AddContainer("Dialog Box", dialogContainer, new Vector3(screenSize.x * 0.85f, screenSize.y * 0.75f, 1.00f), new Vector3(gui.GetCenter().x, gui.GetCenter().y + 0.3f, gui.Container(dialogContainer).GetZLevel()), false);
-		int dialogTitleLabel = gui.AddLabel("Title", state.GetDialog(5), Game.FontSizer(0.00015f), TextAlignment.Center, TextAnchor.MiddleCenter, dialogBoxContainer, MyGUI.GUIAlignment.CENTER, 0, MyGUI.GUIAlignment.CENTER, 0, MyGUI.NO_LINE_BREAK);	// Version #100
-		int dialogContentLabel = gui.AddLabel("Content", state.GetDialog(6), Game.FontSizer(0.0001f), TextAlignment.Center, TextAnchor.MiddleCenter, dialogBoxContainer, MyGUI.GUIAlignment.CENTER, 0, MyGUI.GUIAlignment.CENTER, 0, game.GetDialogLBWidth());
-		int dialogTitleImage = gui.AddImage("Box Header", dialogBoxContainer, new Vector3(gui.Container(dialogBoxContainer).GetSize().x, gui.Label(dialogTitleLabel).GetSize().y * 1.4f, 1.00f), MyGUI.GUIImageType.TILE, gui.GetUVPixel1(Game.GUI_UV_RADIO_BOX_HEADER), 4);
-		gui.AddImage("Divider Line", dialogBoxContainer, new Vector3(gui.Container(dialogBoxContainer).GetSize().x, gui.pixel1Dimension.y * 2.00f, 1.00f), MyGUI.GUIImageType.IMAGE, gui.GetUVPixel1(Game.GUI_UV_GREY_LINE), 4);
-		int dialogContentImage = gui.AddImage("Box Image", dialogBoxContainer, new Vector3(gui.Container(dialogBoxContainer).GetSize().x, gui.Label(dialogContentLabel).GetSize().y * 1.1f, 1.00f), MyGUI.GUIImageType.TILE, gui.GetUVPixel1(Game.GUI_UV_FIELD), 4);
-		gui.AddImage("Divider Line", dialogBoxContainer, new Vector3(gui.Container(dialogBoxContainer).GetSize().x, gui.pixel1Dimension.y * 2.00f, 1.00f), MyGUI.GUIImageType.IMAGE, gui.GetUVPixel1(Game.GUI_UV_GREY_LINE), 4);
-		gui.AddImage("Box Footer", dialogBoxContainer, new Vector3(gui.Container(dialogBoxContainer).GetSize().x, gui.Label(dialogTitleLabel).GetSize().y * 1.4f, 1.00f), MyGUI.GUIImageType.TILE, gui.GetUVPixel1(Game.GUI_UV_RADIO_BOX_FOOTER), 4);
+		int dialogTitleLabel = gui.AddLabel("Title", state.GetDialog(5), Game.FontSizer(0.00015f), TextAlignment.Center, TextAnchor.MiddleCenter, dialogBoxContainer, MyGUI.GUIAlignment.Center, 0, MyGUI.GUIAlignment.Center, 0, MyGUI.NO_LINE_BREAK);	// Version #100
+		int dialogContentLabel = gui.AddLabel("Content", state.GetDialog(6), Game.FontSizer(0.0001f), TextAlignment.Center, TextAnchor.MiddleCenter, dialogBoxContainer, MyGUI.GUIAlignment.Center, 0, MyGUI.GUIAlignment.Center, 0, game.GetDialogLBWidth());
+		int dialogTitleImage = gui.AddImage("Box Header", dialogBoxContainer, new Vector3(gui.Container(dialogBoxContainer).GetSize().x, gui.Label(dialogTitleLabel).GetSize().y * 1.4f, 1.00f), MyGUI.GUIImageType.NinePatch, gui.GetUVPixel1(Game.GUI_UV_RADIO_BOX_HEADER), 4);
+		gui.AddImage("Divider Line", dialogBoxContainer, new Vector3(gui.Container(dialogBoxContainer).GetSize().x, gui.pixel1Dimension.y * 2.00f, 1.00f), MyGUI.GUIImageType.Quad, gui.GetUVPixel1(Game.GUI_UV_GREY_LINE), 4);
+		int dialogContentImage = gui.AddImage("Box Image", dialogBoxContainer, new Vector3(gui.Container(dialogBoxContainer).GetSize().x, gui.Label(dialogContentLabel).GetSize().y * 1.1f, 1.00f), MyGUI.GUIImageType.NinePatch, gui.GetUVPixel1(Game.GUI_UV_FIELD), 4);
+		gui.AddImage("Divider Line", dialogBoxContainer, new Vector3(gui.Container(dialogBoxContainer).GetSize().x, gui.pixel1Dimension.y * 2.00f, 1.00f), MyGUI.GUIImageType.Quad, gui.GetUVPixel1(Game.GUI_UV_GREY_LINE), 4);
+		gui.AddImage("Box Footer", dialogBoxContainer, new Vector3(gui.Container(dialogBoxContainer).GetSize().x, gui.Label(dialogTitleLabel).GetSize().y * 1.4f, 1.00f), MyGUI.GUIImageType.NinePatch, gui.GetUVPixel1(Game.GUI_UV_RADIO_BOX_FOOTER), 4);
 		
 		// adjust text position
 		gui.Label(dialogTitleLabel).transform.position = new Vector3(gui.GetCenter().x, gui.Image(dialogTitleImage).transform.position.y, gui.Label(dialogTitleLabel).transform.position.z);
@@ -414,18 +414,18 @@ public class Menu : MonoBehaviour
 
 		Vector3 screenSize = gui.GetSize();
 		int dialogBoxContainer = gui.AddContainer("Dialog Box", dialogContainer, new Vector3(screenSize.x * 0.95f, screenSize.y * 0.75f, 1.00f), new Vector3(gui.GetCenter().x, gui.GetCenter().y + (screenSize.y / 2.00f - screenSize.y / 8.00f), gui.Container(dialogContainer).GetZLevel()), false);
-		int dialogTitleLabel = gui.AddLabel("Title", state.GetDialog(13), Game.FontSizer(0.00015f), TextAlignment.Center, TextAnchor.MiddleCenter, dialogBoxContainer, MyGUI.GUIAlignment.CENTER, 0, MyGUI.GUIAlignment.CENTER, 0, MyGUI.NO_LINE_BREAK);	// DISCLAIMER
-		int dialogContentLabel = gui.AddLabel("Content", state.GetDialog(14), Game.FontSizer(0.0001f), TextAlignment.Left, TextAnchor.MiddleLeft, dialogBoxContainer, MyGUI.GUIAlignment.CENTER, 0, MyGUI.GUIAlignment.CENTER, 0, game.GetDialogLBWidth());
-		int dialogTitleImage = gui.AddImage("Box Header", dialogBoxContainer, new Vector3(gui.Container(dialogBoxContainer).GetSize().x, gui.Label(dialogTitleLabel).GetSize().y * 1.4f, 1.00f), MyGUI.GUIImageType.TILE, gui.GetUVPixel1(Game.GUI_UV_RADIO_BOX_HEADER), 4);
-		gui.AddImage("Divider Line", dialogBoxContainer, new Vector3(gui.Container(dialogBoxContainer).GetSize().x, gui.pixel1Dimension.y * 2.00f, 1.00f), MyGUI.GUIImageType.IMAGE, gui.GetUVPixel1(Game.GUI_UV_GREY_LINE), 4);
-		int dialogContentImage = gui.AddImage("Box Field Content", dialogBoxContainer, new Vector3(gui.Container(dialogBoxContainer).GetSize().x, gui.Label(dialogContentLabel).GetSize().y * 1.1f, 1.00f), MyGUI.GUIImageType.TILE, gui.GetUVPixel1(Game.GUI_UV_FIELD), 4);
-		gui.AddImage("Divider Line", dialogBoxContainer, new Vector3(gui.Container(dialogBoxContainer).GetSize().x, gui.pixel1Dimension.y * 2.00f, 1.00f), MyGUI.GUIImageType.IMAGE, gui.GetUVPixel1(Game.GUI_UV_GREY_LINE), 4);
-		gui.AddImage("Box Footer", dialogBoxContainer, new Vector3(gui.Container(dialogBoxContainer).GetSize().x, gui.Label(dialogTitleLabel).GetSize().y * 1.4f, 1.00f), MyGUI.GUIImageType.TILE, gui.GetUVPixel1(Game.GUI_UV_RADIO_BOX_FOOTER), 4);
+		int dialogTitleLabel = gui.AddLabel("Title", state.GetDialog(13), Game.FontSizer(0.00015f), TextAlignment.Center, TextAnchor.MiddleCenter, dialogBoxContainer, MyGUI.GUIAlignment.Center, 0, MyGUI.GUIAlignment.Center, 0, MyGUI.NO_LINE_BREAK);	// DISCLAIMER
+		int dialogContentLabel = gui.AddLabel("Content", state.GetDialog(14), Game.FontSizer(0.0001f), TextAlignment.Left, TextAnchor.MiddleLeft, dialogBoxContainer, MyGUI.GUIAlignment.Center, 0, MyGUI.GUIAlignment.Center, 0, game.GetDialogLBWidth());
+		int dialogTitleImage = gui.AddImage("Box Header", dialogBoxContainer, new Vector3(gui.Container(dialogBoxContainer).GetSize().x, gui.Label(dialogTitleLabel).GetSize().y * 1.4f, 1.00f), MyGUI.GUIImageType.NinePatch, gui.GetUVPixel1(Game.GUI_UV_RADIO_BOX_HEADER), 4);
+		gui.AddImage("Divider Line", dialogBoxContainer, new Vector3(gui.Container(dialogBoxContainer).GetSize().x, gui.pixel1Dimension.y * 2.00f, 1.00f), MyGUI.GUIImageType.Quad, gui.GetUVPixel1(Game.GUI_UV_GREY_LINE), 4);
+		int dialogContentImage = gui.AddImage("Box Field Content", dialogBoxContainer, new Vector3(gui.Container(dialogBoxContainer).GetSize().x, gui.Label(dialogContentLabel).GetSize().y * 1.1f, 1.00f), MyGUI.GUIImageType.NinePatch, gui.GetUVPixel1(Game.GUI_UV_FIELD), 4);
+		gui.AddImage("Divider Line", dialogBoxContainer, new Vector3(gui.Container(dialogBoxContainer).GetSize().x, gui.pixel1Dimension.y * 2.00f, 1.00f), MyGUI.GUIImageType.Quad, gui.GetUVPixel1(Game.GUI_UV_GREY_LINE), 4);
+		gui.AddImage("Box Footer", dialogBoxContainer, new Vector3(gui.Container(dialogBoxContainer).GetSize().x, gui.Label(dialogTitleLabel).GetSize().y * 1.4f, 1.00f), MyGUI.GUIImageType.NinePatch, gui.GetUVPixel1(Game.GUI_UV_RADIO_BOX_FOOTER), 4);
 		gui.Container(dialogBoxContainer).AddZLevel();
 		
 		// ICON HELP AND CONTENT TEXT
 		float xMirror = gui.GetCenter().x - gui.Container(dialogBoxContainer).GetSize().x / 3.00f;	// x mirrored in dialog
-		gui.AddImage("Icon", dialogBoxContainer, new Vector3(screenSize.x / 4.00f, screenSize.x / 4.00f, 1.00f), MyGUI.GUIImageType.IMAGE, new Vector3(xMirror, gui.Image(dialogContentImage).transform.position.y, gui.Container(dialogBoxContainer).GetZLevel()), gui.GetUVPixel1(Game.GUI_UV_CREDITS_BUTTON), 1);
+		gui.AddImage("Icon", dialogBoxContainer, new Vector3(screenSize.x / 4.00f, screenSize.x / 4.00f, 1.00f), MyGUI.GUIImageType.Quad, new Vector3(xMirror, gui.Image(dialogContentImage).transform.position.y, gui.Container(dialogBoxContainer).GetZLevel()), gui.GetUVPixel1(Game.GUI_UV_CREDITS_BUTTON), 1);
 		xMirror = gui.GetCenter().x - gui.Container(dialogBoxContainer).GetSize().x / 6.00f;	// x mirrored in dialog
 		gui.Label(dialogTitleLabel).transform.position = new Vector3(gui.GetCenter().x, gui.Image(dialogTitleImage).transform.position.y, gui.Label(dialogTitleLabel).transform.position.z);
 		gui.Label(dialogContentLabel).transform.position = new Vector3(xMirror, gui.Image(dialogContentImage).transform.position.y, gui.Label(dialogContentLabel).transform.position.z);
@@ -438,18 +438,18 @@ public class Menu : MonoBehaviour
 
 		Vector3 screenSize = gui.GetSize();
 		int dialogBoxContainer = gui.AddContainer("Dialog Box", dialogContainer, new Vector3(screenSize.x * 0.95f, screenSize.y * 0.75f, 1.00f), new Vector3(gui.GetCenter().x, gui.GetCenter().y + (screenSize.y / 2.00f - screenSize.y / 8.00f), gui.Container(dialogContainer).GetZLevel()), false);
-		int dialogTitleLabel = gui.AddLabel("Title", state.GetDialog(64), Game.FontSizer(0.00015f), TextAlignment.Center, TextAnchor.MiddleCenter, dialogBoxContainer, MyGUI.GUIAlignment.CENTER, 0, MyGUI.GUIAlignment.CENTER, 0, game.GetDialogLBWidth());	// DOWNLOAD DESKTOP
-		int dialogContentLabel = gui.AddLabel("Content", state.GetDialog(63), Game.FontSizer(0.0001f), TextAlignment.Left, TextAnchor.MiddleLeft, dialogBoxContainer, MyGUI.GUIAlignment.CENTER, 0, MyGUI.GUIAlignment.CENTER, 0, game.GetDialogLBWidth()); // There are Windows and Mac OS X desktop versions
-		int dialogTitleImage = gui.AddImage("Box Header", dialogBoxContainer, new Vector3(gui.Container(dialogBoxContainer).GetSize().x, gui.Label(dialogTitleLabel).GetSize().y * 1.4f, 1.00f), MyGUI.GUIImageType.TILE, gui.GetUVPixel1(Game.GUI_UV_RADIO_BOX_HEADER), 4);
-		gui.AddImage("Divider Line", dialogBoxContainer, new Vector3(gui.Container(dialogBoxContainer).GetSize().x, gui.pixel1Dimension.y * 2.00f, 1.00f), MyGUI.GUIImageType.IMAGE, gui.GetUVPixel1(Game.GUI_UV_GREY_LINE), 4);
-		int dialogContentImage = gui.AddImage("Box Field Content", dialogBoxContainer, new Vector3(gui.Container(dialogBoxContainer).GetSize().x, gui.Label(dialogContentLabel).GetSize().y * 1.1f, 1.00f), MyGUI.GUIImageType.TILE, gui.GetUVPixel1(Game.GUI_UV_FIELD), 4);
-		gui.AddImage("Divider Line", dialogBoxContainer, new Vector3(gui.Container(dialogBoxContainer).GetSize().x, gui.pixel1Dimension.y * 2.00f, 1.00f), MyGUI.GUIImageType.IMAGE, gui.GetUVPixel1(Game.GUI_UV_GREY_LINE), 4);
-		gui.AddImage("Box Footer", dialogBoxContainer, new Vector3(gui.Container(dialogBoxContainer).GetSize().x, gui.Label(dialogTitleLabel).GetSize().y * 1.4f, 1.00f), MyGUI.GUIImageType.TILE, gui.GetUVPixel1(Game.GUI_UV_RADIO_BOX_FOOTER), 4);
+		int dialogTitleLabel = gui.AddLabel("Title", state.GetDialog(64), Game.FontSizer(0.00015f), TextAlignment.Center, TextAnchor.MiddleCenter, dialogBoxContainer, MyGUI.GUIAlignment.Center, 0, MyGUI.GUIAlignment.Center, 0, game.GetDialogLBWidth());	// DOWNLOAD DESKTOP
+		int dialogContentLabel = gui.AddLabel("Content", state.GetDialog(63), Game.FontSizer(0.0001f), TextAlignment.Left, TextAnchor.MiddleLeft, dialogBoxContainer, MyGUI.GUIAlignment.Center, 0, MyGUI.GUIAlignment.Center, 0, game.GetDialogLBWidth()); // There are Windows and Mac OS X desktop versions
+		int dialogTitleImage = gui.AddImage("Box Header", dialogBoxContainer, new Vector3(gui.Container(dialogBoxContainer).GetSize().x, gui.Label(dialogTitleLabel).GetSize().y * 1.4f, 1.00f), MyGUI.GUIImageType.NinePatch, gui.GetUVPixel1(Game.GUI_UV_RADIO_BOX_HEADER), 4);
+		gui.AddImage("Divider Line", dialogBoxContainer, new Vector3(gui.Container(dialogBoxContainer).GetSize().x, gui.pixel1Dimension.y * 2.00f, 1.00f), MyGUI.GUIImageType.Quad, gui.GetUVPixel1(Game.GUI_UV_GREY_LINE), 4);
+		int dialogContentImage = gui.AddImage("Box Field Content", dialogBoxContainer, new Vector3(gui.Container(dialogBoxContainer).GetSize().x, gui.Label(dialogContentLabel).GetSize().y * 1.1f, 1.00f), MyGUI.GUIImageType.NinePatch, gui.GetUVPixel1(Game.GUI_UV_FIELD), 4);
+		gui.AddImage("Divider Line", dialogBoxContainer, new Vector3(gui.Container(dialogBoxContainer).GetSize().x, gui.pixel1Dimension.y * 2.00f, 1.00f), MyGUI.GUIImageType.Quad, gui.GetUVPixel1(Game.GUI_UV_GREY_LINE), 4);
+		gui.AddImage("Box Footer", dialogBoxContainer, new Vector3(gui.Container(dialogBoxContainer).GetSize().x, gui.Label(dialogTitleLabel).GetSize().y * 1.4f, 1.00f), MyGUI.GUIImageType.NinePatch, gui.GetUVPixel1(Game.GUI_UV_RADIO_BOX_FOOTER), 4);
 		gui.Container(dialogBoxContainer).AddZLevel();
 		
 		// ICON HELP AND CONTENT TEXT
 		float xMirror = gui.GetCenter().x - gui.Container(dialogBoxContainer).GetSize().x / 3.00f;	// x mirrored in dialog
-		gui.AddImage("Icon", dialogBoxContainer, new Vector3(screenSize.x / 4.00f, screenSize.x / 4.00f, 1.00f), MyGUI.GUIImageType.IMAGE, new Vector3(xMirror, gui.Image(dialogContentImage).transform.position.y, gui.Container(dialogBoxContainer).GetZLevel()), gui.GetUVPixel1(Game.GUI_UV_CREDITS_BUTTON), 1);
+		gui.AddImage("Icon", dialogBoxContainer, new Vector3(screenSize.x / 4.00f, screenSize.x / 4.00f, 1.00f), MyGUI.GUIImageType.Quad, new Vector3(xMirror, gui.Image(dialogContentImage).transform.position.y, gui.Container(dialogBoxContainer).GetZLevel()), gui.GetUVPixel1(Game.GUI_UV_CREDITS_BUTTON), 1);
 		xMirror = gui.GetCenter().x - gui.Container(dialogBoxContainer).GetSize().x / 6.00f;	// x mirrored in dialog
 		gui.Label(dialogTitleLabel).transform.position = new Vector3(gui.GetCenter().x, gui.Image(dialogTitleImage).transform.position.y, gui.Label(dialogTitleLabel).transform.position.z);
 		gui.Label(dialogContentLabel).transform.position = new Vector3(xMirror, gui.Image(dialogContentImage).transform.position.y, gui.Label(dialogContentLabel).transform.position.z);
@@ -458,7 +458,7 @@ public class Menu : MonoBehaviour
 
 	public void ToRateIt(GUIEvent e)
 	{
-		if ((mode == Mode.Ready) && (e.type == MyGUI.GUIEventType.READY))
+		if ((mode == Mode.Ready) && (e.type == MyGUI.GUIEventType.TouchDown))
 		{
 			mode = Mode.OpenRateIt;
 			e.guiObject.PlaySound();
@@ -475,7 +475,7 @@ public class Menu : MonoBehaviour
 	
 	public void ToHelp(GUIEvent e)
 	{
-		if ((mode == Mode.Ready) && (e.type == MyGUI.GUIEventType.READY))
+		if ((mode == Mode.Ready) && (e.type == MyGUI.GUIEventType.TouchDown))
 		{
 			mode = Mode.OpenHelp;
 			e.guiObject.PlaySound();
@@ -490,34 +490,34 @@ public class Menu : MonoBehaviour
 
 		Vector3 screenSize = gui.GetSize();
 		int dialogBoxContainer = gui.AddContainer("Dialog Box", dialogContainer, new Vector3(screenSize.x * 0.95f, screenSize.y * 0.75f, 1.00f), new Vector3(gui.GetCenter().x, gui.GetCenter().y + (screenSize.y / 2.00f - screenSize.y / 8.00f), gui.Container(dialogContainer).GetZLevel()), false);
-		int dialogTitleLabel = gui.AddLabel("Title", state.GetDialog(7), Game.FontSizer(0.00015f), TextAlignment.Center, TextAnchor.MiddleCenter, dialogBoxContainer, MyGUI.GUIAlignment.CENTER, 0, MyGUI.GUIAlignment.CENTER, 0, MyGUI.NO_LINE_BREAK);	// HOW TO PLAY
-		int dialogContentLabelRecording = gui.AddLabel("Content Recording", state.GetDialog(8), Game.FontSizer(0.0001f), TextAlignment.Left, TextAnchor.MiddleLeft, dialogBoxContainer, MyGUI.GUIAlignment.CENTER, 0, MyGUI.GUIAlignment.CENTER, 0, game.GetDialogLBWidth()); // tether phone to music...
-		int dialogContentLabelListening = gui.AddLabel("Content Listening", state.GetDialog(9), Game.FontSizer(0.0001f), TextAlignment.Left, TextAnchor.MiddleLeft, dialogBoxContainer, MyGUI.GUIAlignment.CENTER, 0, MyGUI.GUIAlignment.CENTER, 0, game.GetDialogLBWidth()); // Touch the button to play...
-		int dialogContentLabelPreferences = gui.AddLabel("Content Preferences", state.GetDialog(10), Game.FontSizer(0.0001f), TextAlignment.Left, TextAnchor.MiddleLeft, dialogBoxContainer, MyGUI.GUIAlignment.CENTER, 0, MyGUI.GUIAlignment.CENTER, 0, game.GetDialogLBWidth()); // Change controls...
-		int dialogContentLabelRateIt = gui.AddLabel("Content RateIt", state.GetDialog(11), Game.FontSizer(0.0001f), TextAlignment.Left, TextAnchor.MiddleLeft, dialogBoxContainer, MyGUI.GUIAlignment.CENTER, 0, MyGUI.GUIAlignment.CENTER, 0, game.GetDialogLBWidth()); // RateIt! Tells Android Market...
-		int dialogContentLabelCredits = gui.AddLabel("Content Credits", state.GetDialog(12), Game.FontSizer(0.0001f), TextAlignment.Left, TextAnchor.MiddleLeft, dialogBoxContainer, MyGUI.GUIAlignment.CENTER, 0, MyGUI.GUIAlignment.CENTER, 0, game.GetDialogLBWidth()); // Credits...
-		int dialogTitleImage = gui.AddImage("Box Header", dialogBoxContainer, new Vector3(gui.Container(dialogBoxContainer).GetSize().x, gui.Label(dialogTitleLabel).GetSize().y * 1.4f, 1.00f), MyGUI.GUIImageType.TILE, gui.GetUVPixel1(Game.GUI_UV_RADIO_BOX_HEADER), 4);
-		gui.AddImage("Divider Line", dialogBoxContainer, new Vector3(gui.Container(dialogBoxContainer).GetSize().x, gui.pixel1Dimension.y * 2.00f, 1.00f), MyGUI.GUIImageType.IMAGE, gui.GetUVPixel1(Game.GUI_UV_GREY_LINE), 4);
-		int dialogContentImageRecording = gui.AddImage("Box Image Recording", dialogBoxContainer, new Vector3(gui.Container(dialogBoxContainer).GetSize().x, gui.Label(dialogContentLabelRecording).GetSize().y * 1.1f, 1.00f), MyGUI.GUIImageType.TILE, gui.GetUVPixel1(Game.GUI_UV_FIELD), 4);
-		gui.AddImage("Divider Line", dialogBoxContainer, new Vector3(gui.Container(dialogBoxContainer).GetSize().x, gui.pixel1Dimension.y * 2.00f, 1.00f), MyGUI.GUIImageType.IMAGE, gui.GetUVPixel1(Game.GUI_UV_GREY_LINE), 4);
-		int dialogContentImageListening = gui.AddImage("Box Image Listening", dialogBoxContainer, new Vector3(gui.Container(dialogBoxContainer).GetSize().x, gui.Label(dialogContentLabelListening).GetSize().y * 1.1f, 1.00f), MyGUI.GUIImageType.TILE, gui.GetUVPixel1(Game.GUI_UV_FIELD), 4);
-		gui.AddImage("Divider Line", dialogBoxContainer, new Vector3(gui.Container(dialogBoxContainer).GetSize().x, gui.pixel1Dimension.y * 2.00f, 1.00f), MyGUI.GUIImageType.IMAGE, gui.GetUVPixel1(Game.GUI_UV_GREY_LINE), 4);
-		int dialogContentImagePreferences = gui.AddImage("Box Image Preferences", dialogBoxContainer, new Vector3(gui.Container(dialogBoxContainer).GetSize().x, screenSize.x / 8.00f * 1.1f, 1.00f), MyGUI.GUIImageType.TILE, gui.GetUVPixel1(Game.GUI_UV_FIELD), 4);
-		gui.AddImage("Divider Line", dialogBoxContainer, new Vector3(gui.Container(dialogBoxContainer).GetSize().x, gui.pixel1Dimension.y * 2.00f, 1.00f), MyGUI.GUIImageType.IMAGE, gui.GetUVPixel1(Game.GUI_UV_GREY_LINE), 4);
-		int dialogContentImageRateIt = gui.AddImage("Box Image RateIt", dialogBoxContainer, new Vector3(gui.Container(dialogBoxContainer).GetSize().x, screenSize.x / 8.00f * 1.1f, 1.00f), MyGUI.GUIImageType.TILE, gui.GetUVPixel1(Game.GUI_UV_FIELD), 4);
-		gui.AddImage("Divider Line", dialogBoxContainer, new Vector3(gui.Container(dialogBoxContainer).GetSize().x, gui.pixel1Dimension.y * 2.00f, 1.00f), MyGUI.GUIImageType.IMAGE, gui.GetUVPixel1(Game.GUI_UV_GREY_LINE), 4);
-		int dialogContentImageCredits = gui.AddImage("Box Image Credits", dialogBoxContainer, new Vector3(gui.Container(dialogBoxContainer).GetSize().x, screenSize.x / 8.00f * 1.1f, 1.00f), MyGUI.GUIImageType.TILE, gui.GetUVPixel1(Game.GUI_UV_FIELD), 4);
-		gui.AddImage("Divider Line", dialogBoxContainer, new Vector3(gui.Container(dialogBoxContainer).GetSize().x, gui.pixel1Dimension.y * 2.00f, 1.00f), MyGUI.GUIImageType.IMAGE, gui.GetUVPixel1(Game.GUI_UV_GREY_LINE), 4);
-		gui.AddImage("Box Footer", dialogBoxContainer, new Vector3(gui.Container(dialogBoxContainer).GetSize().x, gui.Label(dialogTitleLabel).GetSize().y * 1.4f, 1.00f), MyGUI.GUIImageType.TILE, gui.GetUVPixel1(Game.GUI_UV_RADIO_BOX_FOOTER), 4);
+		int dialogTitleLabel = gui.AddLabel("Title", state.GetDialog(7), Game.FontSizer(0.00015f), TextAlignment.Center, TextAnchor.MiddleCenter, dialogBoxContainer, MyGUI.GUIAlignment.Center, 0, MyGUI.GUIAlignment.Center, 0, MyGUI.NO_LINE_BREAK);	// HOW TO PLAY
+		int dialogContentLabelRecording = gui.AddLabel("Content Recording", state.GetDialog(8), Game.FontSizer(0.0001f), TextAlignment.Left, TextAnchor.MiddleLeft, dialogBoxContainer, MyGUI.GUIAlignment.Center, 0, MyGUI.GUIAlignment.Center, 0, game.GetDialogLBWidth()); // tether phone to music...
+		int dialogContentLabelListening = gui.AddLabel("Content Listening", state.GetDialog(9), Game.FontSizer(0.0001f), TextAlignment.Left, TextAnchor.MiddleLeft, dialogBoxContainer, MyGUI.GUIAlignment.Center, 0, MyGUI.GUIAlignment.Center, 0, game.GetDialogLBWidth()); // Touch the button to play...
+		int dialogContentLabelPreferences = gui.AddLabel("Content Preferences", state.GetDialog(10), Game.FontSizer(0.0001f), TextAlignment.Left, TextAnchor.MiddleLeft, dialogBoxContainer, MyGUI.GUIAlignment.Center, 0, MyGUI.GUIAlignment.Center, 0, game.GetDialogLBWidth()); // Change controls...
+		int dialogContentLabelRateIt = gui.AddLabel("Content RateIt", state.GetDialog(11), Game.FontSizer(0.0001f), TextAlignment.Left, TextAnchor.MiddleLeft, dialogBoxContainer, MyGUI.GUIAlignment.Center, 0, MyGUI.GUIAlignment.Center, 0, game.GetDialogLBWidth()); // RateIt! Tells Android Market...
+		int dialogContentLabelCredits = gui.AddLabel("Content Credits", state.GetDialog(12), Game.FontSizer(0.0001f), TextAlignment.Left, TextAnchor.MiddleLeft, dialogBoxContainer, MyGUI.GUIAlignment.Center, 0, MyGUI.GUIAlignment.Center, 0, game.GetDialogLBWidth()); // Credits...
+		int dialogTitleImage = gui.AddImage("Box Header", dialogBoxContainer, new Vector3(gui.Container(dialogBoxContainer).GetSize().x, gui.Label(dialogTitleLabel).GetSize().y * 1.4f, 1.00f), MyGUI.GUIImageType.NinePatch, gui.GetUVPixel1(Game.GUI_UV_RADIO_BOX_HEADER), 4);
+		gui.AddImage("Divider Line", dialogBoxContainer, new Vector3(gui.Container(dialogBoxContainer).GetSize().x, gui.pixel1Dimension.y * 2.00f, 1.00f), MyGUI.GUIImageType.Quad, gui.GetUVPixel1(Game.GUI_UV_GREY_LINE), 4);
+		int dialogContentImageRecording = gui.AddImage("Box Image Recording", dialogBoxContainer, new Vector3(gui.Container(dialogBoxContainer).GetSize().x, gui.Label(dialogContentLabelRecording).GetSize().y * 1.1f, 1.00f), MyGUI.GUIImageType.NinePatch, gui.GetUVPixel1(Game.GUI_UV_FIELD), 4);
+		gui.AddImage("Divider Line", dialogBoxContainer, new Vector3(gui.Container(dialogBoxContainer).GetSize().x, gui.pixel1Dimension.y * 2.00f, 1.00f), MyGUI.GUIImageType.Quad, gui.GetUVPixel1(Game.GUI_UV_GREY_LINE), 4);
+		int dialogContentImageListening = gui.AddImage("Box Image Listening", dialogBoxContainer, new Vector3(gui.Container(dialogBoxContainer).GetSize().x, gui.Label(dialogContentLabelListening).GetSize().y * 1.1f, 1.00f), MyGUI.GUIImageType.NinePatch, gui.GetUVPixel1(Game.GUI_UV_FIELD), 4);
+		gui.AddImage("Divider Line", dialogBoxContainer, new Vector3(gui.Container(dialogBoxContainer).GetSize().x, gui.pixel1Dimension.y * 2.00f, 1.00f), MyGUI.GUIImageType.Quad, gui.GetUVPixel1(Game.GUI_UV_GREY_LINE), 4);
+		int dialogContentImagePreferences = gui.AddImage("Box Image Preferences", dialogBoxContainer, new Vector3(gui.Container(dialogBoxContainer).GetSize().x, screenSize.x / 8.00f * 1.1f, 1.00f), MyGUI.GUIImageType.NinePatch, gui.GetUVPixel1(Game.GUI_UV_FIELD), 4);
+		gui.AddImage("Divider Line", dialogBoxContainer, new Vector3(gui.Container(dialogBoxContainer).GetSize().x, gui.pixel1Dimension.y * 2.00f, 1.00f), MyGUI.GUIImageType.Quad, gui.GetUVPixel1(Game.GUI_UV_GREY_LINE), 4);
+		int dialogContentImageRateIt = gui.AddImage("Box Image RateIt", dialogBoxContainer, new Vector3(gui.Container(dialogBoxContainer).GetSize().x, screenSize.x / 8.00f * 1.1f, 1.00f), MyGUI.GUIImageType.NinePatch, gui.GetUVPixel1(Game.GUI_UV_FIELD), 4);
+		gui.AddImage("Divider Line", dialogBoxContainer, new Vector3(gui.Container(dialogBoxContainer).GetSize().x, gui.pixel1Dimension.y * 2.00f, 1.00f), MyGUI.GUIImageType.Quad, gui.GetUVPixel1(Game.GUI_UV_GREY_LINE), 4);
+		int dialogContentImageCredits = gui.AddImage("Box Image Credits", dialogBoxContainer, new Vector3(gui.Container(dialogBoxContainer).GetSize().x, screenSize.x / 8.00f * 1.1f, 1.00f), MyGUI.GUIImageType.NinePatch, gui.GetUVPixel1(Game.GUI_UV_FIELD), 4);
+		gui.AddImage("Divider Line", dialogBoxContainer, new Vector3(gui.Container(dialogBoxContainer).GetSize().x, gui.pixel1Dimension.y * 2.00f, 1.00f), MyGUI.GUIImageType.Quad, gui.GetUVPixel1(Game.GUI_UV_GREY_LINE), 4);
+		gui.AddImage("Box Footer", dialogBoxContainer, new Vector3(gui.Container(dialogBoxContainer).GetSize().x, gui.Label(dialogTitleLabel).GetSize().y * 1.4f, 1.00f), MyGUI.GUIImageType.NinePatch, gui.GetUVPixel1(Game.GUI_UV_RADIO_BOX_FOOTER), 4);
 		gui.Container(dialogBoxContainer).AddZLevel();
 
 		// ICON HELP AND CONTENT TEXT
 		float xMirror = gui.GetCenter().x - gui.Container(dialogBoxContainer).GetSize().x / 3.00f;	// x mirrored in dialog
-		gui.AddImage("Icon Recording", dialogBoxContainer, new Vector3(screenSize.x / 4.00f, screenSize.x / 4.00f, 1.00f), MyGUI.GUIImageType.IMAGE, new Vector3(xMirror, gui.Image(dialogContentImageRecording).transform.position.y, gui.Container(dialogBoxContainer).GetZLevel()), gui.GetUVPixel1(Game.GUI_UV_SERVER_BUTTON), 2);
-		gui.AddImage("Icon Listening", dialogBoxContainer, new Vector3(screenSize.x / 4.00f, screenSize.x / 4.00f, 1.00f), MyGUI.GUIImageType.IMAGE, new Vector3(xMirror, gui.Image(dialogContentImageListening).transform.position.y, gui.Container(dialogBoxContainer).GetZLevel()), gui.GetUVPixel1(Game.GUI_UV_CLIENT_BUTTON), 2);
-		gui.AddImage("Icon Preferences", dialogBoxContainer, new Vector3(screenSize.x / 8.00f, screenSize.x / 8.00f, 1.00f), MyGUI.GUIImageType.IMAGE, new Vector3(xMirror, gui.Image(dialogContentImagePreferences).transform.position.y, gui.Container(dialogBoxContainer).GetZLevel()), gui.GetUVPixel1(Game.GUI_UV_PREFERENCES_BUTTON), 1);
-		gui.AddImage("Icon RateIt", dialogBoxContainer, new Vector3(screenSize.x / 8.00f, screenSize.x / 8.00f, 1.00f), MyGUI.GUIImageType.IMAGE, new Vector3(xMirror, gui.Image(dialogContentImageRateIt).transform.position.y, gui.Container(dialogBoxContainer).GetZLevel()), gui.GetUVPixel1(Game.GUI_UV_RATEIT_BUTTON), 1);
-		gui.AddImage("Icon Credits", dialogBoxContainer, new Vector3(screenSize.x / 8.00f, screenSize.x / 8.00f, 1.00f), MyGUI.GUIImageType.IMAGE, new Vector3(xMirror, gui.Image(dialogContentImageCredits).transform.position.y, gui.Container(dialogBoxContainer).GetZLevel()), gui.GetUVPixel1(Game.GUI_UV_CREDITS_BUTTON), 1);
+		gui.AddImage("Icon Recording", dialogBoxContainer, new Vector3(screenSize.x / 4.00f, screenSize.x / 4.00f, 1.00f), MyGUI.GUIImageType.Quad, new Vector3(xMirror, gui.Image(dialogContentImageRecording).transform.position.y, gui.Container(dialogBoxContainer).GetZLevel()), gui.GetUVPixel1(Game.GUI_UV_SERVER_BUTTON), 2);
+		gui.AddImage("Icon Listening", dialogBoxContainer, new Vector3(screenSize.x / 4.00f, screenSize.x / 4.00f, 1.00f), MyGUI.GUIImageType.Quad, new Vector3(xMirror, gui.Image(dialogContentImageListening).transform.position.y, gui.Container(dialogBoxContainer).GetZLevel()), gui.GetUVPixel1(Game.GUI_UV_CLIENT_BUTTON), 2);
+		gui.AddImage("Icon Preferences", dialogBoxContainer, new Vector3(screenSize.x / 8.00f, screenSize.x / 8.00f, 1.00f), MyGUI.GUIImageType.Quad, new Vector3(xMirror, gui.Image(dialogContentImagePreferences).transform.position.y, gui.Container(dialogBoxContainer).GetZLevel()), gui.GetUVPixel1(Game.GUI_UV_PREFERENCES_BUTTON), 1);
+		gui.AddImage("Icon RateIt", dialogBoxContainer, new Vector3(screenSize.x / 8.00f, screenSize.x / 8.00f, 1.00f), MyGUI.GUIImageType.Quad, new Vector3(xMirror, gui.Image(dialogContentImageRateIt).transform.position.y, gui.Container(dialogBoxContainer).GetZLevel()), gui.GetUVPixel1(Game.GUI_UV_RATEIT_BUTTON), 1);
+		gui.AddImage("Icon Credits", dialogBoxContainer, new Vector3(screenSize.x / 8.00f, screenSize.x / 8.00f, 1.00f), MyGUI.GUIImageType.Quad, new Vector3(xMirror, gui.Image(dialogContentImageCredits).transform.position.y, gui.Container(dialogBoxContainer).GetZLevel()), gui.GetUVPixel1(Game.GUI_UV_CREDITS_BUTTON), 1);
 		xMirror = gui.GetCenter().x - gui.Container(dialogBoxContainer).GetSize().x / 6.00f;	// x mirrored in dialog
 		gui.Label(dialogTitleLabel).transform.position = new Vector3(gui.GetCenter().x, gui.Image(dialogTitleImage).transform.position.y, gui.Label(dialogTitleLabel).transform.position.z);
 		gui.Label(dialogContentLabelRecording).transform.position = new Vector3(xMirror, gui.Image(dialogContentImageRecording).transform.position.y, gui.Label(dialogContentLabelRecording).transform.position.z);
@@ -535,14 +535,14 @@ public class Menu : MonoBehaviour
 
 		Vector3 screenSize = gui.GetSize();
 		int dialogBoxContainer = gui.AddContainer("Dialog Box", dialogContainer, new Vector3(screenSize.x * 0.85f, screenSize.y * 0.75f, 1.00f), new Vector3(gui.GetCenter().x, gui.GetCenter().y + 0.3f, gui.Container(dialogContainer).GetZLevel()), false);
-		int dialogTitleLabel = gui.AddLabel("Title", state.GetDialog(38), Game.FontSizer(0.00015f), TextAlignment.Center, TextAnchor.MiddleCenter, dialogBoxContainer, MyGUI.GUIAlignment.CENTER, 0, MyGUI.GUIAlignment.CENTER, 0, MyGUI.NO_LINE_BREAK);	// 30 MIN TRIAL
-		int dialogContentLabel = gui.AddLabel("Content", state.GetDialog(40), Game.FontSizer(0.0001f), TextAlignment.Center, TextAnchor.MiddleCenter, dialogBoxContainer, MyGUI.GUIAlignment.CENTER, 0, MyGUI.GUIAlignment.CENTER, 0, game.GetDialogLBWidth()); // You may play 30 minutes...
-		int dialogTitleImage = gui.AddImage("Box Header", dialogBoxContainer, new Vector3(gui.Container(dialogBoxContainer).GetSize().x, gui.Label(dialogTitleLabel).GetSize().y * 1.4f, 1.00f), MyGUI.GUIImageType.TILE, gui.GetUVPixel1(Game.GUI_UV_RADIO_BOX_HEADER), 4);
-		gui.AddImage("Divider Line", dialogBoxContainer, new Vector3(gui.Container(dialogBoxContainer).GetSize().x, gui.pixel1Dimension.y * 2.00f, 1.00f), MyGUI.GUIImageType.IMAGE, gui.GetUVPixel1(Game.GUI_UV_GREY_LINE), 4);
-		int dialogContentImage = gui.AddImage("Content Background", dialogBoxContainer, new Vector3(gui.Container(dialogBoxContainer).GetSize().x, gui.Label(dialogContentLabel).GetSize().y * 1.1f, 1.00f), MyGUI.GUIImageType.TILE, gui.GetUVPixel1(Game.GUI_UV_FIELD), 4);
-		int dialogButtonImage = gui.AddImage("Button Background", dialogBoxContainer, new Vector3(gui.Container(dialogBoxContainer).GetSize().x, screenSize.x / 4.00f * 1.1f, 1.00f), MyGUI.GUIImageType.TILE, gui.GetUVPixel1(Game.GUI_UV_FIELD), 4);
-		gui.AddImage("Divider Line", dialogBoxContainer, new Vector3(gui.Container(dialogBoxContainer).GetSize().x, gui.pixel1Dimension.y * 2.00f, 1.00f), MyGUI.GUIImageType.IMAGE, gui.GetUVPixel1(Game.GUI_UV_GREY_LINE), 4);
-		gui.AddImage("Box Footer", dialogBoxContainer, new Vector3(gui.Container(dialogBoxContainer).GetSize().x, gui.Label(dialogTitleLabel).GetSize().y * 1.4f, 1.00f), MyGUI.GUIImageType.TILE, gui.GetUVPixel1(Game.GUI_UV_RADIO_BOX_FOOTER), 4);
+		int dialogTitleLabel = gui.AddLabel("Title", state.GetDialog(38), Game.FontSizer(0.00015f), TextAlignment.Center, TextAnchor.MiddleCenter, dialogBoxContainer, MyGUI.GUIAlignment.Center, 0, MyGUI.GUIAlignment.Center, 0, MyGUI.NO_LINE_BREAK);	// 30 MIN TRIAL
+		int dialogContentLabel = gui.AddLabel("Content", state.GetDialog(40), Game.FontSizer(0.0001f), TextAlignment.Center, TextAnchor.MiddleCenter, dialogBoxContainer, MyGUI.GUIAlignment.Center, 0, MyGUI.GUIAlignment.Center, 0, game.GetDialogLBWidth()); // You may play 30 minutes...
+		int dialogTitleImage = gui.AddImage("Box Header", dialogBoxContainer, new Vector3(gui.Container(dialogBoxContainer).GetSize().x, gui.Label(dialogTitleLabel).GetSize().y * 1.4f, 1.00f), MyGUI.GUIImageType.NinePatch, gui.GetUVPixel1(Game.GUI_UV_RADIO_BOX_HEADER), 4);
+		gui.AddImage("Divider Line", dialogBoxContainer, new Vector3(gui.Container(dialogBoxContainer).GetSize().x, gui.pixel1Dimension.y * 2.00f, 1.00f), MyGUI.GUIImageType.Quad, gui.GetUVPixel1(Game.GUI_UV_GREY_LINE), 4);
+		int dialogContentImage = gui.AddImage("Content Background", dialogBoxContainer, new Vector3(gui.Container(dialogBoxContainer).GetSize().x, gui.Label(dialogContentLabel).GetSize().y * 1.1f, 1.00f), MyGUI.GUIImageType.NinePatch, gui.GetUVPixel1(Game.GUI_UV_FIELD), 4);
+		int dialogButtonImage = gui.AddImage("Button Background", dialogBoxContainer, new Vector3(gui.Container(dialogBoxContainer).GetSize().x, screenSize.x / 4.00f * 1.1f, 1.00f), MyGUI.GUIImageType.NinePatch, gui.GetUVPixel1(Game.GUI_UV_FIELD), 4);
+		gui.AddImage("Divider Line", dialogBoxContainer, new Vector3(gui.Container(dialogBoxContainer).GetSize().x, gui.pixel1Dimension.y * 2.00f, 1.00f), MyGUI.GUIImageType.Quad, gui.GetUVPixel1(Game.GUI_UV_GREY_LINE), 4);
+		gui.AddImage("Box Footer", dialogBoxContainer, new Vector3(gui.Container(dialogBoxContainer).GetSize().x, gui.Label(dialogTitleLabel).GetSize().y * 1.4f, 1.00f), MyGUI.GUIImageType.NinePatch, gui.GetUVPixel1(Game.GUI_UV_RADIO_BOX_FOOTER), 4);
 		gui.Label(dialogTitleLabel).transform.position = new Vector3(gui.GetCenter().x, gui.Image(dialogTitleImage).transform.position.y, gui.Label(dialogTitleLabel).transform.position.z);
 		gui.Label(dialogContentLabel).transform.position = new Vector3(gui.GetCenter().x, gui.Image(dialogContentImage).transform.position.y, gui.Label(dialogContentLabel).transform.position.z);
 		gui.Container(dialogBoxContainer).AddZLevel();
@@ -553,7 +553,7 @@ public class Menu : MonoBehaviour
 			dialogBoxContainer, 
 			upgradeDelegate, 
 			new Vector3(screenSize.x / 4.00f, screenSize.x / 4.00f, 1.00f), 
-			MyGUI.GUIImageType.IMAGE, 
+			MyGUI.GUIImageType.Quad, 
 			new Vector3(gui.GetCenter().x, gui.Image(dialogButtonImage).transform.position.y, gui.Container(dialogBoxContainer).GetZLevel()), 
 			gui.GetUVPixel1(Game.GUI_UV_UPGRADE), 
 			3, 
@@ -568,18 +568,18 @@ public class Menu : MonoBehaviour
 
 		Vector3 screenSize = gui.GetSize();
 		int dialogBoxContainer = gui.AddContainer("Dialog Box", dialogContainer, new Vector3(screenSize.x * 0.95f, screenSize.y * 0.75f, 1.00f), new Vector3(gui.GetCenter().x, gui.GetCenter().y + (screenSize.y / 2.00f - screenSize.y / 8.00f), gui.Container(dialogContainer).GetZLevel()), false);
-		int dialogTitleLabel = gui.AddLabel("Title", headline, Game.FontSizer(0.00015f), TextAlignment.Center, TextAnchor.MiddleCenter, dialogBoxContainer, MyGUI.GUIAlignment.CENTER, 0, MyGUI.GUIAlignment.CENTER, 0, MyGUI.NO_LINE_BREAK);
-		int dialogContentLabel = gui.AddLabel("Content", message, Game.FontSizer(0.0001f), TextAlignment.Left, TextAnchor.MiddleLeft, dialogBoxContainer, MyGUI.GUIAlignment.CENTER, 0, MyGUI.GUIAlignment.CENTER, 0, game.GetDialogLBWidth());
-		int dialogTitleImage = gui.AddImage("Box Header", dialogBoxContainer, new Vector3(gui.Container(dialogBoxContainer).GetSize().x, gui.Label(dialogTitleLabel).GetSize().y * 1.4f, 1.00f), MyGUI.GUIImageType.TILE, gui.GetUVPixel1(Game.GUI_UV_RADIO_BOX_HEADER), 4);
-		gui.AddImage("Divider Line", dialogBoxContainer, new Vector3(gui.Container(dialogBoxContainer).GetSize().x, gui.pixel1Dimension.y * 2.00f, 1.00f), MyGUI.GUIImageType.IMAGE, gui.GetUVPixel1(Game.GUI_UV_GREY_LINE), 4);
-		int dialogContentImage = gui.AddImage("Box Field Content", dialogBoxContainer, new Vector3(gui.Container(dialogBoxContainer).GetSize().x, gui.Label(dialogContentLabel).GetSize().y * 1.1f, 1.00f), MyGUI.GUIImageType.TILE, gui.GetUVPixel1(Game.GUI_UV_FIELD), 4);
-		gui.AddImage("Divider Line", dialogBoxContainer, new Vector3(gui.Container(dialogBoxContainer).GetSize().x, gui.pixel1Dimension.y * 2.00f, 1.00f), MyGUI.GUIImageType.IMAGE, gui.GetUVPixel1(Game.GUI_UV_GREY_LINE), 4);
-		gui.AddImage("Box Footer", dialogBoxContainer, new Vector3(gui.Container(dialogBoxContainer).GetSize().x, gui.Label(dialogTitleLabel).GetSize().y * 1.4f, 1.00f), MyGUI.GUIImageType.TILE, gui.GetUVPixel1(Game.GUI_UV_RADIO_BOX_FOOTER), 4);
+		int dialogTitleLabel = gui.AddLabel("Title", headline, Game.FontSizer(0.00015f), TextAlignment.Center, TextAnchor.MiddleCenter, dialogBoxContainer, MyGUI.GUIAlignment.Center, 0, MyGUI.GUIAlignment.Center, 0, MyGUI.NO_LINE_BREAK);
+		int dialogContentLabel = gui.AddLabel("Content", message, Game.FontSizer(0.0001f), TextAlignment.Left, TextAnchor.MiddleLeft, dialogBoxContainer, MyGUI.GUIAlignment.Center, 0, MyGUI.GUIAlignment.Center, 0, game.GetDialogLBWidth());
+		int dialogTitleImage = gui.AddImage("Box Header", dialogBoxContainer, new Vector3(gui.Container(dialogBoxContainer).GetSize().x, gui.Label(dialogTitleLabel).GetSize().y * 1.4f, 1.00f), MyGUI.GUIImageType.NinePatch, gui.GetUVPixel1(Game.GUI_UV_RADIO_BOX_HEADER), 4);
+		gui.AddImage("Divider Line", dialogBoxContainer, new Vector3(gui.Container(dialogBoxContainer).GetSize().x, gui.pixel1Dimension.y * 2.00f, 1.00f), MyGUI.GUIImageType.Quad, gui.GetUVPixel1(Game.GUI_UV_GREY_LINE), 4);
+		int dialogContentImage = gui.AddImage("Box Field Content", dialogBoxContainer, new Vector3(gui.Container(dialogBoxContainer).GetSize().x, gui.Label(dialogContentLabel).GetSize().y * 1.1f, 1.00f), MyGUI.GUIImageType.NinePatch, gui.GetUVPixel1(Game.GUI_UV_FIELD), 4);
+		gui.AddImage("Divider Line", dialogBoxContainer, new Vector3(gui.Container(dialogBoxContainer).GetSize().x, gui.pixel1Dimension.y * 2.00f, 1.00f), MyGUI.GUIImageType.Quad, gui.GetUVPixel1(Game.GUI_UV_GREY_LINE), 4);
+		gui.AddImage("Box Footer", dialogBoxContainer, new Vector3(gui.Container(dialogBoxContainer).GetSize().x, gui.Label(dialogTitleLabel).GetSize().y * 1.4f, 1.00f), MyGUI.GUIImageType.NinePatch, gui.GetUVPixel1(Game.GUI_UV_RADIO_BOX_FOOTER), 4);
 		gui.Container(dialogBoxContainer).AddZLevel();
 		
 		// ICON HELP AND CONTENT TEXT
 		float xMirror = gui.GetCenter().x - gui.Container(dialogBoxContainer).GetSize().x / 3.00f;	// x mirrored in dialog
-		gui.AddImage("Icon", dialogBoxContainer, new Vector3(screenSize.x / 4.00f, screenSize.x / 4.00f, 1.00f), MyGUI.GUIImageType.IMAGE, new Vector3(xMirror, gui.Image(dialogContentImage).transform.position.y, gui.Container(dialogBoxContainer).GetZLevel()), gui.GetUVPixel1(Game.GUI_UV_WARNING_SIGN), 3);
+		gui.AddImage("Icon", dialogBoxContainer, new Vector3(screenSize.x / 4.00f, screenSize.x / 4.00f, 1.00f), MyGUI.GUIImageType.Quad, new Vector3(xMirror, gui.Image(dialogContentImage).transform.position.y, gui.Container(dialogBoxContainer).GetZLevel()), gui.GetUVPixel1(Game.GUI_UV_WARNING_SIGN), 3);
 		xMirror = gui.GetCenter().x - gui.Container(dialogBoxContainer).GetSize().x / 6.00f;	// x mirrored in dialog
 		gui.Label(dialogTitleLabel).transform.position = new Vector3(gui.GetCenter().x, gui.Image(dialogTitleImage).transform.position.y, gui.Label(dialogTitleLabel).transform.position.z);
 		gui.Label(dialogContentLabel).transform.position = new Vector3(xMirror, gui.Image(dialogContentImage).transform.position.y, gui.Label(dialogContentLabel).transform.position.z);
@@ -588,7 +588,7 @@ public class Menu : MonoBehaviour
 	
 	public void ToClient(GUIEvent e)
 	{
-		if ((mode == Mode.Ready) && (e.type == MyGUI.GUIEventType.READY))
+		if ((mode == Mode.Ready) && (e.type == MyGUI.GUIEventType.TouchDown))
 		{
 			mode = Mode.OpenClient;
 			e.guiObject.PlaySound();
@@ -605,7 +605,7 @@ public class Menu : MonoBehaviour
 	
 	public void ToServer(GUIEvent e)
 	{
-		if ((mode == Mode.Ready) && (e.type == MyGUI.GUIEventType.READY))
+		if ((mode == Mode.Ready) && (e.type == MyGUI.GUIEventType.TouchDown))
 		{
 			mode = Mode.OpenServer;
 			e.guiObject.PlaySound();
@@ -622,7 +622,7 @@ public class Menu : MonoBehaviour
 	
 	public void ToPreferences(GUIEvent e)
 	{
-		if ((mode == Mode.Ready) && (e.type == MyGUI.GUIEventType.READY))
+		if ((mode == Mode.Ready) && (e.type == MyGUI.GUIEventType.TouchDown))
 		{
 			mode = Mode.OpenPreferences;
 			e.guiObject.PlaySound();
@@ -639,7 +639,7 @@ public class Menu : MonoBehaviour
 	
 	public void ToQuit(GUIEvent e)
 	{
-		if ((mode == Mode.Ready) && (e.type == MyGUI.GUIEventType.READY))
+		if ((mode == Mode.Ready) && (e.type == MyGUI.GUIEventType.TouchDown))
 		{
 			mode = Mode.OpenQuit;
 			e.guiObject.PlaySound();
@@ -659,7 +659,7 @@ public class Menu : MonoBehaviour
 	{
 		PlayUpgradeButtonInOutAnimation(
 			new GUIEvent(
-				MyGUI.GUIEventType.READY, 
+				MyGUI.GUIEventType.TouchDown, 
 				Vector3.zero, 
 				gui.ImageButton(upgradeButton).gameObject, 
 				gui.ImageButton(upgradeButton), 
@@ -717,7 +717,7 @@ public class Menu : MonoBehaviour
 			a.AddClip(c, "UpgradeButtonInOut");
 			
 			// add GUIAnimation event handleer
-			guiA.AddEvent(MyGUI.GUIAnimationEventType.DONE1, d);
+			guiA.AddEvent(MyGUI.GUIAnimationEventType.Event1, d);
 		}
 		
 		// play

@@ -106,21 +106,21 @@ public class Monitor : MonoBehaviour {
 
 		container = gui.AddContainer ("Monitor Container");
 
-		gui.AddImage ("Background Image", container, size, mygui.MyGUI.GUIImageType.SIMPLE, mygui.MyGUI.GUIAlignment.MIDDLE, 0f, mygui.MyGUI.GUIAlignment.MIDDLE, 0f, gui.GetUVPixel1 (Game.GUI_FULL), 0);
+		gui.AddImage ("Background Image", container, size, mygui.MyGUI.GUIImageType.Quad, mygui.MyGUI.GUIAlignment.Center, 0f, mygui.MyGUI.GUIAlignment.Center, 0f, gui.GetUVPixel1 (Game.GUI_FULL), 0);
 		gui.Container (container).AddZLevel ();
 
-		gui.AddImage ("Title Image", container, new Vector3 (gui.refSize / 3, gui.refSize / 3, 1f), mygui.MyGUI.GUIImageType.SIMPLE, mygui.MyGUI.GUIAlignment.MIDDLE, 0, mygui.MyGUI.GUIAlignment.TOP, 0.03f, gui.GetUVPixel1 (Game.GUI_FULL), 5);
+		gui.AddImage ("Title Image", container, new Vector3 (gui.refSize / 3, gui.refSize / 3, 1f), mygui.MyGUI.GUIImageType.Quad, mygui.MyGUI.GUIAlignment.Center, 0, mygui.MyGUI.GUIAlignment.Top, 0.03f, gui.GetUVPixel1 (Game.GUI_FULL), 5);
 
 		mygui.TouchDelegateInfo helpDelegate = new mygui.TouchDelegateInfo (ToHelp);
-		gui.AddImageButton ("Help Button", container, helpDelegate, new Vector3 (gui.refSize * 0.2f, gui.refSize * 0.2f, 1f), mygui.MyGUI.GUIImageType.SIMPLE, mygui.MyGUI.GUIAlignment.RIGHT, 0.025f, mygui.MyGUI.GUIAlignment.BOTTOM, 0.025f, gui.GetUVPixel1 (Game.GUI_UV_HELP_BUTTON), 1, 7);
+		gui.AddImageButton ("Help Button", container, helpDelegate, new Vector3 (gui.refSize * 0.2f, gui.refSize * 0.2f, 1f), mygui.MyGUI.GUIImageType.Quad, mygui.MyGUI.GUIAlignment.Right, 0.025f, mygui.MyGUI.GUIAlignment.Bottom, 0.025f, gui.GetUVPixel1 (Game.GUI_UV_HELP_BUTTON), 1, 7);
 
 		mygui.TouchDelegateInfo monitorDelegate = new mygui.TouchDelegateInfo (ToMenu);
-		gui.AddImageButton ("Back Button", container, monitorDelegate, new Vector3 (gui.refSize * 0.2f, gui.refSize * 0.2f, 1f), mygui.MyGUI.GUIImageType.SIMPLE, mygui.MyGUI.GUIAlignment.LEFT, 0.025f, mygui.MyGUI.GUIAlignment.BOTTOM, 0.025f, gui.GetUVPixel1 (Game.GUI_UV_HOME_BUTTON), 1, 7);
+		gui.AddImageButton ("Back Button", container, monitorDelegate, new Vector3 (gui.refSize * 0.2f, gui.refSize * 0.2f, 1f), mygui.MyGUI.GUIImageType.Quad, mygui.MyGUI.GUIAlignment.Left, 0.025f, mygui.MyGUI.GUIAlignment.Bottom, 0.025f, gui.GetUVPixel1 (Game.GUI_UV_HOME_BUTTON), 1, 7);
 
 		int id;
 
 		mygui.TouchDelegateInfo talkToBabyDelegate = new mygui.TouchDelegateInfo (audioManager.StartClientTalkToBaby);
-		int talkToBabyButtonId = gui.AddImageButton ("TalkToBaby Button", container, talkToBabyDelegate, new Vector3 (gui.refSize * 0.4f, gui.refSize * 0.2f, 1f), mygui.MyGUI.GUIImageType.SIMPLE, mygui.MyGUI.GUIAlignment.MIDDLE, 0, mygui.MyGUI.GUIAlignment.BOTTOM, 0.025f, gui.GetUVPixel1 (Game.GUI_UV_TALK_TO_BABY), 2, 7);
+		int talkToBabyButtonId = gui.AddImageButton ("TalkToBaby Button", container, talkToBabyDelegate, new Vector3 (gui.refSize * 0.4f, gui.refSize * 0.2f, 1f), mygui.MyGUI.GUIImageType.Quad, mygui.MyGUI.GUIAlignment.Center, 0, mygui.MyGUI.GUIAlignment.Bottom, 0.025f, gui.GetUVPixel1 (Game.GUI_UV_TALK_TO_BABY), 2, 7);
 		talkToBabyButton = gui.ImageButton (talkToBabyButtonId);
 
 		talkToBabyLamps = new Lamp[2];
@@ -128,44 +128,44 @@ public class Monitor : MonoBehaviour {
 		talkToBabyLampsPos [0] = - gui.refSize * 0.24f;
 		talkToBabyLampsPos [1] = gui.refSize * 0.24f;
 		for (int i = 0; i < 2; i++) {
-			id = gui.AddImage ("Talk To Baby Lamp " + i, container, new Vector3 (gui.refSize * 0.06f, gui.refSize * 0.06f, 1f), mygui.MyGUI.GUIImageType.SIMPLE, new Vector3 (gui.GetCenter ().x + talkToBabyLampsPos [i], talkToBabyButton.transform.position.y, talkToBabyButton.transform.position.z), gui.GetUVPixel1 (Game.GUI_FULL), 6);
+			id = gui.AddImage ("Talk To Baby Lamp " + i, container, new Vector3 (gui.refSize * 0.06f, gui.refSize * 0.06f, 1f), mygui.MyGUI.GUIImageType.Quad, new Vector3 (gui.GetCenter ().x + talkToBabyLampsPos [i], talkToBabyButton.transform.position.y, talkToBabyButton.transform.position.z), gui.GetUVPixel1 (Game.GUI_FULL), 6);
 			mygui.Image image = gui.Image (id);
 			talkToBabyLamps [i] = new Lamp (image);
 			talkToBabyLamps [i].SetState (Lamp.State.Off);
 		}
 
-		id = gui.AddImage ("Connection Lamp Image", container, new Vector3 (gui.refSize * 0.12f, gui.refSize * 0.12f, 1f), mygui.MyGUI.GUIImageType.SIMPLE, mygui.MyGUI.GUIAlignment.LEFT, 0.08f, mygui.MyGUI.GUIAlignment.TOP, 0.075f, gui.GetUVPixel1 (Game.GUI_FULL), 6);
+		id = gui.AddImage ("Connection Lamp Image", container, new Vector3 (gui.refSize * 0.12f, gui.refSize * 0.12f, 1f), mygui.MyGUI.GUIImageType.Quad, mygui.MyGUI.GUIAlignment.Left, 0.08f, mygui.MyGUI.GUIAlignment.Top, 0.075f, gui.GetUVPixel1 (Game.GUI_FULL), 6);
 		lampConnection = new Lamp(gui.Image(id));
 
-		gui.AddImage ("Connection Lamp Symbol", container, new Vector3 (gui.refSize * 0.1f, gui.refSize * 0.1f, 1f), mygui.MyGUI.GUIImageType.SIMPLE, mygui.MyGUI.GUIAlignment.LEFT, 0.1f, mygui.MyGUI.GUIAlignment.TOP, 0.24f, gui.GetUVPixel1 (Game.GUI_UV_CONNECTION), 1);
+		gui.AddImage ("Connection Lamp Symbol", container, new Vector3 (gui.refSize * 0.1f, gui.refSize * 0.1f, 1f), mygui.MyGUI.GUIImageType.Quad, mygui.MyGUI.GUIAlignment.Left, 0.1f, mygui.MyGUI.GUIAlignment.Top, 0.24f, gui.GetUVPixel1 (Game.GUI_UV_CONNECTION), 1);
 
-		int batteryRecordingLampId = gui.AddImage ("Battery Recording Lamp Image", container, new Vector3 (gui.refSize * 0.12f, gui.refSize * 0.12f, 1f), mygui.MyGUI.GUIImageType.SIMPLE, mygui.MyGUI.GUIAlignment.RIGHT, 0.08f, mygui.MyGUI.GUIAlignment.TOP, 0.075f, gui.GetUVPixel1 (Game.GUI_FULL), 6);
+		int batteryRecordingLampId = gui.AddImage ("Battery Recording Lamp Image", container, new Vector3 (gui.refSize * 0.12f, gui.refSize * 0.12f, 1f), mygui.MyGUI.GUIImageType.Quad, mygui.MyGUI.GUIAlignment.Right, 0.08f, mygui.MyGUI.GUIAlignment.Top, 0.075f, gui.GetUVPixel1 (Game.GUI_FULL), 6);
 		lampBatteryRecording = new Lamp(gui.Image(batteryRecordingLampId));
 
-		gui.AddImage ("Battery Recording Lamp Symbol", container, new Vector3 (gui.refSize * 0.1f, gui.refSize * 0.1f, 1f), mygui.MyGUI.GUIImageType.SIMPLE, mygui.MyGUI.GUIAlignment.RIGHT, 0.1f, mygui.MyGUI.GUIAlignment.TOP, 0.24f, gui.GetUVPixel1 (Game.GUI_UV_BATTERY), 1);
+		gui.AddImage ("Battery Recording Lamp Symbol", container, new Vector3 (gui.refSize * 0.1f, gui.refSize * 0.1f, 1f), mygui.MyGUI.GUIImageType.Quad, mygui.MyGUI.GUIAlignment.Right, 0.1f, mygui.MyGUI.GUIAlignment.Top, 0.24f, gui.GetUVPixel1 (Game.GUI_UV_BATTERY), 1);
 
-		id = gui.AddImage ("Battery Self Lamp Image", container, new Vector3 (gui.refSize * 0.06f, gui.refSize * 0.06f, 1f), mygui.MyGUI.GUIImageType.SIMPLE, mygui.MyGUI.GUIAlignment.RIGHT, 0.03f, mygui.MyGUI.GUIAlignment.TOP, 0.03f, gui.GetUVPixel1 (Game.GUI_FULL), 6);
+		id = gui.AddImage ("Battery Self Lamp Image", container, new Vector3 (gui.refSize * 0.06f, gui.refSize * 0.06f, 1f), mygui.MyGUI.GUIImageType.Quad, mygui.MyGUI.GUIAlignment.Right, 0.03f, mygui.MyGUI.GUIAlignment.Top, 0.03f, gui.GetUVPixel1 (Game.GUI_FULL), 6);
 		lampBatterySelf = new Lamp(gui.Image(id));
 
 		id = gui.AddLabel ("Battery Percentage", "     ", Game.FontSizer (0.0001f), TextAlignment.Center, TextAnchor.MiddleCenter, container, new Vector3 (gui.GetRight ().x - gui.refSize * 0.225f, gui.Image (batteryRecordingLampId).transform.position.y, gui.Image (batteryRecordingLampId).transform.position.z), mygui.MyGUI.NO_LINE_BREAK);
 		batteryPercentage = gui.Label (id);
 
-		int audioSensitivityBackgroundId = gui.AddImage ("Audio Sensitivity Background", container, new Vector3 (gui.refSize * 0.8f, gui.refSize * 0.25f * 0.8f, 1f), mygui.MyGUI.GUIImageType.SIMPLE, new Vector3 (gui.GetCenter ().x, gui.GetCenter ().y + size.y * 0.1f, gui.Container (container).GetZLevel () - 1f), gui.GetUVPixel1 (Game.GUI_FULL), 7);
+		int audioSensitivityBackgroundId = gui.AddImage ("Audio Sensitivity Background", container, new Vector3 (gui.refSize * 0.8f, gui.refSize * 0.25f * 0.8f, 1f), mygui.MyGUI.GUIImageType.Quad, new Vector3 (gui.GetCenter ().x, gui.GetCenter ().y + size.y * 0.1f, gui.Container (container).GetZLevel () - 1f), gui.GetUVPixel1 (Game.GUI_FULL), 7);
 		audioSensitivityKnobBackground = gui.Image (audioSensitivityBackgroundId);
 
 		mygui.TouchDelegateInfo selectSensitivity = new mygui.TouchDelegateInfo(audioManager.ToSelectSensitivity);
-		id = gui.AddImageButton ("Sensitivity Knob", container, selectSensitivity, new Vector3 (gui.refSize * 0.2f, gui.refSize * 0.2f, 1f), mygui.MyGUI.GUIImageType.SIMPLE, new Vector3(gui.GetCenter().x, gui.Image(audioSensitivityBackgroundId).transform.position.y, gui.Image(audioSensitivityBackgroundId).transform.position.z - 1), gui.GetUVPixel1 (Game.GUI_FULL), 12, 7);
+		id = gui.AddImageButton ("Sensitivity Knob", container, selectSensitivity, new Vector3 (gui.refSize * 0.2f, gui.refSize * 0.2f, 1f), mygui.MyGUI.GUIImageType.Quad, new Vector3(gui.GetCenter().x, gui.Image(audioSensitivityBackgroundId).transform.position.y, gui.Image(audioSensitivityBackgroundId).transform.position.z - 1), gui.GetUVPixel1 (Game.GUI_FULL), 12, 7);
 		mygui.ImageButton sensitivityKnob = gui.ImageButton (id);
 		sensitivityKnob.transform.parent = gui.Image (audioSensitivityBackgroundId).transform;
 		audioSensitivityKnob = new RasteredLever (sensitivityKnob, audioManager.SetSensitivity);
 
-		gui.AddImage ("Microphone High Sensitivity Symbol", container, new Vector3 (gui.refSize * 0.1f, gui.refSize * 0.1f, 1f), mygui.MyGUI.GUIImageType.SIMPLE, new Vector3 (gui.GetLeft ().x + gui.refSize * 0.06f, gui.Image (audioSensitivityBackgroundId).transform.position.y, gui.Image (audioSensitivityBackgroundId).transform.position.z), gui.GetUVPixel1 (Game.GUI_UV_MICROPHONE), 1);
-		gui.AddImage ("Microphone Low Sensitivity Symbol", container, new Vector3 (gui.refSize * 0.06f, gui.refSize * 0.06f, 1f), mygui.MyGUI.GUIImageType.SIMPLE, new Vector3 (gui.GetRight ().x - gui.refSize * 0.06f, gui.Image (audioSensitivityBackgroundId).transform.position.y, gui.Image (audioSensitivityBackgroundId).transform.position.z), gui.GetUVPixel1 (Game.GUI_UV_MICROPHONE), 1);
+		gui.AddImage ("Microphone High Sensitivity Symbol", container, new Vector3 (gui.refSize * 0.1f, gui.refSize * 0.1f, 1f), mygui.MyGUI.GUIImageType.Quad, new Vector3 (gui.GetLeft ().x + gui.refSize * 0.06f, gui.Image (audioSensitivityBackgroundId).transform.position.y, gui.Image (audioSensitivityBackgroundId).transform.position.z), gui.GetUVPixel1 (Game.GUI_UV_MICROPHONE), 1);
+		gui.AddImage ("Microphone Low Sensitivity Symbol", container, new Vector3 (gui.refSize * 0.06f, gui.refSize * 0.06f, 1f), mygui.MyGUI.GUIImageType.Quad, new Vector3 (gui.GetRight ().x - gui.refSize * 0.06f, gui.Image (audioSensitivityBackgroundId).transform.position.y, gui.Image (audioSensitivityBackgroundId).transform.position.z), gui.GetUVPixel1 (Game.GUI_UV_MICROPHONE), 1);
 
-		int audioSensitivityLampsBackgroundId = gui.AddImage ("Audio Sensitivity Lamps Background", container, new Vector3 (gui.refSize * 0.8f, gui.refSize * 0.25f * 0.8f, 1f), mygui.MyGUI.GUIImageType.SIMPLE, new Vector3 (gui.GetCenter ().x, gui.GetCenter ().y + size.y * 0.21f, gui.Container (container).GetZLevel () - 1f), gui.GetUVPixel1 (Game.GUI_FULL), 8);
+		int audioSensitivityLampsBackgroundId = gui.AddImage ("Audio Sensitivity Lamps Background", container, new Vector3 (gui.refSize * 0.8f, gui.refSize * 0.25f * 0.8f, 1f), mygui.MyGUI.GUIImageType.Quad, new Vector3 (gui.GetCenter ().x, gui.GetCenter ().y + size.y * 0.21f, gui.Container (container).GetZLevel () - 1f), gui.GetUVPixel1 (Game.GUI_FULL), 8);
 		sensitivityLamps = new Lamp[NUMBER_OF_SENSITIVITY_LAMPS];
 		for (int i = 0; i < NUMBER_OF_SENSITIVITY_LAMPS; i++) {
-			id = gui.AddImage ("Sensitivity Lamp " + i, container, new Vector3 (gui.refSize * 0.18f, gui.refSize * 0.18f, 1f), mygui.MyGUI.GUIImageType.SIMPLE, new Vector3 (gui.GetCenter ().x, gui.Image (audioSensitivityLampsBackgroundId).transform.position.y, gui.Image (audioSensitivityLampsBackgroundId).transform.position.z - 1), gui.GetUVPixel1 (Game.GUI_FULL), 9);
+			id = gui.AddImage ("Sensitivity Lamp " + i, container, new Vector3 (gui.refSize * 0.18f, gui.refSize * 0.18f, 1f), mygui.MyGUI.GUIImageType.Quad, new Vector3 (gui.GetCenter ().x, gui.Image (audioSensitivityLampsBackgroundId).transform.position.y, gui.Image (audioSensitivityLampsBackgroundId).transform.position.z - 1), gui.GetUVPixel1 (Game.GUI_FULL), 9);
 			mygui.Image sensitivityLamp = gui.Image (id);
 			sensitivityLamps [i] = new Lamp (sensitivityLamp);
 			sensitivityLamp.transform.parent = gui.Image (audioSensitivityLampsBackgroundId).transform;
@@ -174,33 +174,33 @@ public class Monitor : MonoBehaviour {
 		}
 		audioSensitivityKnob.SetPositionRemotely (state.GetPreferenceSensitivityKnobPos ());
 
-		int audioVolumeBackgroundId = gui.AddImage ("Audio Volume Background", container, new Vector3 (gui.refSize * 0.8f, gui.refSize * 0.25f * 0.8f, 1f), mygui.MyGUI.GUIImageType.SIMPLE, new Vector3 (gui.GetCenter ().x, gui.GetCenter ().y - size.y * 0.3f, gui.Container (container).GetZLevel () - 1f), gui.GetUVPixel1 (Game.GUI_FULL), 10);
+		int audioVolumeBackgroundId = gui.AddImage ("Audio Volume Background", container, new Vector3 (gui.refSize * 0.8f, gui.refSize * 0.25f * 0.8f, 1f), mygui.MyGUI.GUIImageType.Quad, new Vector3 (gui.GetCenter ().x, gui.GetCenter ().y - size.y * 0.3f, gui.Container (container).GetZLevel () - 1f), gui.GetUVPixel1 (Game.GUI_FULL), 10);
 		audioVolumeKnobBackground = gui.Image (audioVolumeBackgroundId);
 
 		mygui.TouchDelegateInfo selectVolume = new mygui.TouchDelegateInfo(audioManager.ToSelectVolume);
-		id = gui.AddImageButton ("Volume Knob", container, selectVolume, new Vector3 (gui.refSize * 0.2f, gui.refSize * 0.2f, 1f), mygui.MyGUI.GUIImageType.SIMPLE, new Vector3(gui.GetCenter().x, gui.Image(audioVolumeBackgroundId).transform.position.y, gui.Image(audioVolumeBackgroundId).transform.position.z - 1), gui.GetUVPixel1 (Game.GUI_FULL), 12, 7);
+		id = gui.AddImageButton ("Volume Knob", container, selectVolume, new Vector3 (gui.refSize * 0.2f, gui.refSize * 0.2f, 1f), mygui.MyGUI.GUIImageType.Quad, new Vector3(gui.GetCenter().x, gui.Image(audioVolumeBackgroundId).transform.position.y, gui.Image(audioVolumeBackgroundId).transform.position.z - 1), gui.GetUVPixel1 (Game.GUI_FULL), 12, 7);
 		mygui.ImageButton volumeKnob = gui.ImageButton (id);
 		volumeKnob.transform.parent = gui.Image (audioVolumeBackgroundId).transform;
 		audioVolumeKnob = new RasteredLever (volumeKnob, audioManager.SetVolume);
 
-		gui.AddImage ("Speaker Low Sensitivity Symbol", container, new Vector3 (gui.refSize * 0.06f, gui.refSize * 0.06f, 1f), mygui.MyGUI.GUIImageType.SIMPLE, new Vector3 (gui.GetLeft ().x + gui.refSize * 0.06f, gui.Image (audioVolumeBackgroundId).transform.position.y, gui.Image (audioVolumeBackgroundId).transform.position.z), gui.GetUVPixel1 (Game.GUI_UV_VOLUME), 1);
-		gui.AddImage ("Speaker High Sensitivity Symbol", container, new Vector3 (gui.refSize * 0.1f, gui.refSize * 0.1f, 1f), mygui.MyGUI.GUIImageType.SIMPLE, new Vector3 (gui.GetRight ().x - gui.refSize * 0.06f, gui.Image (audioVolumeBackgroundId).transform.position.y, gui.Image (audioVolumeBackgroundId).transform.position.z), gui.GetUVPixel1 (Game.GUI_UV_VOLUME), 1);
+		gui.AddImage ("Speaker Low Sensitivity Symbol", container, new Vector3 (gui.refSize * 0.06f, gui.refSize * 0.06f, 1f), mygui.MyGUI.GUIImageType.Quad, new Vector3 (gui.GetLeft ().x + gui.refSize * 0.06f, gui.Image (audioVolumeBackgroundId).transform.position.y, gui.Image (audioVolumeBackgroundId).transform.position.z), gui.GetUVPixel1 (Game.GUI_UV_VOLUME), 1);
+		gui.AddImage ("Speaker High Sensitivity Symbol", container, new Vector3 (gui.refSize * 0.1f, gui.refSize * 0.1f, 1f), mygui.MyGUI.GUIImageType.Quad, new Vector3 (gui.GetRight ().x - gui.refSize * 0.06f, gui.Image (audioVolumeBackgroundId).transform.position.y, gui.Image (audioVolumeBackgroundId).transform.position.z), gui.GetUVPixel1 (Game.GUI_UV_VOLUME), 1);
 
 		audioVolumeKnob.SetPositionRemotely (state.GetPreferenceVolumeKnobPos ());
 
 		mygui.TouchDelegateInfo activateTransmission = new mygui.TouchDelegateInfo(ActivateTransmission);
-		id = gui.AddImageButton ("Activate Transmission Button", container, activateTransmission, new Vector3 (gui.refSize * 0.3f, gui.refSize * 0.3f, 1f), mygui.MyGUI.GUIImageType.SIMPLE, new Vector3 (gui.GetCenter ().x, gui.GetCenter ().y - size.y * 0.15f + size.y * 0.05f, gui.Container (container).GetZLevel () - 1f), gui.GetUVPixel1 (Game.GUI_UV_ACTIVITY_ZZZSLEEP), 2, 7);
+		id = gui.AddImageButton ("Activate Transmission Button", container, activateTransmission, new Vector3 (gui.refSize * 0.3f, gui.refSize * 0.3f, 1f), mygui.MyGUI.GUIImageType.Quad, new Vector3 (gui.GetCenter ().x, gui.GetCenter ().y - size.y * 0.15f + size.y * 0.05f, gui.Container (container).GetZLevel () - 1f), gui.GetUVPixel1 (Game.GUI_UV_ACTIVITY_ZZZSLEEP), 2, 7);
 		activateTransmissionButton = gui.ImageButton (id);
 
-		int fingerTurnSymbol = gui.AddImage ("Finger Turn Symbol", container, new Vector3 (gui.refSize * 0.1f, gui.refSize * 0.1f, 1f), mygui.MyGUI.GUIImageType.SIMPLE, new Vector3 (gui.GetLeft ().x + gui.refSize * 0.06f, gui.ImageButton (id).transform.position.y, gui.ImageButton (id).transform.position.z), gui.GetUVPixel1 (Game.GUI_UV_FINGER_TURN), 2);
+		int fingerTurnSymbol = gui.AddImage ("Finger Turn Symbol", container, new Vector3 (gui.refSize * 0.1f, gui.refSize * 0.1f, 1f), mygui.MyGUI.GUIImageType.Quad, new Vector3 (gui.GetLeft ().x + gui.refSize * 0.06f, gui.ImageButton (id).transform.position.y, gui.ImageButton (id).transform.position.z), gui.GetUVPixel1 (Game.GUI_UV_FINGER_TURN), 2);
 		symbolFingerGesture = gui.Image (fingerTurnSymbol);
 
-		fingerTurnSymbol = gui.AddImage ("Finger Zoom Symbol", container, new Vector3 (gui.refSize * 0.1f, gui.refSize * 0.1f, 1f), mygui.MyGUI.GUIImageType.SIMPLE, new Vector3 (gui.GetRight ().x - gui.refSize * 0.06f, gui.ImageButton (id).transform.position.y, gui.ImageButton (id).transform.position.z), gui.GetUVPixel1 (Game.GUI_UV_FINGER_ZOOM), 2);
+		fingerTurnSymbol = gui.AddImage ("Finger Zoom Symbol", container, new Vector3 (gui.refSize * 0.1f, gui.refSize * 0.1f, 1f), mygui.MyGUI.GUIImageType.Quad, new Vector3 (gui.GetRight ().x - gui.refSize * 0.06f, gui.ImageButton (id).transform.position.y, gui.ImageButton (id).transform.position.z), gui.GetUVPixel1 (Game.GUI_UV_FINGER_ZOOM), 2);
 
 		symbolPinchGesture = gui.Image (fingerTurnSymbol);
 		symbolPinchGesture.Hide ();
 
-		fingerTurnSymbol = gui.AddImage ("No Camera Symbol", container, new Vector3 (gui.refSize * 0.1f, gui.refSize * 0.1f, 1f), mygui.MyGUI.GUIImageType.SIMPLE, new Vector3 (gui.GetCenter ().x, gui.ImageButton (id).transform.position.y + size.y * 0.1f, gui.ImageButton (id).transform.position.z), gui.GetUVPixel1 (Game.GUI_UV_NO_CAMERA), 1);
+		fingerTurnSymbol = gui.AddImage ("No Camera Symbol", container, new Vector3 (gui.refSize * 0.1f, gui.refSize * 0.1f, 1f), mygui.MyGUI.GUIImageType.Quad, new Vector3 (gui.GetCenter ().x, gui.ImageButton (id).transform.position.y + size.y * 0.1f, gui.ImageButton (id).transform.position.z), gui.GetUVPixel1 (Game.GUI_UV_NO_CAMERA), 1);
 
 		symbolNoCamera = gui.Image (fingerTurnSymbol);
 		symbolNoCamera.Hide ();
@@ -211,7 +211,7 @@ public class Monitor : MonoBehaviour {
 
 		gui.Container (container).AddZLevel ();
 
-		id = gui.AddImageButton ("Video Preview", container, null, new Vector3 (gui.refSize * 0.75f, gui.refSize * 0.5f, 1f), mygui.MyGUI.GUIImageType.SIMPLE, new Vector3 (gui.GetCenter ().x, activateTransmissionButton.transform.position.y, activateTransmissionButton.transform.position.z + 0.5f), gui.GetUVPixel1 (Game.GUI_FULL), 13, 7);
+		id = gui.AddImageButton ("Video Preview", container, null, new Vector3 (gui.refSize * 0.75f, gui.refSize * 0.5f, 1f), mygui.MyGUI.GUIImageType.Quad, new Vector3 (gui.GetCenter ().x, activateTransmissionButton.transform.position.y, activateTransmissionButton.transform.position.z + 0.5f), gui.GetUVPixel1 (Game.GUI_FULL), 13, 7);
 		mygui.ImageButton videoPreviewButton = gui.ImageButton (id);
 		videoPreview = videoPreviewButton.gameObject.AddComponent<VideoPreview>();
 
@@ -219,23 +219,23 @@ public class Monitor : MonoBehaviour {
 		videoPreviewButton.SetDelegate (selectPreview);
 
 		mygui.TouchDelegateInfo zoomDelegate = new mygui.TouchDelegateInfo (videoPreview.DesktopZoom);
-		id = gui.AddImageButton ("Video Zoom", container, zoomDelegate, new Vector3 (gui.refSize * 0.1f, gui.refSize * 0.1f, 1f), mygui.MyGUI.GUIImageType.SIMPLE, videoPreviewButton.transform.position, gui.GetUVPixel1 (Game.GUI_UV_DESKTOP_ZOOM), 1, 7);
+		id = gui.AddImageButton ("Video Zoom", container, zoomDelegate, new Vector3 (gui.refSize * 0.1f, gui.refSize * 0.1f, 1f), mygui.MyGUI.GUIImageType.Quad, videoPreviewButton.transform.position, gui.GetUVPixel1 (Game.GUI_UV_DESKTOP_ZOOM), 1, 7);
 		videoPreviewZoom = gui.ImageButton (id);
 
 		videoPreview.Initialize (this, game);
 
-		id = gui.AddLabel ("Video Timestamp Label", "", Game.FontSizer (0.0001f), TextAlignment.Center, TextAnchor.UpperLeft, container, mygui.MyGUI.GUIAlignment.MIDDLE, 0, mygui.MyGUI.GUIAlignment.MIDDLE, 0, mygui.MyGUI.NO_LINE_BREAK);
+		id = gui.AddLabel ("Video Timestamp Label", "", Game.FontSizer (0.0001f), TextAlignment.Center, TextAnchor.UpperLeft, container, mygui.MyGUI.GUIAlignment.Center, 0, mygui.MyGUI.GUIAlignment.Center, 0, mygui.MyGUI.NO_LINE_BREAK);
 		videoTimestamp = gui.Label (id);
 		videoTimestamp.Hide ();
 
 		mygui.TouchDelegateInfo endZoomDelegate = new mygui.TouchDelegateInfo (videoPreview.EndZoom);
-		id = gui.AddImageButton ("Video Zoom Dim Background", container, endZoomDelegate, size, mygui.MyGUI.GUIImageType.SIMPLE, mygui.MyGUI.GUIAlignment.MIDDLE, 0, mygui.MyGUI.GUIAlignment.MIDDLE, 0, gui.GetUVPixel1 (Game.GUI_UV_DIM), 4, 7);
+		id = gui.AddImageButton ("Video Zoom Dim Background", container, endZoomDelegate, size, mygui.MyGUI.GUIImageType.Quad, mygui.MyGUI.GUIAlignment.Center, 0, mygui.MyGUI.GUIAlignment.Center, 0, gui.GetUVPixel1 (Game.GUI_UV_DIM), 4, 7);
 		videoZoomDim = gui.ImageButton (id);
 		videoZoomDim.Hide ();
 
 		gui.Container (container).AddZLevel (2f);
 
-		id = gui.AddImage ("Waiting Circle Image", container, new Vector3 (gui.refSize * 0.25f, gui.refSize * 0.25f, 1f), mygui.MyGUI.GUIImageType.SIMPLE, new Vector3 (gui.GetCenter ().x, gui.GetCenter ().y + size.y * 0.1f, gui.Container (container).transform.position.z - 8f), gui.GetUVPixel1 (Game.GUI_UV_WAITING_CIRCLE), 3);
+		id = gui.AddImage ("Waiting Circle Image", container, new Vector3 (gui.refSize * 0.25f, gui.refSize * 0.25f, 1f), mygui.MyGUI.GUIImageType.Quad, new Vector3 (gui.GetCenter ().x, gui.GetCenter ().y + size.y * 0.1f, gui.Container (container).transform.position.z - 8f), gui.GetUVPixel1 (Game.GUI_UV_WAITING_CIRCLE), 3);
 		waitingCircle = gui.Image (id);
 		waitingCircleFullSize = waitingCircle.transform.localScale;
 		waitingCircleEnlargedPos = waitingCircle.transform.position;
@@ -244,14 +244,14 @@ public class Monitor : MonoBehaviour {
 
 		mygui.TouchDelegateInfo hideScreenSaverDelegate = new mygui.TouchDelegateInfo (HideScreenSaver);
 
-		screenDimButton = gui.AddImageButton ("Screen Saver Image Button", container, hideScreenSaverDelegate, size, mygui.MyGUI.GUIImageType.SIMPLE, mygui.MyGUI.GUIAlignment.MIDDLE, 0, mygui.MyGUI.GUIAlignment.MIDDLE, 0, gui.GetUVPixel1 (Game.GUI_UV_BLACK), 4, 7);
+		screenDimButton = gui.AddImageButton ("Screen Saver Image Button", container, hideScreenSaverDelegate, size, mygui.MyGUI.GUIImageType.Quad, mygui.MyGUI.GUIAlignment.Center, 0, mygui.MyGUI.GUIAlignment.Center, 0, gui.GetUVPixel1 (Game.GUI_UV_BLACK), 4, 7);
 
 		gui.Container (container).AddZLevel (1f);
 
-		screenDimZZZ = gui.AddImage ("Screen Saver ZZZ Big", container, new Vector3 (gui.refSize * 0.3f, gui.refSize * 0.3f, 1f), mygui.MyGUI.GUIImageType.SIMPLE, mygui.MyGUI.GUIAlignment.MIDDLE, 0, mygui.MyGUI.GUIAlignment.MIDDLE, 0, gui.GetUVPixel1 (Game.GUI_FULL), 11);
-		screenDimZZZSmall = gui.AddImage ("Screen Saver ZZZ Small", container, new Vector3 (gui.refSize * 0.1f, gui.refSize * 0.1f, 1f), mygui.MyGUI.GUIImageType.SIMPLE, mygui.MyGUI.GUIAlignment.LEFT, 0.1f, mygui.MyGUI.GUIAlignment.TOP, 0.1f, gui.GetUVPixel1 (Game.GUI_FULL), 11);
+		screenDimZZZ = gui.AddImage ("Screen Saver ZZZ Big", container, new Vector3 (gui.refSize * 0.3f, gui.refSize * 0.3f, 1f), mygui.MyGUI.GUIImageType.Quad, mygui.MyGUI.GUIAlignment.Center, 0, mygui.MyGUI.GUIAlignment.Center, 0, gui.GetUVPixel1 (Game.GUI_FULL), 11);
+		screenDimZZZSmall = gui.AddImage ("Screen Saver ZZZ Small", container, new Vector3 (gui.refSize * 0.1f, gui.refSize * 0.1f, 1f), mygui.MyGUI.GUIImageType.Quad, mygui.MyGUI.GUIAlignment.Left, 0.1f, mygui.MyGUI.GUIAlignment.Top, 0.1f, gui.GetUVPixel1 (Game.GUI_FULL), 11);
 
-		HideScreenSaver (new mygui.GUIEvent (mygui.MyGUI.GUIEventType.TOUCH));
+		HideScreenSaver (new mygui.GUIEvent (mygui.MyGUI.GUIEventType.TouchDown));
 
 		status = Status.Stopped;
 
@@ -265,7 +265,7 @@ public class Monitor : MonoBehaviour {
 
 		gui.Container (container).gameObject.SetActive (true);
 
-		HideScreenSaver (new mygui.GUIEvent (mygui.MyGUI.GUIEventType.TOUCH));
+		HideScreenSaver (new mygui.GUIEvent (mygui.MyGUI.GUIEventType.TouchDown));
 
 		videoPreviewZoom.Hide ();
 
@@ -295,7 +295,7 @@ public class Monitor : MonoBehaviour {
 			status = Status.Running;
 
 			if (Application.internetReachability != NetworkReachability.ReachableViaLocalAreaNetwork) {
-				CloseDialog (new mygui.GUIEvent (mygui.MyGUI.GUIEventType.TOUCH));
+				CloseDialog (new mygui.GUIEvent (mygui.MyGUI.GUIEventType.TouchDown));
 				ToDialog (DialogType.Warning, state.GetDialog (32), state.GetDialog (49));
 			}
 
@@ -368,7 +368,7 @@ public class Monitor : MonoBehaviour {
 
 	public bool isVideoPreviewNotSelected()
 	{
-		return (videoPreview.mode == VideoPreview.Mode.NotSelected);
+		return (videoPreview.mode == VideoPreview.VideoPreviewModes.Off);
 	}
 
 	public void ResetAudioActivityTimer() {
@@ -382,7 +382,7 @@ public class Monitor : MonoBehaviour {
 		if (s == Lamp.State.Green && mode == Mode.Client) {
 
 			waitingCircle.Hide ();
-			CloseDialog (new mygui.GUIEvent (mygui.MyGUI.GUIEventType.TOUCH));
+			CloseDialog (new mygui.GUIEvent (mygui.MyGUI.GUIEventType.TouchDown));
 		} else if (s == Lamp.State.Yellow && mode == Mode.Client) {
 
 			waitingCircle.Show ();
@@ -397,7 +397,7 @@ public class Monitor : MonoBehaviour {
 
 		if (mode == Mode.Client) {
 
-			CloseDialog (new mygui.GUIEvent (mygui.MyGUI.GUIEventType.TOUCH));
+			CloseDialog (new mygui.GUIEvent (mygui.MyGUI.GUIEventType.TouchDown));
 			ToDialog (DialogType.Trial, state.GetDialog (38), state.GetDialog (41));
 
 			ActivateWarningSoundLoop ();
@@ -424,7 +424,7 @@ public class Monitor : MonoBehaviour {
 
 	public void ToHelp (mygui.GUIEvent e)
 	{
-		if (e.type == mygui.MyGUI.GUIEventType.TOUCH) {
+		if (e.type == mygui.MyGUI.GUIEventType.TouchDown) {
 
 			e.guiObject.PlaySound ();
 
@@ -441,44 +441,44 @@ public class Monitor : MonoBehaviour {
 
 		int boxContainer = gui.AddContainer ("Dialog Box", dialogContainer, new Vector3 (size.x * 0.95f, size.y * 0.75f, 1f), new Vector3 (gui.GetCenter ().x, gui.GetCenter ().y + (size.y / 2 - size.y / 8), gui.Container (dialogContainer).GetZLevel ()), false);
 
-		int id = gui.AddLabel ("Title", game.state.GetDialog (0), Game.FontSizer (0.00015f), TextAlignment.Center, TextAnchor.MiddleCenter, boxContainer, mygui.MyGUI.GUIAlignment.MIDDLE, 0, mygui.MyGUI.GUIAlignment.MIDDLE, 0, mygui.MyGUI.NO_LINE_BREAK);
+		int id = gui.AddLabel ("Title", game.state.GetDialog (0), Game.FontSizer (0.00015f), TextAlignment.Center, TextAnchor.MiddleCenter, boxContainer, mygui.MyGUI.GUIAlignment.Center, 0, mygui.MyGUI.GUIAlignment.Center, 0, mygui.MyGUI.NO_LINE_BREAK);
 
-		int id2 = gui.AddLabel ("Content Microphone", game.state.GetDialog (1), Game.FontSizer (0.0001f), TextAlignment.Left, TextAnchor.UpperLeft, boxContainer, mygui.MyGUI.GUIAlignment.MIDDLE, 0, mygui.MyGUI.GUIAlignment.MIDDLE, 0, game.GetDialogLBWidth ());
+		int id2 = gui.AddLabel ("Content Microphone", game.state.GetDialog (1), Game.FontSizer (0.0001f), TextAlignment.Left, TextAnchor.UpperLeft, boxContainer, mygui.MyGUI.GUIAlignment.Center, 0, mygui.MyGUI.GUIAlignment.Center, 0, game.GetDialogLBWidth ());
 
-		int id3 = gui.AddLabel ("Content Battery", game.state.GetDialog (2), Game.FontSizer (0.0001f), TextAlignment.Left, TextAnchor.UpperLeft, boxContainer, mygui.MyGUI.GUIAlignment.MIDDLE, 0, mygui.MyGUI.GUIAlignment.MIDDLE, 0, game.GetDialogLBWidth ());
+		int id3 = gui.AddLabel ("Content Battery", game.state.GetDialog (2), Game.FontSizer (0.0001f), TextAlignment.Left, TextAnchor.UpperLeft, boxContainer, mygui.MyGUI.GUIAlignment.Center, 0, mygui.MyGUI.GUIAlignment.Center, 0, game.GetDialogLBWidth ());
 
-		int id4 = gui.AddLabel ("Content Connection", game.state.GetDialog (3), Game.FontSizer (0.0001f), TextAlignment.Left, TextAnchor.UpperLeft, boxContainer, mygui.MyGUI.GUIAlignment.MIDDLE, 0, mygui.MyGUI.GUIAlignment.MIDDLE, 0, game.GetDialogLBWidth ());
+		int id4 = gui.AddLabel ("Content Connection", game.state.GetDialog (3), Game.FontSizer (0.0001f), TextAlignment.Left, TextAnchor.UpperLeft, boxContainer, mygui.MyGUI.GUIAlignment.Center, 0, mygui.MyGUI.GUIAlignment.Center, 0, game.GetDialogLBWidth ());
 
-		int id5 = gui.AddLabel ("Content Volume", game.state.GetDialog (4), Game.FontSizer (0.0001f), TextAlignment.Left, TextAnchor.UpperLeft, boxContainer, mygui.MyGUI.GUIAlignment.MIDDLE, 0, mygui.MyGUI.GUIAlignment.MIDDLE, 0, game.GetDialogLBWidth ());
+		int id5 = gui.AddLabel ("Content Volume", game.state.GetDialog (4), Game.FontSizer (0.0001f), TextAlignment.Left, TextAnchor.UpperLeft, boxContainer, mygui.MyGUI.GUIAlignment.Center, 0, mygui.MyGUI.GUIAlignment.Center, 0, game.GetDialogLBWidth ());
 
 		// BOX
 
-		int id6 = gui.AddImage ("Box Header", boxContainer, new Vector3 (gui.Container (boxContainer).GetSize ().x, gui.Label (id).GetSize ().y * 1.4f, 1f), mygui.MyGUI.GUIImageType.SLICED, gui.GetUVPixel1 (Game.GUI_UV_RADIO_BOX_HEADER), 4);
-		gui.AddImage ("Divider Line", boxContainer, new Vector3 (gui.Container (boxContainer).GetSize ().x, gui.pixel1Dimension.y * 2, 1f), mygui.MyGUI.GUIImageType.SIMPLE, gui.GetUVPixel1 (Game.GUI_UV_GREY_LINE), 4);
+		int id6 = gui.AddImage ("Box Header", boxContainer, new Vector3 (gui.Container (boxContainer).GetSize ().x, gui.Label (id).GetSize ().y * 1.4f, 1f), mygui.MyGUI.GUIImageType.NinePatch, gui.GetUVPixel1 (Game.GUI_UV_RADIO_BOX_HEADER), 4);
+		gui.AddImage ("Divider Line", boxContainer, new Vector3 (gui.Container (boxContainer).GetSize ().x, gui.pixel1Dimension.y * 2, 1f), mygui.MyGUI.GUIImageType.Quad, gui.GetUVPixel1 (Game.GUI_UV_GREY_LINE), 4);
 
-		int id7 = gui.AddImage ("Box Image Microphone", boxContainer, new Vector3 (gui.Container (boxContainer).GetSize ().x, gui.Label (id2).GetSize ().y * 1.1f, 1f), mygui.MyGUI.GUIImageType.SLICED, gui.GetUVPixel1 (Game.GUI_UV_FIELD), 4);
-		gui.AddImage ("Divider Line", boxContainer, new Vector3 (gui.Container (boxContainer).GetSize ().x, gui.pixel1Dimension.y * 2, 1f), mygui.MyGUI.GUIImageType.SIMPLE, gui.GetUVPixel1 (Game.GUI_UV_GREY_LINE), 4);
+		int id7 = gui.AddImage ("Box Image Microphone", boxContainer, new Vector3 (gui.Container (boxContainer).GetSize ().x, gui.Label (id2).GetSize ().y * 1.1f, 1f), mygui.MyGUI.GUIImageType.NinePatch, gui.GetUVPixel1 (Game.GUI_UV_FIELD), 4);
+		gui.AddImage ("Divider Line", boxContainer, new Vector3 (gui.Container (boxContainer).GetSize ().x, gui.pixel1Dimension.y * 2, 1f), mygui.MyGUI.GUIImageType.Quad, gui.GetUVPixel1 (Game.GUI_UV_GREY_LINE), 4);
 
-		int id8 = gui.AddImage ("Box Image Battery", boxContainer, new Vector3 (gui.Container (boxContainer).GetSize ().x, gui.Label (id3).GetSize ().y * 1.1f, 1f), mygui.MyGUI.GUIImageType.SLICED, gui.GetUVPixel1 (Game.GUI_UV_FIELD), 4);
-		gui.AddImage ("Divider Line", boxContainer, new Vector3 (gui.Container (boxContainer).GetSize ().x, gui.pixel1Dimension.y * 2, 1f), mygui.MyGUI.GUIImageType.SIMPLE, gui.GetUVPixel1 (Game.GUI_UV_GREY_LINE), 4);
+		int id8 = gui.AddImage ("Box Image Battery", boxContainer, new Vector3 (gui.Container (boxContainer).GetSize ().x, gui.Label (id3).GetSize ().y * 1.1f, 1f), mygui.MyGUI.GUIImageType.NinePatch, gui.GetUVPixel1 (Game.GUI_UV_FIELD), 4);
+		gui.AddImage ("Divider Line", boxContainer, new Vector3 (gui.Container (boxContainer).GetSize ().x, gui.pixel1Dimension.y * 2, 1f), mygui.MyGUI.GUIImageType.Quad, gui.GetUVPixel1 (Game.GUI_UV_GREY_LINE), 4);
 
-		int id9 = gui.AddImage ("Box Image Connection", boxContainer, new Vector3 (gui.Container (boxContainer).GetSize ().x, gui.Label (id4).GetSize ().y * 1.1f, 1f), mygui.MyGUI.GUIImageType.SLICED, gui.GetUVPixel1 (Game.GUI_UV_FIELD), 4);
-		gui.AddImage ("Divider Line", boxContainer, new Vector3 (gui.Container (boxContainer).GetSize ().x, gui.pixel1Dimension.y * 2, 1f), mygui.MyGUI.GUIImageType.SIMPLE, gui.GetUVPixel1 (Game.GUI_UV_GREY_LINE), 4);
+		int id9 = gui.AddImage ("Box Image Connection", boxContainer, new Vector3 (gui.Container (boxContainer).GetSize ().x, gui.Label (id4).GetSize ().y * 1.1f, 1f), mygui.MyGUI.GUIImageType.NinePatch, gui.GetUVPixel1 (Game.GUI_UV_FIELD), 4);
+		gui.AddImage ("Divider Line", boxContainer, new Vector3 (gui.Container (boxContainer).GetSize ().x, gui.pixel1Dimension.y * 2, 1f), mygui.MyGUI.GUIImageType.Quad, gui.GetUVPixel1 (Game.GUI_UV_GREY_LINE), 4);
 
-		int id10 = gui.AddImage ("Box Image Volume", boxContainer, new Vector3 (gui.Container (boxContainer).GetSize ().x, gui.Label (id5).GetSize ().y * 1.1f, 1f), mygui.MyGUI.GUIImageType.SLICED, gui.GetUVPixel1 (Game.GUI_UV_FIELD), 4);
-		gui.AddImage ("Divider Line", boxContainer, new Vector3 (gui.Container (boxContainer).GetSize ().x, gui.pixel1Dimension.y * 2, 1f), mygui.MyGUI.GUIImageType.SIMPLE, gui.GetUVPixel1 (Game.GUI_UV_GREY_LINE), 4);
+		int id10 = gui.AddImage ("Box Image Volume", boxContainer, new Vector3 (gui.Container (boxContainer).GetSize ().x, gui.Label (id5).GetSize ().y * 1.1f, 1f), mygui.MyGUI.GUIImageType.NinePatch, gui.GetUVPixel1 (Game.GUI_UV_FIELD), 4);
+		gui.AddImage ("Divider Line", boxContainer, new Vector3 (gui.Container (boxContainer).GetSize ().x, gui.pixel1Dimension.y * 2, 1f), mygui.MyGUI.GUIImageType.Quad, gui.GetUVPixel1 (Game.GUI_UV_GREY_LINE), 4);
 
-		gui.AddImage ("Box Footer", boxContainer, new Vector3 (gui.Container (boxContainer).GetSize ().x, gui.Label (id).GetSize ().y * 1.4f, 1f), mygui.MyGUI.GUIImageType.SLICED, gui.GetUVPixel1 (Game.GUI_UV_RADIO_BOX_FOOTER), 4);
+		gui.AddImage ("Box Footer", boxContainer, new Vector3 (gui.Container (boxContainer).GetSize ().x, gui.Label (id).GetSize ().y * 1.4f, 1f), mygui.MyGUI.GUIImageType.NinePatch, gui.GetUVPixel1 (Game.GUI_UV_RADIO_BOX_FOOTER), 4);
 
 		gui.Container (boxContainer).AddZLevel ();
 
 		// ICONS
 
 		float xIcon = gui.GetCenter ().x - gui.Container (boxContainer).GetSize ().x / 3;
-		gui.AddImage ("Icon Microphone", boxContainer, new Vector3 (size.x / 8, size.x / 8, 1f), mygui.MyGUI.GUIImageType.SIMPLE, new Vector3 (xIcon, gui.Image (id7).transform.position.y, gui.Container (boxContainer).GetZLevel ()), gui.GetUVPixel1 (Game.GUI_UV_MICROPHONE), 1);
-		gui.AddImage ("Icon Battery", boxContainer, new Vector3 (size.x / 8, size.x / 8, 1f), mygui.MyGUI.GUIImageType.SIMPLE, new Vector3 (xIcon, gui.Image (id8).transform.position.y, gui.Container (boxContainer).GetZLevel ()), gui.GetUVPixel1 (Game.GUI_UV_BATTERY), 1);
-		gui.AddImage ("Icon Connection", boxContainer, new Vector3 (size.x / 8, size.x / 8, 1f), mygui.MyGUI.GUIImageType.SIMPLE, new Vector3 (xIcon, gui.Image (id9).transform.position.y, gui.Container (boxContainer).GetZLevel ()), gui.GetUVPixel1 (Game.GUI_UV_CONNECTION), 1);
-		gui.AddImage ("Icon Volume", boxContainer, new Vector3 (size.x / 8, size.x / 8, 1f), mygui.MyGUI.GUIImageType.SIMPLE, new Vector3 (xIcon, gui.Image (id10).transform.position.y, gui.Container (boxContainer).GetZLevel ()), gui.GetUVPixel1 (Game.GUI_UV_VOLUME), 1);
+		gui.AddImage ("Icon Microphone", boxContainer, new Vector3 (size.x / 8, size.x / 8, 1f), mygui.MyGUI.GUIImageType.Quad, new Vector3 (xIcon, gui.Image (id7).transform.position.y, gui.Container (boxContainer).GetZLevel ()), gui.GetUVPixel1 (Game.GUI_UV_MICROPHONE), 1);
+		gui.AddImage ("Icon Battery", boxContainer, new Vector3 (size.x / 8, size.x / 8, 1f), mygui.MyGUI.GUIImageType.Quad, new Vector3 (xIcon, gui.Image (id8).transform.position.y, gui.Container (boxContainer).GetZLevel ()), gui.GetUVPixel1 (Game.GUI_UV_BATTERY), 1);
+		gui.AddImage ("Icon Connection", boxContainer, new Vector3 (size.x / 8, size.x / 8, 1f), mygui.MyGUI.GUIImageType.Quad, new Vector3 (xIcon, gui.Image (id9).transform.position.y, gui.Container (boxContainer).GetZLevel ()), gui.GetUVPixel1 (Game.GUI_UV_CONNECTION), 1);
+		gui.AddImage ("Icon Volume", boxContainer, new Vector3 (size.x / 8, size.x / 8, 1f), mygui.MyGUI.GUIImageType.Quad, new Vector3 (xIcon, gui.Image (id10).transform.position.y, gui.Container (boxContainer).GetZLevel ()), gui.GetUVPixel1 (Game.GUI_UV_VOLUME), 1);
 
 		xIcon = gui.GetCenter ().x - gui.Container (boxContainer).GetSize ().x / 6;
 		gui.Label (id).transform.position = new Vector3 (gui.GetCenter ().x, gui.Image (id6).transform.position.y, gui.Label (id).transform.position.z);
@@ -496,10 +496,10 @@ public class Monitor : MonoBehaviour {
 
 		dialogContainer = gui.AddContainer (name, container, size, new Vector3 (gui.GetCenter ().x, gui.GetCenter ().y, gui.Container (container).transform.position.z - 3), true);
 
-		gui.AddImage ("Dim Background", dialogContainer, gui.GetSize (), mygui.MyGUI.GUIImageType.SIMPLE, mygui.MyGUI.GUIAlignment.MIDDLE, 0, mygui.MyGUI.GUIAlignment.MIDDLE, 0, gui.GetUVPixel1 (Game.GUI_UV_DIM), 4);
+		gui.AddImage ("Dim Background", dialogContainer, gui.GetSize (), mygui.MyGUI.GUIImageType.Quad, mygui.MyGUI.GUIAlignment.Center, 0, mygui.MyGUI.GUIAlignment.Center, 0, gui.GetUVPixel1 (Game.GUI_UV_DIM), 4);
 
 		mygui.TouchDelegateInfo touchDelegate = new mygui.TouchDelegateInfo (CloseDialog);
-		gui.AddButton ("Close Dialog Button", dialogContainer, touchDelegate, size, mygui.MyGUI.GUIAlignment.MIDDLE, 0, mygui.MyGUI.GUIAlignment.MIDDLE, 0, 0);
+		gui.AddButton ("Close Dialog Button", dialogContainer, touchDelegate, size, mygui.MyGUI.GUIAlignment.Center, 0, mygui.MyGUI.GUIAlignment.Center, 0, 0);
 
 		gui.Container (dialogContainer).AddZLevel ();
 	}
@@ -514,19 +514,19 @@ public class Monitor : MonoBehaviour {
 
 			int boxContainer = gui.AddContainer ("Dialog Box", dialogContainer, new Vector3 (size.x * 0.95f, size.y * 0.75f, 1f), new Vector3 (gui.GetCenter ().x, gui.GetCenter ().y + (size.y / 2 - size.y / 8), gui.Container (dialogContainer).GetZLevel ()), false);
 
-			int id = gui.AddLabel ("Title", headline, Game.FontSizer (0.00015f), TextAlignment.Center, TextAnchor.MiddleCenter, boxContainer, mygui.MyGUI.GUIAlignment.MIDDLE, 0, mygui.MyGUI.GUIAlignment.MIDDLE, 0, mygui.MyGUI.NO_LINE_BREAK);
+			int id = gui.AddLabel ("Title", headline, Game.FontSizer (0.00015f), TextAlignment.Center, TextAnchor.MiddleCenter, boxContainer, mygui.MyGUI.GUIAlignment.Center, 0, mygui.MyGUI.GUIAlignment.Center, 0, mygui.MyGUI.NO_LINE_BREAK);
 
-			int id2 = gui.AddLabel ("Content", message, Game.FontSizer (0.0001f), TextAlignment.Left, TextAnchor.UpperLeft, boxContainer, mygui.MyGUI.GUIAlignment.MIDDLE, 0, mygui.MyGUI.GUIAlignment.MIDDLE, 0, game.GetDialogLBWidth ());
+			int id2 = gui.AddLabel ("Content", message, Game.FontSizer (0.0001f), TextAlignment.Left, TextAnchor.UpperLeft, boxContainer, mygui.MyGUI.GUIAlignment.Center, 0, mygui.MyGUI.GUIAlignment.Center, 0, game.GetDialogLBWidth ());
 
 			// BOX
 
-			int id3 = gui.AddImage ("Box Header", boxContainer, new Vector3 (gui.Container (boxContainer).GetSize ().x, gui.Label (id).GetSize ().y * 1.4f, 1f), mygui.MyGUI.GUIImageType.SLICED, gui.GetUVPixel1 (Game.GUI_UV_RADIO_BOX_HEADER), 4);
-			gui.AddImage ("Divider Line", boxContainer, new Vector3 (gui.Container (boxContainer).GetSize ().x, gui.pixel1Dimension.y * 2, 1f), mygui.MyGUI.GUIImageType.SIMPLE, gui.GetUVPixel1 (Game.GUI_UV_GREY_LINE), 4);
+			int id3 = gui.AddImage ("Box Header", boxContainer, new Vector3 (gui.Container (boxContainer).GetSize ().x, gui.Label (id).GetSize ().y * 1.4f, 1f), mygui.MyGUI.GUIImageType.NinePatch, gui.GetUVPixel1 (Game.GUI_UV_RADIO_BOX_HEADER), 4);
+			gui.AddImage ("Divider Line", boxContainer, new Vector3 (gui.Container (boxContainer).GetSize ().x, gui.pixel1Dimension.y * 2, 1f), mygui.MyGUI.GUIImageType.Quad, gui.GetUVPixel1 (Game.GUI_UV_GREY_LINE), 4);
 
-			int id4 = gui.AddImage ("Box Field Content", boxContainer, new Vector3 (gui.Container (boxContainer).GetSize ().x, gui.Label (id2).GetSize ().y * 1.1f, 1f), mygui.MyGUI.GUIImageType.SLICED, gui.GetUVPixel1 (Game.GUI_UV_FIELD), 4);
-			gui.AddImage ("Divider Line", boxContainer, new Vector3 (gui.Container (boxContainer).GetSize ().x, gui.pixel1Dimension.y * 2, 1f), mygui.MyGUI.GUIImageType.SIMPLE, gui.GetUVPixel1 (Game.GUI_UV_GREY_LINE), 4);
+			int id4 = gui.AddImage ("Box Field Content", boxContainer, new Vector3 (gui.Container (boxContainer).GetSize ().x, gui.Label (id2).GetSize ().y * 1.1f, 1f), mygui.MyGUI.GUIImageType.NinePatch, gui.GetUVPixel1 (Game.GUI_UV_FIELD), 4);
+			gui.AddImage ("Divider Line", boxContainer, new Vector3 (gui.Container (boxContainer).GetSize ().x, gui.pixel1Dimension.y * 2, 1f), mygui.MyGUI.GUIImageType.Quad, gui.GetUVPixel1 (Game.GUI_UV_GREY_LINE), 4);
 
-			gui.AddImage ("Box Footer", boxContainer, new Vector3 (gui.Container (boxContainer).GetSize ().x, gui.Label (id).GetSize ().y * 1.4f, 1f), mygui.MyGUI.GUIImageType.SLICED, gui.GetUVPixel1 (Game.GUI_UV_RADIO_BOX_FOOTER), 4);
+			gui.AddImage ("Box Footer", boxContainer, new Vector3 (gui.Container (boxContainer).GetSize ().x, gui.Label (id).GetSize ().y * 1.4f, 1f), mygui.MyGUI.GUIImageType.NinePatch, gui.GetUVPixel1 (Game.GUI_UV_RADIO_BOX_FOOTER), 4);
 
 			gui.Container (boxContainer).AddZLevel ();
 
@@ -535,14 +535,14 @@ public class Monitor : MonoBehaviour {
 			float xIcon = gui.GetCenter ().x - gui.Container (boxContainer).GetSize ().x / 3;
 
 			if (type == DialogType.Warning || type == DialogType.Waiting) {
-				gui.AddImage ("Icon", boxContainer, new Vector3 (size.x / 4, size.x / 4, 1f), mygui.MyGUI.GUIImageType.SIMPLE, new Vector3 (xIcon, gui.Image (id4).transform.position.y + gui.Image (id4).GetSize ().y * 0.3f, gui.Container (boxContainer).GetZLevel ()), gui.GetUVPixel1 (Game.GUI_UV_WARNING_SIGN), 3);
+				gui.AddImage ("Icon", boxContainer, new Vector3 (size.x / 4, size.x / 4, 1f), mygui.MyGUI.GUIImageType.Quad, new Vector3 (xIcon, gui.Image (id4).transform.position.y + gui.Image (id4).GetSize ().y * 0.3f, gui.Container (boxContainer).GetZLevel ()), gui.GetUVPixel1 (Game.GUI_UV_WARNING_SIGN), 3);
 			} 
 			else if (type == DialogType.Trial) {
 				
-				gui.AddImage ("Icon", boxContainer, new Vector3 (size.x / 8, size.x / 8, 1f), mygui.MyGUI.GUIImageType.SIMPLE, new Vector3 (xIcon, gui.Image (id4).transform.position.y + gui.Image (id4).GetSize ().y * 0.3f, gui.Container (boxContainer).GetZLevel ()), gui.GetUVPixel1 (Game.GUI_UV_WARNING_SIGN), 3);
+				gui.AddImage ("Icon", boxContainer, new Vector3 (size.x / 8, size.x / 8, 1f), mygui.MyGUI.GUIImageType.Quad, new Vector3 (xIcon, gui.Image (id4).transform.position.y + gui.Image (id4).GetSize ().y * 0.3f, gui.Container (boxContainer).GetZLevel ()), gui.GetUVPixel1 (Game.GUI_UV_WARNING_SIGN), 3);
 
 				mygui.TouchDelegateInfo upgradeDelegate = new mygui.TouchDelegateInfo (ToUpgradeFromTrial);
-				upgradeButton = gui.AddImageButton ("Upgrade Button", boxContainer, upgradeDelegate, new Vector3 (size.x * 0.25f, size.x * 0.25f, 1f), mygui.MyGUI.GUIImageType.SIMPLE, mygui.MyGUI.GUIAlignment.MIDDLE, 0, mygui.MyGUI.GUIAlignment.MIDDLE, -0.15f, gui.GetUVPixel1 (Game.GUI_UV_UPGRADE), 3, 7);
+				upgradeButton = gui.AddImageButton ("Upgrade Button", boxContainer, upgradeDelegate, new Vector3 (size.x * 0.25f, size.x * 0.25f, 1f), mygui.MyGUI.GUIImageType.Quad, mygui.MyGUI.GUIAlignment.Center, 0, mygui.MyGUI.GUIAlignment.Center, -0.15f, gui.GetUVPixel1 (Game.GUI_UV_UPGRADE), 3, 7);
 
 				InvokeRepeating ("AnimateUpgradeButton", 0f,4f);
 			}
@@ -561,7 +561,7 @@ public class Monitor : MonoBehaviour {
 	}
 
 	private void AnimateUpgradeButton() {
-		Menu.PlayUpgradeButtonInOutAnimation (new mygui.GUIEvent(mygui.MyGUI.GUIEventType.TOUCH,Vector3.zero,gui.ImageButton(upgradeButton).gameObject,gui.ImageButton(upgradeButton),0),UpgradeButtonDummyAnimationEvent);
+		Menu.PlayUpgradeButtonInOutAnimation (new mygui.GUIEvent(mygui.MyGUI.GUIEventType.TouchDown,Vector3.zero,gui.ImageButton(upgradeButton).gameObject,gui.ImageButton(upgradeButton),0),UpgradeButtonDummyAnimationEvent);
 	}
 
 	private void UpgradeButtonDummyAnimationEvent(mygui.GUIAnimationEvent e) {
@@ -569,7 +569,7 @@ public class Monitor : MonoBehaviour {
 
 	public void CloseDialog (mygui.GUIEvent e)
 	{
-		if (e.type == mygui.MyGUI.GUIEventType.TOUCH && dialogContainer != -1) {
+		if (e.type == mygui.MyGUI.GUIEventType.TouchDown && dialogContainer != -1) {
 
 			CancelInvoke ("AnimateUpgradeButton");
 
@@ -599,7 +599,7 @@ public class Monitor : MonoBehaviour {
 
 	public void ActivateTransmission (mygui.GUIEvent e)
 	{
-		if (e.type == mygui.MyGUI.GUIEventType.TOUCH) {
+		if (e.type == mygui.MyGUI.GUIEventType.TouchDown) {
 
 			videoManager.ContinueVideo ();
 			audioManager.ContinueRecording ();
@@ -607,7 +607,7 @@ public class Monitor : MonoBehaviour {
 	}
 
 	public void ToUpgradeFromTrial(mygui.GUIEvent e) {
-		if (e.type == mygui.MyGUI.GUIEventType.TOUCH) {
+		if (e.type == mygui.MyGUI.GUIEventType.TouchDown) {
 
 			e.guiObject.PlaySound ();
 
@@ -623,7 +623,7 @@ public class Monitor : MonoBehaviour {
 
 	private void ToUpgradeFromTrialAnimationEvent (mygui.GUIAnimationEvent e)
 	{
-		CloseDialog (new mygui.GUIEvent (mygui.MyGUI.GUIEventType.TOUCH));
+		CloseDialog (new mygui.GUIEvent (mygui.MyGUI.GUIEventType.TouchDown));
 
 		game.BuyProduct (0);
 		Game.MyDebug ("UPGRADE from trial");
@@ -631,7 +631,7 @@ public class Monitor : MonoBehaviour {
 
 	public void ToMenu (mygui.GUIEvent e)
 	{
-		if (e.type == mygui.MyGUI.GUIEventType.TOUCH) {
+		if (e.type == mygui.MyGUI.GUIEventType.TouchDown) {
 			e.guiObject.PlaySound ();
 
 			mygui.MyGUI.PlayButtonInOutAnimation (e, ToMenuAnimationEvent);
@@ -665,7 +665,7 @@ public class Monitor : MonoBehaviour {
 		audioManager.OpusDecode (opusBytes, ipAddress);
 
 		if (isScreenSaverActive) {
-			HideScreenSaver (new mygui.GUIEvent (mygui.MyGUI.GUIEventType.TOUCH));
+			HideScreenSaver (new mygui.GUIEvent (mygui.MyGUI.GUIEventType.TouchDown));
 		}
 	}
 
@@ -731,7 +731,7 @@ public class Monitor : MonoBehaviour {
 	}
 
 	public void ReceiveContinueVideoOnServer() {
-		ActivateTransmission (new mygui.GUIEvent (mygui.MyGUI.GUIEventType.TOUCH));
+		ActivateTransmission (new mygui.GUIEvent (mygui.MyGUI.GUIEventType.TouchDown));
 	}
 
 	public void ReceivePauseVideoOnClients() {
@@ -824,7 +824,7 @@ public class Monitor : MonoBehaviour {
 	}
 
 	public void UpdateTimestamp() {
-		if (videoPreview.mode == VideoPreview.Mode.NotSelected) {
+		if (videoPreview.mode == VideoPreview.VideoPreviewModes.Off) {
 			DateTime now = DateTime.Now;
 			videoTimestamp.myText.text = now.ToString ("HH:mm:ss");
 		}
@@ -847,7 +847,7 @@ public class Monitor : MonoBehaviour {
 	}
 
 	private void HideScreenSaver(mygui.GUIEvent e) {
-		if (e.type == mygui.MyGUI.GUIEventType.TOUCH) {
+		if (e.type == mygui.MyGUI.GUIEventType.TouchDown) {
 
 			isScreenSaverActive = false;
 

@@ -142,7 +142,7 @@ public class Preferences : MonoBehaviour {
 		Vector3 refSize = gui.GetSize();
 		Vector3 refCenter = gui.Container(container).GetCenter();
 
-		gui.AddImage("Background Image", container, refSize, MyGUI.GUIImageType.MESH, MyGUI.GUIAlignment.CENTER, 0.0f, MyGUI.GUIAlignment.CENTER, 0.0f, gui.GetUVPixel1(Game.GUI_FULL), 0);
+		gui.AddImage("Background Image", container, refSize, MyGUI.GUIImageType.Quad, MyGUI.GUIAlignment.Center, 0.0f, MyGUI.GUIAlignment.Center, 0.0f, gui.GetUVPixel1(Game.GUI_FULL), 0);
 
 		// The bars and list created next take the container's current z level as their z position,
 		// so raising it here separates them from the background image added just before.
@@ -154,7 +154,7 @@ public class Preferences : MonoBehaviour {
 		Vector3 topSize = new Vector3(refSize.x, refSize.y / 8.0f, 1.0f);
 		int topContainer = gui.AddContainer("Top Container", container, topSize, new Vector3(refCenter.x, refCenter.y + topSize.y * 3.5f, gui.Container(container).GetZLevel()), true);
 
-		gui.AddImage("Title Background", topContainer, new Vector3(topSize.x, topSize.y, 1.0f), MyGUI.GUIImageType.MESH_SLICED, new Vector3(refCenter.x, refCenter.y + topSize.y * 3.5f, gui.Container(topContainer).GetZLevel()), gui.GetUVPixel1(Game.GUI_UV_HEADLINE), 4);
+		gui.AddImage("Title Background", topContainer, new Vector3(topSize.x, topSize.y, 1.0f), MyGUI.GUIImageType.NinePatch, new Vector3(refCenter.x, refCenter.y + topSize.y * 3.5f, gui.Container(topContainer).GetZLevel()), gui.GetUVPixel1(Game.GUI_UV_HEADLINE), 4);
 
 		gui.Container(topContainer).AddZLevel();
 		gui.AddLabel("Title", game.state.GetDialog(16), Game.FontSizer(0.0003f), TextAlignment.Center, TextAnchor.MiddleCenter, topContainer, new Vector3(refCenter.x, refCenter.y + topSize.y * 3.5f, gui.Container(topContainer).GetZLevel()), MyGUI.NO_LINE_BREAK);
@@ -166,17 +166,17 @@ public class Preferences : MonoBehaviour {
 		Vector3 bottomSize = new Vector3(refSize.x, refSize.y / 6.0f, 1f);
 		int bottomContainer = gui.AddContainer("Bottom Container", container, refSize, new Vector3(refCenter.x, refCenter.y, gui.Container(container).GetZLevel()), true);
 		
-		gui.AddImage("Title Background", bottomContainer, new Vector3(bottomSize.x, bottomSize.y, 1.0f), MyGUI.GUIImageType.MESH_SLICED, new Vector3(refCenter.x, refCenter.y - bottomSize.y * 2.5f, gui.Container(bottomContainer).GetZLevel()), gui.GetUVPixel1(Game.GUI_UV_BOTTOMLINE), 4);
+		gui.AddImage("Title Background", bottomContainer, new Vector3(bottomSize.x, bottomSize.y, 1.0f), MyGUI.GUIImageType.NinePatch, new Vector3(refCenter.x, refCenter.y - bottomSize.y * 2.5f, gui.Container(bottomContainer).GetZLevel()), gui.GetUVPixel1(Game.GUI_UV_BOTTOMLINE), 4);
 
 		gui.Container(bottomContainer).AddZLevel();
 
 		// Help and menu presses go through PlayButtonInOutAnimation first; the real action runs in
 		// the animation callback.
 		TouchDelegateInfo helpButton = new TouchDelegateInfo(this.ToHelp);
-		gui.AddImageButton("Help Button", bottomContainer, helpButton, new Vector3(gui.refSize * 0.2f, gui.refSize * 0.2f, 1.0f), MyGUI.GUIImageType.MESH, MyGUI.GUIAlignment.EDGE_RIGHT, 0.025f, MyGUI.GUIAlignment.EDGE_TOP, 0.025f, gui.GetUVPixel1(Game.GUI_UV_HELP_BUTTON), 1, 7);
+		gui.AddImageButton("Help Button", bottomContainer, helpButton, new Vector3(gui.refSize * 0.2f, gui.refSize * 0.2f, 1.0f), MyGUI.GUIImageType.Quad, MyGUI.GUIAlignment.Right, 0.025f, MyGUI.GUIAlignment.Top, 0.025f, gui.GetUVPixel1(Game.GUI_UV_HELP_BUTTON), 1, 7);
 
 		TouchDelegateInfo menuButton = new TouchDelegateInfo(this.ToMenu);
-		gui.AddImageButton("Menu Button", bottomContainer, menuButton, new Vector3(gui.refSize * 0.2f, gui.refSize * 0.2f, 1.0f), MyGUI.GUIImageType.MESH, MyGUI.GUIAlignment.EDGE_LEFT, 0.025f, MyGUI.GUIAlignment.EDGE_TOP, 0.025f, gui.GetUVPixel1(Game.GUI_UV_HOME_BUTTON), 1, 7);
+		gui.AddImageButton("Menu Button", bottomContainer, menuButton, new Vector3(gui.refSize * 0.2f, gui.refSize * 0.2f, 1.0f), MyGUI.GUIImageType.Quad, MyGUI.GUIAlignment.Left, 0.025f, MyGUI.GUIAlignment.Top, 0.025f, gui.GetUVPixel1(Game.GUI_UV_HOME_BUTTON), 1, 7);
 
 		// The list fills the gap between the two bars: its height is 1 - 1/8 - 1/6 = 17/24 of the
 		// screen, and its centre sits 1/48 of the screen above the screen centre. With refSize.y
@@ -238,14 +238,14 @@ public class Preferences : MonoBehaviour {
 		// minus half its height. Example: a label 0.4 tall with spacing.y of -0.1 gets a
 		// background 0.6 tall, centred 0.2 below the label's position. The background's z is the
 		// container level plus 1.
-		int labelItem_bg = gui.AddImage("Background Label "+label, scrollableContainer, new Vector3(fullSize.x, gui.Label(labelItem).GetSize().y + Mathf.Abs(spacing.y) * 2.0f, 1.0f), MyGUI.GUIImageType.MESH_SLICED, new Vector3(screenCenter.x, gui.Label(labelItem).transform.position.y - gui.Label(labelItem).GetSize().y / 2.0f, gui.Container(scrollableContainer).GetZLevel() + 1.0f), gui.GetUVPixel1(Game.GUI_UV_LABEL), 4);
+		int labelItem_bg = gui.AddImage("Background Label "+label, scrollableContainer, new Vector3(fullSize.x, gui.Label(labelItem).GetSize().y + Mathf.Abs(spacing.y) * 2.0f, 1.0f), MyGUI.GUIImageType.NinePatch, new Vector3(screenCenter.x, gui.Label(labelItem).transform.position.y - gui.Label(labelItem).GetSize().y / 2.0f, gui.Container(scrollableContainer).GetZLevel() + 1.0f), gui.GetUVPixel1(Game.GUI_UV_LABEL), 4);
 
 
 		//ITEM
 		int resultItem = gui.AddLabel("Item "+label, MyGUI.ShortenString(selectedItemName, maxSize), Game.FontSizer(0.0002f), TextAlignment.Left, TextAnchor.UpperLeft, scrollableContainer, MyGUI.NO_LINE_BREAK);
 		// The value row uses the same sizing as the caption, with a field graphic, and the caption
 		// is cut to maxSize characters by ShortenString.
-		int resultItem_bg = gui.AddImage("Background Item "+label, scrollableContainer, new Vector3(fullSize.x, gui.Label(resultItem).GetSize().y + Mathf.Abs(spacing.y) * 2.0f, 1.0f), MyGUI.GUIImageType.MESH_SLICED, new Vector3(screenCenter.x, gui.Label(resultItem).transform.position.y - gui.Label(resultItem).GetSize().y / 2.0f, gui.Container(scrollableContainer).GetZLevel() + 1.0f), gui.GetUVPixel1(Game.GUI_UV_FIELD), 4);
+		int resultItem_bg = gui.AddImage("Background Item "+label, scrollableContainer, new Vector3(fullSize.x, gui.Label(resultItem).GetSize().y + Mathf.Abs(spacing.y) * 2.0f, 1.0f), MyGUI.GUIImageType.NinePatch, new Vector3(screenCenter.x, gui.Label(resultItem).transform.position.y - gui.Label(resultItem).GetSize().y / 2.0f, gui.Container(scrollableContainer).GetZLevel() + 1.0f), gui.GetUVPixel1(Game.GUI_UV_FIELD), 4);
 
 
 		//TOUCH IMAGE BUTTON
@@ -253,7 +253,7 @@ public class Preferences : MonoBehaviour {
 		// The button's x is the centre plus half the width minus an eighth, that is 3/8 of the
 		// width right of centre: with a width of 8, it sits 3 units right. Its y follows the value
 		// background, and its z is half a unit below the container level.
-		gui.AddImageButton("Button Dropdown "+label, scrollableContainer, dropdownButton, new Vector3(gui.refSize * 0.1f, gui.refSize * 0.1f, 1.0f), MyGUI.GUIImageType.MESH, new Vector3(screenCenter.x + fullSize.x / 2.0f - (fullSize.x / 8.0f), gui.Image(resultItem_bg).transform.position.y, gui.Container(scrollableContainer).GetZLevel() - 0.5f), gui.GetUVPixel1(Game.GUI_UV_DROPDOWN_OPEN), 1, 7);
+		gui.AddImageButton("Button Dropdown "+label, scrollableContainer, dropdownButton, new Vector3(gui.refSize * 0.1f, gui.refSize * 0.1f, 1.0f), MyGUI.GUIImageType.Quad, new Vector3(screenCenter.x + fullSize.x / 2.0f - (fullSize.x / 8.0f), gui.Image(resultItem_bg).transform.position.y, gui.Container(scrollableContainer).GetZLevel() - 0.5f), gui.GetUVPixel1(Game.GUI_UV_DROPDOWN_OPEN), 1, 7);
 		// Stores the value label so the matching SetPreference method can rewrite its text.
 		radioBoxResultLabels[radioBoxIndex] = resultItem;
 	}
@@ -269,17 +269,17 @@ public class Preferences : MonoBehaviour {
 
 		//LABEL
 		int labelItem = gui.AddLabel("Label "+label, boxTitle, Game.FontSizer(0.00017f), TextAlignment.Left, TextAnchor.UpperLeft, scrollableContainer, MyGUI.NO_LINE_BREAK);
-		int labelItem_bg = gui.AddImage("Background Label "+label, scrollableContainer, new Vector3(fullSize.x, gui.Label(labelItem).GetSize().y + Mathf.Abs(spacing.y) * 2.0f, 1.0f), MyGUI.GUIImageType.MESH_SLICED, new Vector3(screenCenter.x, gui.Label(labelItem).transform.position.y - gui.Label(labelItem).GetSize().y / 2.0f, gui.Container(scrollableContainer).GetZLevel() + 1.0f), gui.GetUVPixel1(Game.GUI_UV_LABEL), 4);
+		int labelItem_bg = gui.AddImage("Background Label "+label, scrollableContainer, new Vector3(fullSize.x, gui.Label(labelItem).GetSize().y + Mathf.Abs(spacing.y) * 2.0f, 1.0f), MyGUI.GUIImageType.NinePatch, new Vector3(screenCenter.x, gui.Label(labelItem).transform.position.y - gui.Label(labelItem).GetSize().y / 2.0f, gui.Container(scrollableContainer).GetZLevel() + 1.0f), gui.GetUVPixel1(Game.GUI_UV_LABEL), 4);
 		
 
 		//ITEM
 		int resultItem = gui.AddLabel("Item "+label, MyGUI.ShortenString(selectedItemName, maxSize), Game.FontSizer(0.0002f), TextAlignment.Left, TextAnchor.UpperLeft, scrollableContainer, MyGUI.NO_LINE_BREAK);
-		int resultItem_bg = gui.AddImage("Background Item "+label, scrollableContainer, new Vector3(fullSize.x, gui.Label(resultItem).GetSize().y + Mathf.Abs(spacing.y) * 2.0f, 1.0f), MyGUI.GUIImageType.MESH_SLICED, new Vector3(screenCenter.x, gui.Label(resultItem).transform.position.y - gui.Label(resultItem).GetSize().y / 2.0f, gui.Container(scrollableContainer).GetZLevel() + 1.0f), gui.GetUVPixel1(Game.GUI_UV_FIELD), 4);
+		int resultItem_bg = gui.AddImage("Background Item "+label, scrollableContainer, new Vector3(fullSize.x, gui.Label(resultItem).GetSize().y + Mathf.Abs(spacing.y) * 2.0f, 1.0f), MyGUI.GUIImageType.NinePatch, new Vector3(screenCenter.x, gui.Label(resultItem).transform.position.y - gui.Label(resultItem).GetSize().y / 2.0f, gui.Container(scrollableContainer).GetZLevel() + 1.0f), gui.GetUVPixel1(Game.GUI_UV_FIELD), 4);
 		
 		
 		//TOUCH IMAGE BUTTON
 		TouchDelegateInfo textInputButton = new TouchDelegateInfo(this.ToDropDownBox);
-		gui.AddImageButton("Button TextInput "+label, scrollableContainer, textInputButton, new Vector3(gui.refSize * 0.1f, gui.refSize * 0.1f, 1.0f), MyGUI.GUIImageType.MESH, new Vector3(screenCenter.x + fullSize.x / 2.0f - (fullSize.x / 8.0f), gui.Image(resultItem_bg).transform.position.y, gui.Container(scrollableContainer).GetZLevel() - 0.5f), gui.GetUVPixel1(Game.GUI_UV_TEXT_OPEN), 1, 7);
+		gui.AddImageButton("Button TextInput "+label, scrollableContainer, textInputButton, new Vector3(gui.refSize * 0.1f, gui.refSize * 0.1f, 1.0f), MyGUI.GUIImageType.Quad, new Vector3(screenCenter.x + fullSize.x / 2.0f - (fullSize.x / 8.0f), gui.Image(resultItem_bg).transform.position.y, gui.Container(scrollableContainer).GetZLevel() - 0.5f), gui.GetUVPixel1(Game.GUI_UV_TEXT_OPEN), 1, 7);
 
 		return resultItem;
 	}
@@ -289,7 +289,7 @@ public class Preferences : MonoBehaviour {
 	/// animation plays. The dialog itself opens in ToDropDownBoxAnimationEvent.
 	/// </summary>
 	public void ToDropDownBox(GUIEvent e){
-		if(mode == Mode.Ready && e.type == MyGUI.GUIEventType.TOUCH){
+		if(mode == Mode.Ready && e.type == MyGUI.GUIEventType.TouchDown){
 			mode = Mode.OpenDropdown;
 			e.guiObject.PlaySound();
 			MyGUI.PlayButtonInOutAnimation(e, new AnimationDelegate(ToDropDownBoxAnimationEvent)); 
@@ -357,13 +357,13 @@ public class Preferences : MonoBehaviour {
 
 	/// <summary>
 	/// Stores the index and shows the device name cut to 15 characters, shorter than the 18 used
-	/// when the row was built. It then closes the dialog with a synthetic TOUCH event, because
+	/// when the row was built. It then closes the dialog with a synthetic TouchDown event, because
 	/// CloseDialog ignores every other event type.
 	/// </summary>
 	private void SetPreferenceMicrophoneDevice(int i){
 		state.SetPreferenceMicrophoneDevice(i);
 		gui.Label(radioBoxResultLabels[0]).myText.text = MyGUI.ShortenString(microphoneDevices[i], 15);
-		CloseDialog(new GUIEvent(MyGUI.GUIEventType.TOUCH));
+		CloseDialog(new GUIEvent(MyGUI.GUIEventType.TouchDown));
 	}
 
 	/// <summary>
@@ -372,7 +372,7 @@ public class Preferences : MonoBehaviour {
 	private void SetPreferenceCameraDevice(int i){
 		state.SetPreferenceCameraDevice(i);
 		gui.Label(radioBoxResultLabels[1]).myText.text = MyGUI.ShortenString(cameraDevices[i], 15);
-		CloseDialog(new GUIEvent(MyGUI.GUIEventType.TOUCH));
+		CloseDialog(new GUIEvent(MyGUI.GUIEventType.TouchDown));
 	}
 
 	/// <summary>
@@ -381,31 +381,31 @@ public class Preferences : MonoBehaviour {
 	private void SetPreferenceTransmitTime(int i){
 		state.SetPreferenceTransmitTime(i);
 		gui.Label(radioBoxResultLabels[2]).myText.text = transmitTimes[i];
-		CloseDialog(new GUIEvent(MyGUI.GUIEventType.TOUCH));
+		CloseDialog(new GUIEvent(MyGUI.GUIEventType.TouchDown));
 	}
 
 	private void SetPreferenceImagesPerSecond(int i){
 		state.SetPreferenceImagesPerSecond(i);
 		gui.Label(radioBoxResultLabels[3]).myText.text = imagesPerSecond[i];
-		CloseDialog(new GUIEvent(MyGUI.GUIEventType.TOUCH));
+		CloseDialog(new GUIEvent(MyGUI.GUIEventType.TouchDown));
 	}
 
 	private void SetPreferenceStartStopSound(int i){
 		state.SetPreferenceStartStopSound(i);
 		gui.Label(radioBoxResultLabels[4]).myText.text = startStopSound[i];
-		CloseDialog(new GUIEvent(MyGUI.GUIEventType.TOUCH));
+		CloseDialog(new GUIEvent(MyGUI.GUIEventType.TouchDown));
 	}
 
 	private void SetPreferenceScreenSaverTime(int i){
 		state.SetPreferenceScreenSaverTime(i);
 		gui.Label(radioBoxResultLabels[5]).myText.text = screenSaverTimes[i];
-		CloseDialog(new GUIEvent(MyGUI.GUIEventType.TOUCH));
+		CloseDialog(new GUIEvent(MyGUI.GUIEventType.TouchDown));
 	}
 
 	private void SetPreferenceCameraMirrored(int i){
 		state.SetPreferenceCameraMirrored(i);
 		gui.Label(radioBoxResultLabels[6]).myText.text = cameraMirrored[i];
-		CloseDialog(new GUIEvent(MyGUI.GUIEventType.TOUCH));
+		CloseDialog(new GUIEvent(MyGUI.GUIEventType.TouchDown));
 	}
 
 	/// <summary>
@@ -421,10 +421,10 @@ public class Preferences : MonoBehaviour {
 
 		dialogContainer = gui.AddContainer(name, container, fullSize, new Vector3(gui.GetCenter().x, gui.GetCenter().y, gui.Container(container).transform.position.z - 10.0f), true);
 
-		gui.AddImage("Dim Background", dialogContainer, gui.GetSize(), MyGUI.GUIImageType.MESH, MyGUI.GUIAlignment.CENTER, 0.0f, MyGUI.GUIAlignment.CENTER, 0.0f, gui.GetUVPixel1(Game.GUI_UV_DIM), 4);
+		gui.AddImage("Dim Background", dialogContainer, gui.GetSize(), MyGUI.GUIImageType.Quad, MyGUI.GUIAlignment.Center, 0.0f, MyGUI.GUIAlignment.Center, 0.0f, gui.GetUVPixel1(Game.GUI_UV_DIM), 4);
 
 		TouchDelegateInfo nullEvent = new TouchDelegateInfo(this.CloseDialog);
-		gui.AddButton("Close Dialog Button", dialogContainer, nullEvent, fullSize, MyGUI.GUIAlignment.CENTER, 0.0f, MyGUI.GUIAlignment.CENTER, 0.0f, 0);
+		gui.AddButton("Close Dialog Button", dialogContainer, nullEvent, fullSize, MyGUI.GUIAlignment.Center, 0.0f, MyGUI.GUIAlignment.Center, 0.0f, 0);
 
 		gui.Container(dialogContainer).AddZLevel();
 	}
@@ -441,11 +441,11 @@ public class Preferences : MonoBehaviour {
 		// The box is 85% by 75% of the screen, raised by a fixed 0.3 units that does not scale
 		// with screen size.
 		int radioBox = gui.AddContainer("Radio Box", dialogContainer, new Vector3(refSize.x * 0.85f, refSize.y * 0.75f, 1.0f), new Vector3(gui.GetCenter().x, gui.GetCenter().y + 0.3f, gui.Container(dialogContainer).GetZLevel()), false);
-		int radioBoxTitle = gui.AddLabel("Title", title, Game.FontSizer(0.0001f), TextAlignment.Center, TextAnchor.MiddleCenter, radioBox, MyGUI.GUIAlignment.CENTER, 0.0f, MyGUI.GUIAlignment.CENTER, 0.0f, MyGUI.NO_LINE_BREAK);
-		int boxHeader = gui.AddImage("Box Header", radioBox, new Vector3(gui.Container(radioBox).GetSize().x, gui.Label(radioBoxTitle).GetSize().y * 1.4f, 1.0f), MyGUI.GUIImageType.MESH_SLICED, gui.GetUVPixel1(Game.GUI_UV_RADIO_BOX_HEADER), 4);
+		int radioBoxTitle = gui.AddLabel("Title", title, Game.FontSizer(0.0001f), TextAlignment.Center, TextAnchor.MiddleCenter, radioBox, MyGUI.GUIAlignment.Center, 0.0f, MyGUI.GUIAlignment.Center, 0.0f, MyGUI.NO_LINE_BREAK);
+		int boxHeader = gui.AddImage("Box Header", radioBox, new Vector3(gui.Container(radioBox).GetSize().x, gui.Label(radioBoxTitle).GetSize().y * 1.4f, 1.0f), MyGUI.GUIImageType.NinePatch, gui.GetUVPixel1(Game.GUI_UV_RADIO_BOX_HEADER), 4);
 		gui.Label(radioBoxTitle).transform.position = new Vector3(gui.GetCenter().x, gui.Image(boxHeader).transform.position.y, gui.Label(radioBoxTitle).transform.position.z);
 
-		gui.AddImage("Divider Line", radioBox, new Vector3(gui.Container(radioBox).GetSize().x, gui.pixel1Dimension.y * 2.0f, 1.0f), MyGUI.GUIImageType.MESH, gui.GetUVPixel1(Game.GUI_UV_GREY_LINE), 4);
+		gui.AddImage("Divider Line", radioBox, new Vector3(gui.Container(radioBox).GetSize().x, gui.pixel1Dimension.y * 2.0f, 1.0f), MyGUI.GUIImageType.Quad, gui.GetUVPixel1(Game.GUI_UV_GREY_LINE), 4);
 
 		// The delegate passed here is one of the SetPreference methods. It receives the index
 		// registered through AddRadioButton, which equals the position in itemList.
@@ -454,25 +454,25 @@ public class Preferences : MonoBehaviour {
 
 		for(int i = 0; i < itemList.Length; i++){
 
-			int radioItem = gui.AddLabel("Radio "+i, MyGUI.ShortenString(itemList[i], 15), Game.FontSizer(0.0002f), TextAlignment.Left, TextAnchor.MiddleCenter, radioBox, MyGUI.GUIAlignment.EDGE_LEFT, refSize.x / 10, MyGUI.GUIAlignment.CENTER, 0.0f, MyGUI.NO_LINE_BREAK);
-			int radioBack = gui.AddImage("Radio Back", radioBox, new Vector3(gui.Container(radioBox).GetSize().x, gui.Label(radioItem).GetSize().y * 1.4f, 1.0f), MyGUI.GUIImageType.MESH_SLICED, gui.GetUVPixel1(Game.GUI_UV_FIELD), 4);
+			int radioItem = gui.AddLabel("Radio "+i, MyGUI.ShortenString(itemList[i], 15), Game.FontSizer(0.0002f), TextAlignment.Left, TextAnchor.MiddleCenter, radioBox, MyGUI.GUIAlignment.Left, refSize.x / 10, MyGUI.GUIAlignment.Center, 0.0f, MyGUI.NO_LINE_BREAK);
+			int radioBack = gui.AddImage("Radio Back", radioBox, new Vector3(gui.Container(radioBox).GetSize().x, gui.Label(radioItem).GetSize().y * 1.4f, 1.0f), MyGUI.GUIImageType.NinePatch, gui.GetUVPixel1(Game.GUI_UV_FIELD), 4);
 			// The label keeps its x from the alignment inset of a tenth of the screen width and
 			// takes the y of its background.
 			gui.Label(radioItem).transform.position = new Vector3(gui.Label(radioItem).transform.position.x, gui.Image(radioBack).transform.position.y, gui.Label(radioItem).transform.position.z);
 
-			gui.AddImage("Divider Line", radioBox, new Vector3(gui.Container(radioBox).GetSize().x, gui.pixel1Dimension.y * 2.0f, 1.0f), MyGUI.GUIImageType.MESH, gui.GetUVPixel1(Game.GUI_UV_GREY_LINE), 4);
+			gui.AddImage("Divider Line", radioBox, new Vector3(gui.Container(radioBox).GetSize().x, gui.pixel1Dimension.y * 2.0f, 1.0f), MyGUI.GUIImageType.Quad, gui.GetUVPixel1(Game.GUI_UV_GREY_LINE), 4);
 
 			// The radio button's x is the centre plus half the width minus a sixth, that is a
 			// third of the width right of centre: with refSize.x 6, it sits 2 units right. Its z
 			// matches the label's.
-			int radioBtn = gui.AddRadioButton(""+i, radioBox, touchDelegateInfo, new Vector3(refSize.x * 0.1f, refSize.x * 0.1f, 1.0f), MyGUI.GUIImageType.MESH, new Vector3(gui.GetCenter().x + refSize.x / 2.0f - (refSize.x / 6.0f), gui.Image(radioBack).transform.position.y, gui.Label(radioItem).transform.position.z), gui.GetUVPixel1(Game.GUI_UV_RADIO_BUTTON_ON), gui.GetUVPixel1(Game.GUI_UV_RADIO_BUTTON_OFF), 1, 7);
+			int radioBtn = gui.AddRadioButton(""+i, radioBox, touchDelegateInfo, new Vector3(refSize.x * 0.1f, refSize.x * 0.1f, 1.0f), MyGUI.GUIImageType.Quad, new Vector3(gui.GetCenter().x + refSize.x / 2.0f - (refSize.x / 6.0f), gui.Image(radioBack).transform.position.y, gui.Label(radioItem).transform.position.z), gui.GetUVPixel1(Game.GUI_UV_RADIO_BUTTON_ON), gui.GetUVPixel1(Game.GUI_UV_RADIO_BUTTON_OFF), 1, 7);
 
 			activeRadioBox.AddRadioButton(i, radioBtn);
 		}
 
-		gui.AddImage("Divider Line", radioBox, new Vector3(gui.Container(radioBox).GetSize().x, gui.pixel1Dimension.y * 2.0f, 1.0f), MyGUI.GUIImageType.MESH, gui.GetUVPixel1(Game.GUI_UV_GREY_LINE), 4);
+		gui.AddImage("Divider Line", radioBox, new Vector3(gui.Container(radioBox).GetSize().x, gui.pixel1Dimension.y * 2.0f, 1.0f), MyGUI.GUIImageType.Quad, gui.GetUVPixel1(Game.GUI_UV_GREY_LINE), 4);
 
-		gui.AddImage("Box Footer", radioBox, new Vector3(gui.Container(radioBox).GetSize().x, gui.Label(radioBoxTitle).GetSize().y * 1.4f, 1.0f), MyGUI.GUIImageType.MESH_SLICED, gui.GetUVPixel1(Game.GUI_UV_RADIO_BOX_FOOTER), 4);
+		gui.AddImage("Box Footer", radioBox, new Vector3(gui.Container(radioBox).GetSize().x, gui.Label(radioBoxTitle).GetSize().y * 1.4f, 1.0f), MyGUI.GUIImageType.NinePatch, gui.GetUVPixel1(Game.GUI_UV_RADIO_BOX_FOOTER), 4);
 
 		// The preselection runs after the loop, because every index must already be registered
 		// with the radio box.
@@ -490,32 +490,32 @@ public class Preferences : MonoBehaviour {
 		Vector3 refSize = gui.GetSize();
 		
 		int textInputBox = gui.AddContainer("TextInput Box", dialogContainer, new Vector3(refSize.x * 0.85f, refSize.y * 0.75f, 1.0f), new Vector3(gui.GetCenter().x, gui.GetCenter().y + 0.3f, gui.Container(dialogContainer).GetZLevel()), false);
-		int textInputBoxTitle = gui.AddLabel("Title", title, Game.FontSizer(0.0001f), TextAlignment.Center, TextAnchor.MiddleCenter, textInputBox, MyGUI.GUIAlignment.CENTER, 0.0f, MyGUI.GUIAlignment.CENTER, 0.0f, MyGUI.NO_LINE_BREAK);
-		int boxHeader = gui.AddImage("Box Header", textInputBox, new Vector3(gui.Container(textInputBox).GetSize().x, gui.Label(textInputBoxTitle).GetSize().y * 1.4f, 1.0f), MyGUI.GUIImageType.MESH_SLICED, gui.GetUVPixel1(Game.GUI_UV_RADIO_BOX_HEADER), 4);
+		int textInputBoxTitle = gui.AddLabel("Title", title, Game.FontSizer(0.0001f), TextAlignment.Center, TextAnchor.MiddleCenter, textInputBox, MyGUI.GUIAlignment.Center, 0.0f, MyGUI.GUIAlignment.Center, 0.0f, MyGUI.NO_LINE_BREAK);
+		int boxHeader = gui.AddImage("Box Header", textInputBox, new Vector3(gui.Container(textInputBox).GetSize().x, gui.Label(textInputBoxTitle).GetSize().y * 1.4f, 1.0f), MyGUI.GUIImageType.NinePatch, gui.GetUVPixel1(Game.GUI_UV_RADIO_BOX_HEADER), 4);
 		gui.Label(textInputBoxTitle).transform.position = new Vector3(gui.GetCenter().x, gui.Image(boxHeader).transform.position.y, gui.Label(textInputBoxTitle).transform.position.z);
 
-		gui.AddImage("Divider Line", textInputBox, new Vector3(gui.Container(textInputBox).GetSize().x, gui.pixel1Dimension.y * 2.0f, 1.0f), MyGUI.GUIImageType.MESH, gui.GetUVPixel1(Game.GUI_UV_GREY_LINE), 4);
+		gui.AddImage("Divider Line", textInputBox, new Vector3(gui.Container(textInputBox).GetSize().x, gui.pixel1Dimension.y * 2.0f, 1.0f), MyGUI.GUIImageType.Quad, gui.GetUVPixel1(Game.GUI_UV_GREY_LINE), 4);
 
-		int textInputValue = gui.AddLabel("Value", value.ToString(), Game.FontSizer(0.0002f), TextAlignment.Left, TextAnchor.MiddleCenter, textInputBox, MyGUI.GUIAlignment.EDGE_LEFT, refSize.x / 10, MyGUI.GUIAlignment.CENTER, 0.0f, MyGUI.NO_LINE_BREAK);
-		int textInputBack = gui.AddImage("Value Back", textInputBox, new Vector3(gui.Container(textInputBox).GetSize().x, gui.Label(textInputValue).GetSize().y * 1.4f, 1.0f), MyGUI.GUIImageType.MESH_SLICED, gui.GetUVPixel1(Game.GUI_UV_TEXT_INPUT), 4);
+		int textInputValue = gui.AddLabel("Value", value.ToString(), Game.FontSizer(0.0002f), TextAlignment.Left, TextAnchor.MiddleCenter, textInputBox, MyGUI.GUIAlignment.Left, refSize.x / 10, MyGUI.GUIAlignment.Center, 0.0f, MyGUI.NO_LINE_BREAK);
+		int textInputBack = gui.AddImage("Value Back", textInputBox, new Vector3(gui.Container(textInputBox).GetSize().x, gui.Label(textInputValue).GetSize().y * 1.4f, 1.0f), MyGUI.GUIImageType.NinePatch, gui.GetUVPixel1(Game.GUI_UV_TEXT_INPUT), 4);
 		gui.Label(textInputValue).transform.position = new Vector3(gui.Label(textInputValue).transform.position.x, gui.Image(textInputBack).transform.position.y, gui.Label(textInputValue).transform.position.z);
 		
-		int textInputCursor = gui.AddImage("Cursor", textInputBox, new Vector3(gui.Container(textInputBox).GetSize().x / 10.0f, gui.Label(textInputValue).GetSize().y, 1), MyGUI.GUIImageType.MESH, new Vector3(gui.Label(textInputValue).transform.position.x, gui.Label(textInputValue).transform.position.y, gui.Label(textInputValue).transform.position.z - 1), gui.GetUVPixel1(Game.GUI_UV_TEXT_INPUT_CURSOR), 3);
+		int textInputCursor = gui.AddImage("Cursor", textInputBox, new Vector3(gui.Container(textInputBox).GetSize().x / 10.0f, gui.Label(textInputValue).GetSize().y, 1), MyGUI.GUIImageType.Quad, new Vector3(gui.Label(textInputValue).transform.position.x, gui.Label(textInputValue).transform.position.y, gui.Label(textInputValue).transform.position.z - 1), gui.GetUVPixel1(Game.GUI_UV_TEXT_INPUT_CURSOR), 3);
 		
 		gui.AttachTextInput(textInputValue, textInputCursor, textInputValueDelegate, 5);
 
-		gui.AddImage("Divider Line", textInputBox, new Vector3(gui.Container(textInputBox).GetSize().x, gui.pixel1Dimension.y * 2.0f, 1.0f), MyGUI.GUIImageType.MESH, gui.GetUVPixel1(Game.GUI_UV_GREY_LINE), 4);
+		gui.AddImage("Divider Line", textInputBox, new Vector3(gui.Container(textInputBox).GetSize().x, gui.pixel1Dimension.y * 2.0f, 1.0f), MyGUI.GUIImageType.Quad, gui.GetUVPixel1(Game.GUI_UV_GREY_LINE), 4);
 
-		gui.AddImage("Box Footer", textInputBox, new Vector3(gui.Container(textInputBox).GetSize().x, gui.Label(textInputBoxTitle).GetSize().y * 1.4f, 1.0f), MyGUI.GUIImageType.MESH_SLICED, gui.GetUVPixel1(Game.GUI_UV_RADIO_BOX_FOOTER), 4);
+		gui.AddImage("Box Footer", textInputBox, new Vector3(gui.Container(textInputBox).GetSize().x, gui.Label(textInputBoxTitle).GetSize().y * 1.4f, 1.0f), MyGUI.GUIImageType.NinePatch, gui.GetUVPixel1(Game.GUI_UV_RADIO_BOX_FOOTER), 4);
 
 	}
 	
 	/// <summary>
-	/// Only TOUCH events act. It closes whatever dialogContainer points to and returns mode to
+	/// Only TouchDown events act. It closes whatever dialogContainer points to and returns mode to
 	/// Ready only from OpenDropdown, Warning or Help; any other mode is left unchanged.
 	/// </summary>
 	private void CloseDialog(GUIEvent e){
-		if(e.type == MyGUI.GUIEventType.TOUCH){
+		if(e.type == MyGUI.GUIEventType.TouchDown){
 			gui.CloseDialog(dialogContainer);
 			if(mode == Mode.OpenDropdown || mode == Mode.Warning || mode == Mode.Help){
 				mode = Mode.Ready;
@@ -537,14 +537,14 @@ public class Preferences : MonoBehaviour {
 
 			state.SetPreferenceServerPort(serverPort);
 			gui.Label(textInputLabelServerPort).myText.text = t;
-			CloseDialog(new GUIEvent(MyGUI.GUIEventType.TOUCH));
+			CloseDialog(new GUIEvent(MyGUI.GUIEventType.TouchDown));
 
 
 		} else if(serverPort == state.GetPreferenceBroadcastPort()) {
 			
 			//PORT CONFLICT WARNING
 
-			CloseDialog(new GUIEvent(MyGUI.GUIEventType.TOUCH));
+			CloseDialog(new GUIEvent(MyGUI.GUIEventType.TouchDown));
 			// The input dialog closes first, which sets Ready, and then the warning opens and sets
 			// Warning. In the other order, CloseDialog would close the warning, because
 			// dialogContainer would already point to it.
@@ -565,14 +565,14 @@ public class Preferences : MonoBehaviour {
 
 			state.SetPreferenceBroadcastPort(broadcastPort);
 			gui.Label(textInputLabelBroadcastPort).myText.text = t;
-			CloseDialog(new GUIEvent(MyGUI.GUIEventType.TOUCH));
+			CloseDialog(new GUIEvent(MyGUI.GUIEventType.TouchDown));
 
 
 		} else if(broadcastPort == state.GetPreferenceServerPort()) {
 			
 			//PORT CONFLICT WARNING
 			
-			CloseDialog(new GUIEvent(MyGUI.GUIEventType.TOUCH));
+			CloseDialog(new GUIEvent(MyGUI.GUIEventType.TouchDown));
 			ToWarningDialog(state.GetDialog(13), state.GetDialog(30));
 			
 		}
@@ -691,7 +691,7 @@ public class Preferences : MonoBehaviour {
 	/// so both buttons and the rows ignore touches.
 	/// </summary>
 	public void ToMenu(GUIEvent e){
-		if(mode == Mode.Ready && e.type == MyGUI.GUIEventType.TOUCH){
+		if(mode == Mode.Ready && e.type == MyGUI.GUIEventType.TouchDown){
 			mode = Mode.OpenHelp;
 			e.guiObject.PlaySound();
 			MyGUI.PlayButtonInOutAnimation(e, new AnimationDelegate(ToMenuAnimationEvent));
@@ -708,7 +708,7 @@ public class Preferences : MonoBehaviour {
 	}
 
 	public void ToHelp(GUIEvent e){
-		if(mode == Mode.Ready && e.type == MyGUI.GUIEventType.TOUCH){
+		if(mode == Mode.Ready && e.type == MyGUI.GUIEventType.TouchDown){
 			mode = Mode.OpenHelp;
 			e.guiObject.PlaySound();
 			MyGUI.PlayButtonInOutAnimation(e, new AnimationDelegate(ToHelpAnimationEvent)); 
@@ -730,48 +730,48 @@ public class Preferences : MonoBehaviour {
 		// The box is 95% by 75% of the screen, centred 3/8 of the screen height above centre: with
 		// refSize.y 8, that is +3.
 		int dialogBox = gui.AddContainer("Dialog Box", dialogContainer, new Vector3(refSize.x * 0.95f, refSize.y * 0.75f, 1.0f), new Vector3(gui.GetCenter().x, gui.GetCenter().y + (refSize.y / 2.0f - refSize.y / 8.0f), gui.Container(dialogContainer).GetZLevel()), false);
-		int dialogBoxTitle = gui.AddLabel("Title", game.state.GetDialog(0), Game.FontSizer(0.00015f), TextAlignment.Center, TextAnchor.MiddleCenter, dialogBox, MyGUI.GUIAlignment.CENTER, 0.0f, MyGUI.GUIAlignment.CENTER, 0.0f, MyGUI.NO_LINE_BREAK);
+		int dialogBoxTitle = gui.AddLabel("Title", game.state.GetDialog(0), Game.FontSizer(0.00015f), TextAlignment.Center, TextAnchor.MiddleCenter, dialogBox, MyGUI.GUIAlignment.Center, 0.0f, MyGUI.GUIAlignment.Center, 0.0f, MyGUI.NO_LINE_BREAK);
 
 		// Explanations wrap at GetDialogLBWidth, and the captions below wrap at the separate
 		// GetDialogLBWidthLeft.
-		int paragraph4 = gui.AddLabel("Content Microphone Camera", game.state.GetDialog(66), Game.FontSizer(0.0001f), TextAlignment.Left, TextAnchor.MiddleLeft, dialogBox, MyGUI.GUIAlignment.CENTER, 0.0f, MyGUI.GUIAlignment.CENTER, 0.0f, game.GetDialogLBWidth());
-		int paragraph5 = gui.AddLabel("Content Ports", game.state.GetDialog(67), Game.FontSizer(0.0001f), TextAlignment.Left, TextAnchor.MiddleLeft, dialogBox, MyGUI.GUIAlignment.CENTER, 0.0f, MyGUI.GUIAlignment.CENTER, 0.0f, game.GetDialogLBWidth());
-		int paragraph6 = gui.AddLabel("Content Timeout", game.state.GetDialog(68), Game.FontSizer(0.0001f), TextAlignment.Left, TextAnchor.MiddleLeft, dialogBox, MyGUI.GUIAlignment.CENTER, 0.0f, MyGUI.GUIAlignment.CENTER, 0.0f, game.GetDialogLBWidth());
-		int paragraph7 = gui.AddLabel("Content Images Second", game.state.GetDialog(69), Game.FontSizer(0.0001f), TextAlignment.Left, TextAnchor.MiddleLeft, dialogBox, MyGUI.GUIAlignment.CENTER, 0.0f, MyGUI.GUIAlignment.CENTER, 0.0f, game.GetDialogLBWidth());
-		int paragraph8 = gui.AddLabel("Content Alert Sound", game.state.GetDialog(70), Game.FontSizer(0.0001f), TextAlignment.Left, TextAnchor.MiddleLeft, dialogBox, MyGUI.GUIAlignment.CENTER, 0.0f, MyGUI.GUIAlignment.CENTER, 0.0f, game.GetDialogLBWidth());
-		int paragraph9 = gui.AddLabel("Content Screen Saver", game.state.GetDialog(71), Game.FontSizer(0.0001f), TextAlignment.Left, TextAnchor.MiddleLeft, dialogBox, MyGUI.GUIAlignment.CENTER, 0.0f, MyGUI.GUIAlignment.CENTER, 0.0f, game.GetDialogLBWidth());
-		int paragraph10 = gui.AddLabel("Content Mirror Camera", game.state.GetDialog(72), Game.FontSizer(0.0001f), TextAlignment.Left, TextAnchor.MiddleLeft, dialogBox, MyGUI.GUIAlignment.CENTER, 0.0f, MyGUI.GUIAlignment.CENTER, 0.0f, game.GetDialogLBWidth());
+		int paragraph4 = gui.AddLabel("Content Microphone Camera", game.state.GetDialog(66), Game.FontSizer(0.0001f), TextAlignment.Left, TextAnchor.MiddleLeft, dialogBox, MyGUI.GUIAlignment.Center, 0.0f, MyGUI.GUIAlignment.Center, 0.0f, game.GetDialogLBWidth());
+		int paragraph5 = gui.AddLabel("Content Ports", game.state.GetDialog(67), Game.FontSizer(0.0001f), TextAlignment.Left, TextAnchor.MiddleLeft, dialogBox, MyGUI.GUIAlignment.Center, 0.0f, MyGUI.GUIAlignment.Center, 0.0f, game.GetDialogLBWidth());
+		int paragraph6 = gui.AddLabel("Content Timeout", game.state.GetDialog(68), Game.FontSizer(0.0001f), TextAlignment.Left, TextAnchor.MiddleLeft, dialogBox, MyGUI.GUIAlignment.Center, 0.0f, MyGUI.GUIAlignment.Center, 0.0f, game.GetDialogLBWidth());
+		int paragraph7 = gui.AddLabel("Content Images Second", game.state.GetDialog(69), Game.FontSizer(0.0001f), TextAlignment.Left, TextAnchor.MiddleLeft, dialogBox, MyGUI.GUIAlignment.Center, 0.0f, MyGUI.GUIAlignment.Center, 0.0f, game.GetDialogLBWidth());
+		int paragraph8 = gui.AddLabel("Content Alert Sound", game.state.GetDialog(70), Game.FontSizer(0.0001f), TextAlignment.Left, TextAnchor.MiddleLeft, dialogBox, MyGUI.GUIAlignment.Center, 0.0f, MyGUI.GUIAlignment.Center, 0.0f, game.GetDialogLBWidth());
+		int paragraph9 = gui.AddLabel("Content Screen Saver", game.state.GetDialog(71), Game.FontSizer(0.0001f), TextAlignment.Left, TextAnchor.MiddleLeft, dialogBox, MyGUI.GUIAlignment.Center, 0.0f, MyGUI.GUIAlignment.Center, 0.0f, game.GetDialogLBWidth());
+		int paragraph10 = gui.AddLabel("Content Mirror Camera", game.state.GetDialog(72), Game.FontSizer(0.0001f), TextAlignment.Left, TextAnchor.MiddleLeft, dialogBox, MyGUI.GUIAlignment.Center, 0.0f, MyGUI.GUIAlignment.Center, 0.0f, game.GetDialogLBWidth());
 
 		// The first two captions join two settings each with a line break, matching paragraphs
 		// that cover the device pair and the port pair.
-		int paragraph11 = gui.AddLabel("Paragraph Microphone Camera", state.GetDialog(17)+",\n"+state.GetDialog(18), Game.FontSizer(0.0001f), TextAlignment.Left, TextAnchor.MiddleLeft, dialogBox, MyGUI.GUIAlignment.CENTER, 0.0f, MyGUI.GUIAlignment.CENTER, 0.0f, game.GetDialogLBWidthLeft());
-		int paragraph12 = gui.AddLabel("Paragraph Ports", state.GetDialog(19)+",\n"+state.GetDialog(20), Game.FontSizer(0.0001f), TextAlignment.Left, TextAnchor.MiddleLeft, dialogBox, MyGUI.GUIAlignment.CENTER, 0.0f, MyGUI.GUIAlignment.CENTER, 0.0f, game.GetDialogLBWidthLeft());
-		int paragraph13 = gui.AddLabel("Paragraph Timeout", state.GetDialog(21), Game.FontSizer(0.0001f), TextAlignment.Left, TextAnchor.MiddleLeft, dialogBox, MyGUI.GUIAlignment.CENTER, 0.0f, MyGUI.GUIAlignment.CENTER, 0.0f, game.GetDialogLBWidthLeft());
-		int paragraph14 = gui.AddLabel("Paragraph Images Second", state.GetDialog(22), Game.FontSizer(0.0001f), TextAlignment.Left, TextAnchor.MiddleLeft, dialogBox, MyGUI.GUIAlignment.CENTER, 0.0f, MyGUI.GUIAlignment.CENTER, 0.0f, game.GetDialogLBWidthLeft());
-		int paragraph15 = gui.AddLabel("Paragraph Alert Sound", state.GetDialog(43), Game.FontSizer(0.0001f), TextAlignment.Left, TextAnchor.MiddleLeft, dialogBox, MyGUI.GUIAlignment.CENTER, 0.0f, MyGUI.GUIAlignment.CENTER, 0.0f, game.GetDialogLBWidthLeft());
-		int paragraph16 = gui.AddLabel("Paragraph Screen Saver", state.GetDialog(53), Game.FontSizer(0.0001f), TextAlignment.Left, TextAnchor.MiddleLeft, dialogBox, MyGUI.GUIAlignment.CENTER, 0.0f, MyGUI.GUIAlignment.CENTER, 0.0f, game.GetDialogLBWidthLeft());
-		int paragraph17 = gui.AddLabel("Paragraph Mirror Camera", state.GetDialog(52), Game.FontSizer(0.0001f), TextAlignment.Left, TextAnchor.MiddleLeft, dialogBox, MyGUI.GUIAlignment.CENTER, 0.0f, MyGUI.GUIAlignment.CENTER, 0.0f, game.GetDialogLBWidthLeft());
+		int paragraph11 = gui.AddLabel("Paragraph Microphone Camera", state.GetDialog(17)+",\n"+state.GetDialog(18), Game.FontSizer(0.0001f), TextAlignment.Left, TextAnchor.MiddleLeft, dialogBox, MyGUI.GUIAlignment.Center, 0.0f, MyGUI.GUIAlignment.Center, 0.0f, game.GetDialogLBWidthLeft());
+		int paragraph12 = gui.AddLabel("Paragraph Ports", state.GetDialog(19)+",\n"+state.GetDialog(20), Game.FontSizer(0.0001f), TextAlignment.Left, TextAnchor.MiddleLeft, dialogBox, MyGUI.GUIAlignment.Center, 0.0f, MyGUI.GUIAlignment.Center, 0.0f, game.GetDialogLBWidthLeft());
+		int paragraph13 = gui.AddLabel("Paragraph Timeout", state.GetDialog(21), Game.FontSizer(0.0001f), TextAlignment.Left, TextAnchor.MiddleLeft, dialogBox, MyGUI.GUIAlignment.Center, 0.0f, MyGUI.GUIAlignment.Center, 0.0f, game.GetDialogLBWidthLeft());
+		int paragraph14 = gui.AddLabel("Paragraph Images Second", state.GetDialog(22), Game.FontSizer(0.0001f), TextAlignment.Left, TextAnchor.MiddleLeft, dialogBox, MyGUI.GUIAlignment.Center, 0.0f, MyGUI.GUIAlignment.Center, 0.0f, game.GetDialogLBWidthLeft());
+		int paragraph15 = gui.AddLabel("Paragraph Alert Sound", state.GetDialog(43), Game.FontSizer(0.0001f), TextAlignment.Left, TextAnchor.MiddleLeft, dialogBox, MyGUI.GUIAlignment.Center, 0.0f, MyGUI.GUIAlignment.Center, 0.0f, game.GetDialogLBWidthLeft());
+		int paragraph16 = gui.AddLabel("Paragraph Screen Saver", state.GetDialog(53), Game.FontSizer(0.0001f), TextAlignment.Left, TextAnchor.MiddleLeft, dialogBox, MyGUI.GUIAlignment.Center, 0.0f, MyGUI.GUIAlignment.Center, 0.0f, game.GetDialogLBWidthLeft());
+		int paragraph17 = gui.AddLabel("Paragraph Mirror Camera", state.GetDialog(52), Game.FontSizer(0.0001f), TextAlignment.Left, TextAnchor.MiddleLeft, dialogBox, MyGUI.GUIAlignment.Center, 0.0f, MyGUI.GUIAlignment.Center, 0.0f, game.GetDialogLBWidthLeft());
 
 		// Each field is 1.1 times the height of its right-column paragraph, so a row grows with
 		// the longer explanation text. A left caption taller than its paragraph is not accounted
 		// for.
-		int boxHeader = gui.AddImage("Box Header", dialogBox, new Vector3(gui.Container(dialogBox).GetSize().x, gui.Label(dialogBoxTitle).GetSize().y * 1.4f, 1.0f), MyGUI.GUIImageType.MESH_SLICED, gui.GetUVPixel1(Game.GUI_UV_RADIO_BOX_HEADER), 4);
-		gui.AddImage("Divider Line", dialogBox, new Vector3(gui.Container(dialogBox).GetSize().x, gui.pixel1Dimension.y * 2.0f, 1.0f), MyGUI.GUIImageType.MESH, gui.GetUVPixel1(Game.GUI_UV_GREY_LINE), 4);
-		int paragraphFieldPixels0 = gui.AddImage("Box Back 0", dialogBox, new Vector3(gui.Container(dialogBox).GetSize().x, gui.Label(paragraph4).GetSize().y*1.1f, 1.0f), MyGUI.GUIImageType.MESH_SLICED, gui.GetUVPixel1(Game.GUI_UV_FIELD), 4);
-		gui.AddImage("Divider Line", dialogBox, new Vector3(gui.Container(dialogBox).GetSize().x, gui.pixel1Dimension.y * 2.0f, 1.0f), MyGUI.GUIImageType.MESH, gui.GetUVPixel1(Game.GUI_UV_GREY_LINE), 4);
-		int paragraphFieldPixels1 = gui.AddImage("Box Back 1", dialogBox, new Vector3(gui.Container(dialogBox).GetSize().x, gui.Label(paragraph5).GetSize().y*1.1f, 1.0f), MyGUI.GUIImageType.MESH_SLICED, gui.GetUVPixel1(Game.GUI_UV_FIELD), 4);
-		gui.AddImage("Divider Line", dialogBox, new Vector3(gui.Container(dialogBox).GetSize().x, gui.pixel1Dimension.y * 2.0f, 1.0f), MyGUI.GUIImageType.MESH, gui.GetUVPixel1(Game.GUI_UV_GREY_LINE), 4);
-		int paragraphFieldPixels2 = gui.AddImage("Box Back 2", dialogBox, new Vector3(gui.Container(dialogBox).GetSize().x, gui.Label(paragraph6).GetSize().y*1.1f, 1.0f), MyGUI.GUIImageType.MESH_SLICED, gui.GetUVPixel1(Game.GUI_UV_FIELD), 4);
-		gui.AddImage("Divider Line", dialogBox, new Vector3(gui.Container(dialogBox).GetSize().x, gui.pixel1Dimension.y * 2.0f, 1.0f), MyGUI.GUIImageType.MESH, gui.GetUVPixel1(Game.GUI_UV_GREY_LINE), 4);
-		int paragraphFieldPixels3 = gui.AddImage("Box Back 3", dialogBox, new Vector3(gui.Container(dialogBox).GetSize().x, gui.Label(paragraph7).GetSize().y*1.1f, 1.0f), MyGUI.GUIImageType.MESH_SLICED, gui.GetUVPixel1(Game.GUI_UV_FIELD), 4);
-		gui.AddImage("Divider Line", dialogBox, new Vector3(gui.Container(dialogBox).GetSize().x, gui.pixel1Dimension.y * 2.0f, 1.0f), MyGUI.GUIImageType.MESH, gui.GetUVPixel1(Game.GUI_UV_GREY_LINE), 4);
-		int paragraphFieldPixels4 = gui.AddImage("Box Back 4", dialogBox, new Vector3(gui.Container(dialogBox).GetSize().x, gui.Label(paragraph8).GetSize().y*1.1f, 1.0f), MyGUI.GUIImageType.MESH_SLICED, gui.GetUVPixel1(Game.GUI_UV_FIELD), 4);
-		gui.AddImage("Divider Line", dialogBox, new Vector3(gui.Container(dialogBox).GetSize().x, gui.pixel1Dimension.y * 2.0f, 1.0f), MyGUI.GUIImageType.MESH, gui.GetUVPixel1(Game.GUI_UV_GREY_LINE), 4);
-		int paragraphFieldPixels5 = gui.AddImage("Box Back 5", dialogBox, new Vector3(gui.Container(dialogBox).GetSize().x, gui.Label(paragraph9).GetSize().y*1.1f, 1.0f), MyGUI.GUIImageType.MESH_SLICED, gui.GetUVPixel1(Game.GUI_UV_FIELD), 4);
-		gui.AddImage("Divider Line", dialogBox, new Vector3(gui.Container(dialogBox).GetSize().x, gui.pixel1Dimension.y * 2.0f, 1.0f), MyGUI.GUIImageType.MESH, gui.GetUVPixel1(Game.GUI_UV_GREY_LINE), 4);
-		int paragraphFieldPixels6 = gui.AddImage("Box Back 6", dialogBox, new Vector3(gui.Container(dialogBox).GetSize().x, gui.Label(paragraph10).GetSize().y*1.1f, 1.0f), MyGUI.GUIImageType.MESH_SLICED, gui.GetUVPixel1(Game.GUI_UV_FIELD), 4);
-		gui.AddImage("Divider Line", dialogBox, new Vector3(gui.Container(dialogBox).GetSize().x, gui.pixel1Dimension.y * 2.0f, 1.0f), MyGUI.GUIImageType.MESH, gui.GetUVPixel1(Game.GUI_UV_GREY_LINE), 4);
-		gui.AddImage("Box Footer", dialogBox, new Vector3(gui.Container(dialogBox).GetSize().x, gui.Label(dialogBoxTitle).GetSize().y * 1.4f, 1.0f), MyGUI.GUIImageType.MESH_SLICED, gui.GetUVPixel1(Game.GUI_UV_RADIO_BOX_FOOTER), 4);
+		int boxHeader = gui.AddImage("Box Header", dialogBox, new Vector3(gui.Container(dialogBox).GetSize().x, gui.Label(dialogBoxTitle).GetSize().y * 1.4f, 1.0f), MyGUI.GUIImageType.NinePatch, gui.GetUVPixel1(Game.GUI_UV_RADIO_BOX_HEADER), 4);
+		gui.AddImage("Divider Line", dialogBox, new Vector3(gui.Container(dialogBox).GetSize().x, gui.pixel1Dimension.y * 2.0f, 1.0f), MyGUI.GUIImageType.Quad, gui.GetUVPixel1(Game.GUI_UV_GREY_LINE), 4);
+		int paragraphFieldPixels0 = gui.AddImage("Box Back 0", dialogBox, new Vector3(gui.Container(dialogBox).GetSize().x, gui.Label(paragraph4).GetSize().y*1.1f, 1.0f), MyGUI.GUIImageType.NinePatch, gui.GetUVPixel1(Game.GUI_UV_FIELD), 4);
+		gui.AddImage("Divider Line", dialogBox, new Vector3(gui.Container(dialogBox).GetSize().x, gui.pixel1Dimension.y * 2.0f, 1.0f), MyGUI.GUIImageType.Quad, gui.GetUVPixel1(Game.GUI_UV_GREY_LINE), 4);
+		int paragraphFieldPixels1 = gui.AddImage("Box Back 1", dialogBox, new Vector3(gui.Container(dialogBox).GetSize().x, gui.Label(paragraph5).GetSize().y*1.1f, 1.0f), MyGUI.GUIImageType.NinePatch, gui.GetUVPixel1(Game.GUI_UV_FIELD), 4);
+		gui.AddImage("Divider Line", dialogBox, new Vector3(gui.Container(dialogBox).GetSize().x, gui.pixel1Dimension.y * 2.0f, 1.0f), MyGUI.GUIImageType.Quad, gui.GetUVPixel1(Game.GUI_UV_GREY_LINE), 4);
+		int paragraphFieldPixels2 = gui.AddImage("Box Back 2", dialogBox, new Vector3(gui.Container(dialogBox).GetSize().x, gui.Label(paragraph6).GetSize().y*1.1f, 1.0f), MyGUI.GUIImageType.NinePatch, gui.GetUVPixel1(Game.GUI_UV_FIELD), 4);
+		gui.AddImage("Divider Line", dialogBox, new Vector3(gui.Container(dialogBox).GetSize().x, gui.pixel1Dimension.y * 2.0f, 1.0f), MyGUI.GUIImageType.Quad, gui.GetUVPixel1(Game.GUI_UV_GREY_LINE), 4);
+		int paragraphFieldPixels3 = gui.AddImage("Box Back 3", dialogBox, new Vector3(gui.Container(dialogBox).GetSize().x, gui.Label(paragraph7).GetSize().y*1.1f, 1.0f), MyGUI.GUIImageType.NinePatch, gui.GetUVPixel1(Game.GUI_UV_FIELD), 4);
+		gui.AddImage("Divider Line", dialogBox, new Vector3(gui.Container(dialogBox).GetSize().x, gui.pixel1Dimension.y * 2.0f, 1.0f), MyGUI.GUIImageType.Quad, gui.GetUVPixel1(Game.GUI_UV_GREY_LINE), 4);
+		int paragraphFieldPixels4 = gui.AddImage("Box Back 4", dialogBox, new Vector3(gui.Container(dialogBox).GetSize().x, gui.Label(paragraph8).GetSize().y*1.1f, 1.0f), MyGUI.GUIImageType.NinePatch, gui.GetUVPixel1(Game.GUI_UV_FIELD), 4);
+		gui.AddImage("Divider Line", dialogBox, new Vector3(gui.Container(dialogBox).GetSize().x, gui.pixel1Dimension.y * 2.0f, 1.0f), MyGUI.GUIImageType.Quad, gui.GetUVPixel1(Game.GUI_UV_GREY_LINE), 4);
+		int paragraphFieldPixels5 = gui.AddImage("Box Back 5", dialogBox, new Vector3(gui.Container(dialogBox).GetSize().x, gui.Label(paragraph9).GetSize().y*1.1f, 1.0f), MyGUI.GUIImageType.NinePatch, gui.GetUVPixel1(Game.GUI_UV_FIELD), 4);
+		gui.AddImage("Divider Line", dialogBox, new Vector3(gui.Container(dialogBox).GetSize().x, gui.pixel1Dimension.y * 2.0f, 1.0f), MyGUI.GUIImageType.Quad, gui.GetUVPixel1(Game.GUI_UV_GREY_LINE), 4);
+		int paragraphFieldPixels6 = gui.AddImage("Box Back 6", dialogBox, new Vector3(gui.Container(dialogBox).GetSize().x, gui.Label(paragraph10).GetSize().y*1.1f, 1.0f), MyGUI.GUIImageType.NinePatch, gui.GetUVPixel1(Game.GUI_UV_FIELD), 4);
+		gui.AddImage("Divider Line", dialogBox, new Vector3(gui.Container(dialogBox).GetSize().x, gui.pixel1Dimension.y * 2.0f, 1.0f), MyGUI.GUIImageType.Quad, gui.GetUVPixel1(Game.GUI_UV_GREY_LINE), 4);
+		gui.AddImage("Box Footer", dialogBox, new Vector3(gui.Container(dialogBox).GetSize().x, gui.Label(dialogBoxTitle).GetSize().y * 1.4f, 1.0f), MyGUI.GUIImageType.NinePatch, gui.GetUVPixel1(Game.GUI_UV_RADIO_BOX_FOOTER), 4);
 		
 		// The z level is raised after the images, so nothing created afterwards in this box shares
 		// their level.
@@ -817,18 +817,18 @@ public class Preferences : MonoBehaviour {
 		
 		// Same size and position as the help box, centred 3/8 of the screen height above centre.
 		int dialogBox = gui.AddContainer("Dialog Box", dialogContainer, new Vector3(refSize.x * 0.95f, refSize.y * 0.75f, 1.0f), new Vector3(gui.GetCenter().x, gui.GetCenter().y + (refSize.y / 2.0f - refSize.y / 8.0f), gui.Container(dialogContainer).GetZLevel()), false);
-		int dialogBoxTitle = gui.AddLabel("Title", headline, Game.FontSizer(0.00015f), TextAlignment.Center, TextAnchor.MiddleCenter, dialogBox, MyGUI.GUIAlignment.CENTER, 0.0f, MyGUI.GUIAlignment.CENTER, 0.0f, MyGUI.NO_LINE_BREAK);
+		int dialogBoxTitle = gui.AddLabel("Title", headline, Game.FontSizer(0.00015f), TextAlignment.Center, TextAnchor.MiddleCenter, dialogBox, MyGUI.GUIAlignment.Center, 0.0f, MyGUI.GUIAlignment.Center, 0.0f, MyGUI.NO_LINE_BREAK);
 
 
-		int first = gui.AddLabel("Content", message, Game.FontSizer(0.0001f), TextAlignment.Left, TextAnchor.MiddleLeft, dialogBox, MyGUI.GUIAlignment.CENTER, 0.0f, MyGUI.GUIAlignment.CENTER, 0.0f, game.GetDialogLBWidth());
+		int first = gui.AddLabel("Content", message, Game.FontSizer(0.0001f), TextAlignment.Left, TextAnchor.MiddleLeft, dialogBox, MyGUI.GUIAlignment.Center, 0.0f, MyGUI.GUIAlignment.Center, 0.0f, game.GetDialogLBWidth());
 
-		int boxHeader = gui.AddImage("Box Header", dialogBox, new Vector3(gui.Container(dialogBox).GetSize().x, gui.Label(dialogBoxTitle).GetSize().y * 1.4f, 1.0f), MyGUI.GUIImageType.MESH_SLICED, gui.GetUVPixel1(Game.GUI_UV_RADIO_BOX_HEADER), 4);
-		gui.AddImage("Divider Line", dialogBox, new Vector3(gui.Container(dialogBox).GetSize().x, gui.pixel1Dimension.y * 2.0f, 1.0f), MyGUI.GUIImageType.MESH, gui.GetUVPixel1(Game.GUI_UV_GREY_LINE), 4);
+		int boxHeader = gui.AddImage("Box Header", dialogBox, new Vector3(gui.Container(dialogBox).GetSize().x, gui.Label(dialogBoxTitle).GetSize().y * 1.4f, 1.0f), MyGUI.GUIImageType.NinePatch, gui.GetUVPixel1(Game.GUI_UV_RADIO_BOX_HEADER), 4);
+		gui.AddImage("Divider Line", dialogBox, new Vector3(gui.Container(dialogBox).GetSize().x, gui.pixel1Dimension.y * 2.0f, 1.0f), MyGUI.GUIImageType.Quad, gui.GetUVPixel1(Game.GUI_UV_GREY_LINE), 4);
 		// The content field is 1.1 times the message height, so longer messages produce a taller
 		// field.
-		int firstFieldPixels = gui.AddImage("Box Field Content", dialogBox, new Vector3(gui.Container(dialogBox).GetSize().x, gui.Label(first).GetSize().y*1.1f, 1.0f), MyGUI.GUIImageType.MESH_SLICED, gui.GetUVPixel1(Game.GUI_UV_FIELD), 4);
-		gui.AddImage("Divider Line", dialogBox, new Vector3(gui.Container(dialogBox).GetSize().x, gui.pixel1Dimension.y * 2.0f, 1.0f), MyGUI.GUIImageType.MESH, gui.GetUVPixel1(Game.GUI_UV_GREY_LINE), 4);
-		gui.AddImage("Box Footer", dialogBox, new Vector3(gui.Container(dialogBox).GetSize().x, gui.Label(dialogBoxTitle).GetSize().y * 1.4f, 1.0f), MyGUI.GUIImageType.MESH_SLICED, gui.GetUVPixel1(Game.GUI_UV_RADIO_BOX_FOOTER), 4);
+		int firstFieldPixels = gui.AddImage("Box Field Content", dialogBox, new Vector3(gui.Container(dialogBox).GetSize().x, gui.Label(first).GetSize().y*1.1f, 1.0f), MyGUI.GUIImageType.NinePatch, gui.GetUVPixel1(Game.GUI_UV_FIELD), 4);
+		gui.AddImage("Divider Line", dialogBox, new Vector3(gui.Container(dialogBox).GetSize().x, gui.pixel1Dimension.y * 2.0f, 1.0f), MyGUI.GUIImageType.Quad, gui.GetUVPixel1(Game.GUI_UV_GREY_LINE), 4);
+		gui.AddImage("Box Footer", dialogBox, new Vector3(gui.Container(dialogBox).GetSize().x, gui.Label(dialogBoxTitle).GetSize().y * 1.4f, 1.0f), MyGUI.GUIImageType.NinePatch, gui.GetUVPixel1(Game.GUI_UV_RADIO_BOX_FOOTER), 4);
 		
 		gui.Container(dialogBox).AddZLevel();
 		
@@ -836,7 +836,7 @@ public class Preferences : MonoBehaviour {
 		// The icon is centred a third of the box width left of centre, and its size is a quarter
 		// of the screen width: with a box 5.7 wide, it sits at -1.9.
 		float paragraphPosition = pos.x - gui.Container(dialogBox).GetSize().x / 3.0f;
-		gui.AddImage("Icon", dialogBox, new Vector3(refSize.x / 4.0f, refSize.x / 4.0f, 1.0f), MyGUI.GUIImageType.MESH, new Vector3(paragraphPosition, gui.Image(firstFieldPixels).transform.position.y, gui.Container(dialogBox).GetZLevel()), gui.GetUVPixel1(Game.GUI_UV_WARNING_SIGN), 3);
+		gui.AddImage("Icon", dialogBox, new Vector3(refSize.x / 4.0f, refSize.x / 4.0f, 1.0f), MyGUI.GUIImageType.Quad, new Vector3(paragraphPosition, gui.Image(firstFieldPixels).transform.position.y, gui.Container(dialogBox).GetZLevel()), gui.GetUVPixel1(Game.GUI_UV_WARNING_SIGN), 3);
 		
 		// The message starts a sixth of the box width left of centre, which is -0.95 for the same
 		// 5.7-wide box, to the right of the icon.
@@ -848,14 +848,14 @@ public class Preferences : MonoBehaviour {
 
 	/// <summary>
 	/// A touch on the list while Ready switches to ScrollableContainer, so row buttons ignore
-	/// touches during a drag. The matching RELEASE restores Ready, and a RELEASE in any other mode
+	/// touches during a drag. The matching TouchUp restores Ready, and a TouchUp in any other mode
 	/// changes nothing.
 	/// </summary>
 	public void ScrollableContainerDelegate(GUIEvent e){
-		if(mode == Mode.Ready && e.type == MyGUI.GUIEventType.TOUCH){
+		if(mode == Mode.Ready && e.type == MyGUI.GUIEventType.TouchDown){
 			mode = Mode.ScrollableContainer;
 		}
-		if(mode == Mode.ScrollableContainer && e.type == MyGUI.GUIEventType.RELEASE){
+		if(mode == Mode.ScrollableContainer && e.type == MyGUI.GUIEventType.TouchUp){
 			mode = Mode.Ready;
 		}
 	}

@@ -8,9 +8,9 @@ public class RasteredLever{
 
 	public int pos;
 	private mygui.ImageButton imageButton;
-	private DelegateInt valueDelegate;
+	private mygui.TouchDelegateInt valueDelegate;
 
-	public RasteredLever(mygui.ImageButton imageButton_, DelegateInt valueDelegate_)
+	public RasteredLever(mygui.ImageButton imageButton_, mygui.TouchDelegateInt valueDelegate_)
 	{
 		imageButton = imageButton_;
 		valueDelegate = valueDelegate_;

@@ -10,6 +10,34 @@ using UnityEngine;
 
 public class State : MonoBehaviour
 {
+	/// <summary>
+	/// Indices into game.audioClips for the sounds AudioManager plays: 1 when playback starts, 2
+	/// when it stops, and 7 for a knob step, the same click the buttons pass as Game.SOUND_GROUP_ALL.
+	/// </summary>
+	public enum SoundIndex
+	{
+		startrecord = 1,
+		stoprecord = 2,
+		click = 7
+	}
+
+	/// <summary>
+	/// Dialog indices for the talk-to-baby warning; no other text uses them.
+	/// </summary>
+	public enum DialogMessage
+	{
+		RecordingTooShort = 36,
+		RecordingTooShortText = 37
+	}
+
+	/// <summary>
+	/// The fifth transmit-time option, which sends sound all the time.
+	/// </summary>
+	public enum TransmitTime
+	{
+		InstantSound = 4
+	}
+
 	public bool isSoundOn = true;
 	public bool isMusicOn = true;
 	public int startupCounter = 0;

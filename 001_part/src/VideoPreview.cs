@@ -267,7 +267,7 @@ public class VideoPreview : MonoBehaviour {
 	/// already matches.
 	/// </summary>
 	public void EndZoom(mygui.GUIEvent e) {
-		if(e.type == mygui.MyGUI.GUIEventType.BUTTON_DOWN) {
+		if(e.type == mygui.MyGUI.GUIEventType.TouchDown) {
 			mode = VideoPreview.VideoPreviewModes.Resting;	
 			Scale();
 			transform.position = new Vector3(transform.position.x, transform.position.y, zLevelNormal);
@@ -341,7 +341,7 @@ public class VideoPreview : MonoBehaviour {
 	}
 	
 	public void Select(mygui.GUIEvent e) {
-		if(e.type == mygui.MyGUI.GUIEventType.BUTTON_DOWN){
+		if(e.type == mygui.MyGUI.GUIEventType.TouchDown){
 			// A second finger while a turn is held starts a pinch zoom; any other press starts a
 			// new turn.
 			if(mode == VideoPreview.VideoPreviewModes.Selected && e.fingerID != finger) {
@@ -355,7 +355,7 @@ public class VideoPreview : MonoBehaviour {
 				finger = e.fingerID;
 				Reset();
 				mode = VideoPreview.VideoPreviewModes.Selected;
-				monitor.ActivateTransmission(new mygui.GUIEvent(mygui.MyGUI.GUIEventType.BUTTON_DOWN));
+				monitor.ActivateTransmission(new mygui.GUIEvent(mygui.MyGUI.GUIEventType.TouchDown));
 				moveStart = game.gameInput.touchPosition[finger];
 				Vector3 fingerPos = game.gameInput.hit.point;
 				// Quadrant comes from the hit point: the left or right half of world x = 0, and
@@ -376,7 +376,7 @@ public class VideoPreview : MonoBehaviour {
 	/// Mouse drag of the zoom button; the same finger field tracks it in LateUpdate.
 	/// </summary>
 	public void DesktopZoom(mygui.GUIEvent e) {
-		if(e.type == mygui.MyGUI.GUIEventType.BUTTON_DOWN){
+		if(e.type == mygui.MyGUI.GUIEventType.TouchDown){
 			transform.position = new Vector3(transform.position.x, transform.position.y, zLevelZoom);
 			monitor.activateTransmissionButton.transform.position = new Vector3(transform.position.x, transform.position.y, zLevelZoom - .5F);
 			mode = VideoPreview.VideoPreviewModes.DesktopZoom;

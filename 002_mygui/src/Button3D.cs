@@ -8,7 +8,7 @@ using UnityEngine;
 
 namespace mygui
 {
-	public class Button3D : MonoBehaviour {
+	public class Button3D : MonoBehaviour, Focussable {
 		
 		public int id = -1;
 

@@ -839,7 +839,7 @@ namespace mygui {
 				// Add the animation clip to the game object's animation component
 				a.AddClip(clip, "ButtonOut");
 	
-				gA.AddEvent(GUIAnimationEventType.Event0, d);
+				gA.AddEvent(GUIAnimationEventType.Event1, d);
 			}
 			
 			e.gameObject.animation.Play ("ButtonOut");

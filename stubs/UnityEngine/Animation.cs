@@ -1,0 +1,178 @@
+// Stand-in for the engine: legacy Animation with clips of Transform curves and AnimationEvents, advanced once per frame.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine {
+	public enum AnimationCullingType { AlwaysAnimate, BasedOnRenderers, BasedOnClipBounds, BasedOnUserBounds }
+	public enum WrapMode { Default = 0, Once = 1, Clamp = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
+	public enum PlayMode { StopSameLayer = 0, StopAll = 4 }
+
+	public struct Keyframe {
+		public float time, value, inTangent, outTangent;
+		public Keyframe(float time, float value) { this.time = time; this.value = value; inTangent = 0; outTangent = 0; }
+	}
+
+	// Evaluated linearly between keys, held constant outside them.
+	public class AnimationCurve {
+		List<Keyframe> list = new List<Keyframe>();
+		public AnimationCurve() { }
+		public AnimationCurve(params Keyframe[] keys) { foreach (var k in keys) AddKey(k); }
+		public Keyframe[] keys { get { return list.ToArray(); } set { list.Clear(); foreach (var k in value) AddKey(k); } }
+		public int length { get { return list.Count; } }
+		public int AddKey(float time, float value) { return AddKey(new Keyframe(time, value)); }
+		public int AddKey(Keyframe key) {
+			int i = 0;
+			while (i < list.Count && list[i].time < key.time) i++;
+			if (i < list.Count && list[i].time == key.time) return -1;
+			list.Insert(i, key);
+			return i;
+		}
+		public float Evaluate(float time) {
+			if (list.Count == 0) return 0;
+			if (time <= list[0].time) return list[0].value;
+			for (int i = 1; i < list.Count; i++)
+				if (time <= list[i].time) {
+					var a = list[i - 1]; var b = list[i];
+					return a.value + (b.value - a.value) * (time - a.time) / (b.time - a.time);
+				}
+			return list[list.Count - 1].value;
+		}
+	}
+
+	public sealed class AnimationEvent {
+		public float time;
+		public string functionName;
+		public string stringParameter;
+		public float floatParameter;
+		public int intParameter;
+		public Object objectReferenceParameter;
+		public AnimationState animationState;
+	}
+
+	public sealed class AnimationClip : Object {
+		internal List<KeyValuePair<string, AnimationCurve>> curves = new List<KeyValuePair<string, AnimationCurve>>();
+		internal List<AnimationEvent> events = new List<AnimationEvent>();
+		public WrapMode wrapMode;
+
+		// Curves on the object's own Transform (relativePath ""): localScale.x/y/z and localPosition.x/y/z.
+		public void SetCurve(string relativePath, Type type, string propertyName, AnimationCurve curve) {
+			curves.RemoveAll(c => c.Key == propertyName);
+			if (curve != null) curves.Add(new KeyValuePair<string, AnimationCurve>(propertyName.Replace("m_LocalScale", "localScale").Replace("m_LocalPosition", "localPosition"), curve));
+		}
+		public void AddEvent(AnimationEvent evt) { events.Add(evt); }
+		public float length {
+			get {
+				float l = 0;
+				foreach (var c in curves) { var k = c.Value.keys; if (k.Length > 0) l = Math.Max(l, k[k.Length - 1].time); }
+				foreach (var e in events) l = Math.Max(l, e.time);
+				return l;
+			}
+		}
+	}
+
+	public sealed class AnimationState {
+		public string name;
+		public AnimationClip clip;
+		public float time;
+		public float speed = 1f;
+		public bool enabled;
+		public WrapMode wrapMode;
+		public float length { get { return clip.length; } }
+	}
+
+	public sealed class Animation : Behaviour {
+		public bool playAutomatically = true;
+		public AnimationCullingType cullingType = AnimationCullingType.AlwaysAnimate;
+		public WrapMode wrapMode;
+		public AnimationClip clip;
+		List<AnimationState> states = new List<AnimationState>();
+		int session;
+
+		internal override void OnCloned() {
+			var old = states;
+			states = new List<AnimationState>();
+			foreach (var s in old) states.Add(new AnimationState { name = s.name, clip = s.clip, wrapMode = s.wrapMode });
+		}
+
+		public void AddClip(AnimationClip clip, string newName) {
+			states.RemoveAll(s => s.name == newName);
+			states.Add(new AnimationState { name = newName, clip = clip, wrapMode = clip.wrapMode });
+			if (this.clip == null) this.clip = clip;
+		}
+		public void RemoveClip(string clipName) { states.RemoveAll(s => s.name == clipName); }
+		public AnimationClip GetClip(string name) { var s = this[name]; return s != null ? s.clip : null; }
+		public AnimationState this[string name] { get { return states.Find(s => s.name == name); } }
+		public int GetClipCount() { return states.Count; }
+
+		public bool isPlaying { get { return states.Exists(s => s.enabled); } }
+		public bool IsPlaying(string name) { var s = this[name]; return s != null && s.enabled; }
+
+		public bool Play() { return clip != null && Play(states.Find(s => s.clip == clip).name); }
+		public bool Play(PlayMode mode) { return Play(); }
+		public bool Play(string animation, PlayMode mode) { return Play(animation); }
+		// Starts the clip from its beginning and stops the others.
+		public bool Play(string animation) {
+			var st = this[animation];
+			if (st == null) return false;
+			foreach (var s in states) s.enabled = false;
+			st.enabled = true;
+			st.time = 0;
+			session++;
+			Sample(st);
+			return true;
+		}
+		public void Stop() { foreach (var s in states) s.enabled = false; session++; }
+		public void Stop(string name) { var s = this[name]; if (s != null) s.enabled = false; session++; }
+		public void Rewind() { foreach (var s in states) s.time = 0; }
+
+		void Sample(AnimationState st) {
+			foreach (var c in st.clip.curves) {
+				float v = c.Value.Evaluate(st.time);
+				var t = transform;
+				Vector3 s = t.localScale, p = t.localPosition;
+				switch (c.Key) {
+					case "localScale.x": s.x = v; break;
+					case "localScale.y": s.y = v; break;
+					case "localScale.z": s.z = v; break;
+					case "localPosition.x": p.x = v; break;
+					case "localPosition.y": p.y = v; break;
+					case "localPosition.z": p.z = v; break;
+				}
+				t.localScale = s; t.localPosition = p;
+			}
+		}
+
+		// Moves each playing clip on by dt: curves set the transform, and every event whose time is passed
+		// calls its function by SendMessage with the AnimationEvent. A clip that is not looping stops at its end.
+		void Advance(float dt) {
+			foreach (var st in states.ToArray()) {
+				if (!st.enabled) continue;
+				float from = st.time, len = st.clip.length;
+				bool loop = (st.wrapMode == WrapMode.Loop || wrapMode == WrapMode.Loop) && len > 0;
+				float to = from + dt * st.speed;
+				if (!loop && to > len) to = len;
+				st.time = loop ? to % len : to;
+				Sample(st);
+				int mine = session;
+				foreach (var e in st.clip.events.ToArray()) {
+					bool passed = loop && to >= len
+						? (e.time > from || (from == 0 && e.time == 0)) || e.time <= to - len
+						: (e.time > from || (from == 0 && e.time == 0)) && e.time <= to;
+					if (!passed) continue;
+					e.animationState = st;
+					gameObject.SendMessage(e.functionName, e, SendMessageOptions.DontRequireReceiver);
+					if (destroyed || session != mine) break;
+				}
+				if (!loop && session == mine && to >= len && st.wrapMode != WrapMode.ClampForever) st.enabled = false;
+			}
+		}
+
+		internal static void AdvanceAll(float dt) {
+			var list = new List<Animation>();
+			foreach (var go in Engine.objects)
+				if (!go.destroyed && !go.IsAsset && go.activeInHierarchy)
+					foreach (var c in go.components) if (c is Animation && ((Animation)c).enabled) list.Add((Animation)c);
+			foreach (var a in list) if (!a.destroyed && a.enabled && a.gameObject.activeInHierarchy) a.Advance(dt);
+		}
+	}
+}

@@ -1,0 +1,143 @@
+// Stand-in for the engine: Screen, Time, PlayerPrefs (a file), Application, Debug, SystemInfo and TextAsset, configured by Engine settings.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Text;
+
+namespace UnityEngine {
+	public enum RuntimePlatform {
+		OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, OSXWebPlayer = 3, OSXDashboardPlayer = 4, WindowsWebPlayer = 5,
+		WindowsEditor = 7, IPhonePlayer = 8, PS3 = 9, XBOX360 = 10, Android = 11, NaCl = 12, LinuxPlayer = 13, FlashPlayer = 15,
+		MetroPlayerX86 = 18, MetroPlayerX64 = 19, MetroPlayerARM = 20, WP8Player = 21, BB10Player = 22
+	}
+	public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
+
+	public static class SleepTimeout {
+		public const int NeverSleep = -1;
+		public const int SystemSetting = -2;
+	}
+
+	// Size from the setting "screen" ("WxH", default 480x800).
+	public static class Screen {
+		static int Dim(int i) {
+			var parts = Engine.Setting("screen", "480x800").ToLowerInvariant().Split('x');
+			return int.Parse(parts[i], CultureInfo.InvariantCulture);
+		}
+		public static int width { get { return Dim(0); } }
+		public static int height { get { return Dim(1); } }
+		public static float dpi { get { return 160f; } }
+		public static int sleepTimeout = SleepTimeout.SystemSetting;
+		public static bool showCursor = true;
+		public static bool lockCursor;
+	}
+
+	public static class Time {
+		public static float time { get; internal set; }
+		public static float deltaTime { get; internal set; }
+		public static int frameCount { get; internal set; }
+		public static float realtimeSinceStartup { get { return time; } }
+		public static float timeSinceLevelLoad { get { return time; } }
+	}
+
+	// Kept in the file named by the setting "prefs" (written on every change, read on first use); memory only without it.
+	public static class PlayerPrefs {
+		static Dictionary<string, object> values;
+		static string file;
+
+		internal static void Forget() { values = null; file = null; }
+
+		static Dictionary<string, object> Values {
+			get {
+				if (values != null) return values;
+				values = new Dictionary<string, object>();
+				file = Engine.Setting("prefs", null);
+				if (file == null || !File.Exists(file)) return values;
+				foreach (var line in File.ReadAllLines(file)) {
+					var p = line.Split(new[] { '\t' }, 3);
+					if (p.Length < 3) continue;
+					string key = Unescape(p[1]), v = p[2];
+					if (p[0] == "int") values[key] = int.Parse(v, CultureInfo.InvariantCulture);
+					else if (p[0] == "float") values[key] = float.Parse(v, CultureInfo.InvariantCulture);
+					else values[key] = Unescape(v);
+				}
+				return values;
+			}
+		}
+
+		static string Escape(string s) { return s.Replace("\\", "\\\\").Replace("\t", "\\t").Replace("\n", "\\n").Replace("\r", "\\r"); }
+		static string Unescape(string s) {
+			var sb = new StringBuilder();
+			for (int i = 0; i < s.Length; i++) {
+				if (s[i] != '\\' || i + 1 == s.Length) { sb.Append(s[i]); continue; }
+				char c = s[++i];
+				sb.Append(c == 't' ? '\t' : c == 'n' ? '\n' : c == 'r' ? '\r' : c);
+			}
+			return sb.ToString();
+		}
+
+		static void Set(string key, object value) { Values[key] = value; Save(); }
+
+		public static void Save() {
+			if (file == null || values == null) return;
+			var sb = new StringBuilder();
+			foreach (var kv in values) {
+				string type = kv.Value is int ? "int" : kv.Value is float ? "float" : "string";
+				string v = kv.Value is float ? ((float)kv.Value).ToString("R", CultureInfo.InvariantCulture)
+					: kv.Value is int ? ((int)kv.Value).ToString(CultureInfo.InvariantCulture) : Escape((string)kv.Value);
+				sb.Append(type).Append('\t').Append(Escape(kv.Key)).Append('\t').Append(v).Append('\n');
+			}
+			File.WriteAllText(file, sb.ToString());
+		}
+
+		public static void SetInt(string key, int value) { Set(key, value); }
+		public static void SetFloat(string key, float value) { Set(key, value); }
+		public static void SetString(string key, string value) { Set(key, value); }
+		public static int GetInt(string key) { return GetInt(key, 0); }
+		public static int GetInt(string key, int defaultValue) { object v; return Values.TryGetValue(key, out v) && v is int ? (int)v : defaultValue; }
+		public static float GetFloat(string key) { return GetFloat(key, 0f); }
+		public static float GetFloat(string key, float defaultValue) { object v; return Values.TryGetValue(key, out v) && v is float ? (float)v : defaultValue; }
+		public static string GetString(string key) { return GetString(key, ""); }
+		public static string GetString(string key, string defaultValue) { object v; return Values.TryGetValue(key, out v) && v is string ? (string)v : defaultValue; }
+		public static bool HasKey(string key) { return Values.ContainsKey(key); }
+		public static void DeleteKey(string key) { if (Values.Remove(key)) Save(); }
+		public static void DeleteAll() { Values.Clear(); Save(); }
+	}
+
+	public static class Application {
+		// From the setting "platform" (a RuntimePlatform name), default LinuxPlayer.
+		public static RuntimePlatform platform {
+			get { return (RuntimePlatform)Enum.Parse(typeof(RuntimePlatform), Engine.Setting("platform", "LinuxPlayer"), true); }
+		}
+		public static bool isMobilePlatform { get { var p = platform; return p == RuntimePlatform.Android || p == RuntimePlatform.IPhonePlayer; } }
+		public static bool isEditor { get { return false; } }
+		public static bool runInBackground;
+		public static int targetFrameRate = -1;
+		public static NetworkReachability internetReachability { get { return NetworkReachability.ReachableViaLocalAreaNetwork; } }
+		public static int loadedLevel { get; internal set; }
+		// The scene registered under this index is built at the end of the frame.
+		public static void LoadLevel(int index) { Engine.pendingLevel = index; }
+		public static void Quit() { Engine.IsQuitting = true; }
+		public static void OpenURL(string url) { Engine.Print("url: " + url); }
+	}
+
+	public static class Debug {
+		public static void Log(object message) { Engine.Print("log: " + message); }
+		public static void LogWarning(object message) { Engine.Print("log: " + message); }
+		public static void LogError(object message) { Engine.Print("log: " + message); }
+	}
+
+	public static class SystemInfo {
+		public static int maxTextureSize { get { return 4096; } }
+		// From the setting "battery" (0..1), default 1.
+		public static float batteryLevel { get { return float.Parse(Engine.Setting("battery", "1"), CultureInfo.InvariantCulture); } }
+		public static string deviceUniqueIdentifier { get { return "stand-in-device"; } }
+		public static string deviceModel { get { return "stand-in"; } }
+		public static string operatingSystem { get { return Environment.OSVersion.ToString(); } }
+	}
+
+	public class TextAsset : Object {
+		public string text = "";
+		public byte[] bytes = new byte[0];
+	}
+}

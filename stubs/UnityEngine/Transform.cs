@@ -1,0 +1,113 @@
+// Stand-in for the engine: Transform, local position/rotation/scale in a parent hierarchy, with world values derived exactly from the chain.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+
+namespace UnityEngine {
+	public enum Space { World, Self }
+
+	public class Transform : Component, IEnumerable {
+		internal Transform parentT;
+		internal List<Transform> children = new List<Transform>();
+		public Vector3 localPosition = Vector3.zero;
+		public Quaternion localRotation = Quaternion.identity;
+		public Vector3 localScale = Vector3.one;
+
+		public Transform parent {
+			get { return parentT; }
+			set {
+				if (value == parentT) return;
+				Vector3 pos = position, scale = lossyScale;
+				Quaternion rot = rotation;
+				if (parentT != null) parentT.children.Remove(this);
+				parentT = value;
+				if (value != null) value.children.Add(this);
+				position = pos;
+				rotation = rot;
+				if (value == null) localScale = scale;
+				else { var ps = value.lossyScale; localScale = new Vector3(Div(scale.x, ps.x), Div(scale.y, ps.y), Div(scale.z, ps.z)); }
+			}
+		}
+		static float Div(float a, float b) { return b == 0 ? a : a / b; }
+		public void SetParent(Transform p) { parent = p; }
+
+		public Transform root { get { var t = this; while (t.parentT != null) t = t.parentT; return t; } }
+		public int childCount { get { return children.Count; } }
+		public Transform GetChild(int index) { return children[index]; }
+		public IEnumerator GetEnumerator() { return children.ToArray().GetEnumerator(); }
+		public void DetachChildren() { foreach (var c in children.ToArray()) c.parent = null; }
+		public bool IsChildOf(Transform p) { for (var t = this; t != null; t = t.parentT) if (t == p) return true; return false; }
+
+		// A path of child names separated by '/'.
+		public Transform Find(string name) {
+			var t = this;
+			foreach (var part in name.Split('/')) {
+				Transform next = null;
+				foreach (var c in t.children) if (c.gameObject.name == part) { next = c; break; }
+				if (next == null) return null;
+				t = next;
+			}
+			return t;
+		}
+		public Transform FindChild(string name) { return Find(name); }
+
+		public Vector3 position {
+			get { return parentT == null ? localPosition : parentT.TransformPoint(localPosition); }
+			set { localPosition = parentT == null ? value : parentT.InverseTransformPoint(value); }
+		}
+		public Quaternion rotation {
+			get { return parentT == null ? localRotation : parentT.rotation * localRotation; }
+			set { localRotation = parentT == null ? value : Quaternion.Inverse(parentT.rotation) * value; }
+		}
+		public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
+		public Vector3 localEulerAngles { get { return localRotation.eulerAngles; } set { localRotation = Quaternion.Euler(value); } }
+
+		// The scale along this object's own axes, from the world matrix (as the engine computes it).
+		public Vector3 lossyScale {
+			get {
+				if (parentT == null) return localScale;
+				var inv = Quaternion.Inverse(rotation);
+				Vector3 o = TransformPoint(Vector3.zero);
+				return new Vector3((inv * (TransformPoint(Vector3.right) - o)).x, (inv * (TransformPoint(Vector3.up) - o)).y, (inv * (TransformPoint(Vector3.forward) - o)).z);
+			}
+		}
+
+		public Vector3 forward { get { return rotation * Vector3.forward; } }
+		public Vector3 up { get { return rotation * Vector3.up; } }
+		public Vector3 right { get { return rotation * Vector3.right; } }
+
+		public Vector3 TransformPoint(Vector3 p) {
+			var v = localPosition + localRotation * Vector3.Scale(localScale, p);
+			return parentT == null ? v : parentT.TransformPoint(v);
+		}
+		public Vector3 TransformPoint(float x, float y, float z) { return TransformPoint(new Vector3(x, y, z)); }
+		public Vector3 InverseTransformPoint(Vector3 p) {
+			var v = parentT == null ? p : parentT.InverseTransformPoint(p);
+			v = Quaternion.Inverse(localRotation) * (v - localPosition);
+			return new Vector3(Div(v.x, localScale.x), Div(v.y, localScale.y), Div(v.z, localScale.z));
+		}
+		public Vector3 InverseTransformPoint(float x, float y, float z) { return InverseTransformPoint(new Vector3(x, y, z)); }
+		public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
+		public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
+		public Vector3 InverseTransformDirection(float x, float y, float z) { return InverseTransformDirection(new Vector3(x, y, z)); }
+
+		public void Translate(Vector3 t) { Translate(t, Space.Self); }
+		public void Translate(Vector3 t, Space space) { position += space == Space.Self ? TransformDirection(t) : t; }
+
+		public void Rotate(Vector3 eulers) { Rotate(eulers, Space.Self); }
+		public void Rotate(Vector3 eulers, Space space) { Turn(Quaternion.Euler(eulers), space); }
+		public void Rotate(float x, float y, float z) { Rotate(new Vector3(x, y, z), Space.Self); }
+		public void Rotate(Vector3 axis, float angle) { Rotate(axis, angle, Space.Self); }
+		public void Rotate(Vector3 axis, float angle, Space space) { Turn(Quaternion.AngleAxis(angle, axis), space); }
+		void Turn(Quaternion q, Space space) {
+			if (space == Space.Self) localRotation = localRotation * q;
+			else rotation = q * rotation;
+		}
+
+		public void RotateAround(Vector3 point, Vector3 axis, float angle) {
+			var q = Quaternion.AngleAxis(angle, axis);
+			position = point + q * (position - point);
+			rotation = q * rotation;
+		}
+	}
+}

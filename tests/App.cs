@@ -1,0 +1,87 @@
+/*
+ * Test helper: starts the app in this process the way the player does, with a fresh engine, and
+ * records what the engine prints.
+ */
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+public class App
+{
+	public readonly Session session = new Session();
+	public readonly StringWriter output = new StringWriter();
+
+	/// <summary>
+	/// A fresh engine with these settings and stored PlayerPrefs, then scene 0.
+	/// </summary>
+	public App(Dictionary<string, string> settings = null, Dictionary<string, int> prefs = null)
+	{
+		Engine.Reset();
+		Engine.Out = output;
+		if (settings != null)
+		{
+			foreach (KeyValuePair<string, string> s in settings)
+			{
+				Engine.Settings[s.Key] = s.Value;
+			}
+		}
+		if (prefs != null)
+		{
+			foreach (KeyValuePair<string, int> p in prefs)
+			{
+				PlayerPrefs.SetInt(p.Key, p.Value);
+			}
+		}
+		Assets.Register("127.0.0.1");
+		Engine.LoadScene(0);
+	}
+
+	/// <summary>
+	/// Starts the app and waits past the title into the menu.
+	/// </summary>
+	public static App Menu(Dictionary<string, string> settings = null, Dictionary<string, int> prefs = null)
+	{
+		App app = new App(settings, prefs);
+		app.session.Wait(2.5f);
+		return app;
+	}
+
+	public T Find<T>(string name) where T : Component
+	{
+		return GameObject.Find("/" + name).GetComponent<T>();
+	}
+
+	public Game Game
+	{
+		get { return GameObject.Find("Game(Clone)").GetComponent<Game>(); }
+	}
+
+	public bool Shows(string name)
+	{
+		return Session.Visible(name) != null;
+	}
+
+	public string Text(string name)
+	{
+		return Session.Visible(name).GetComponent<TextMesh>().text;
+	}
+
+	/// <summary>
+	/// Taps the object and lets its press animation and callback run.
+	/// </summary>
+	public void Tap(string name)
+	{
+		session.Tap(name);
+		session.Wait(0.5f);
+	}
+
+	public string Printed
+	{
+		get { return output.ToString(); }
+	}
+}
