@@ -57,13 +57,13 @@ public static class Assets
 
 		GameObject c = new GameObject("GUI Camera");
 		c.transform.parent = o.transform;
-		c.transform.localPosition = new Vector3(0f, 0f, -10f);
+		c.transform.localPosition = new Vector3(0f, 0f, -50f);
 		c.tag = "MainCamera";
 		Camera camera = c.AddComponent<Camera>();
 		camera.orthographic = true;
 		camera.orthographicSize = 1f;
 		camera.nearClipPlane = 0.3f;
-		camera.farClipPlane = 100f;
+		camera.farClipPlane = 1000f;
 
 		MyGUI gui = o.AddComponent<MyGUI>();
 		gui.quad = QuadMesh();
