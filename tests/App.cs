@@ -39,6 +39,7 @@ public class App
 		}
 		Assets.Register("127.0.0.1");
 		Engine.LoadScene(0);
+		session.Frame();
 	}
 
 	/// <summary>
@@ -68,7 +69,7 @@ public class App
 
 	public string Text(string name)
 	{
-		return Session.Visible(name).GetComponent<TextMesh>().text;
+		return Session.Visible(name).GetComponent<TextMesh>().text.Trim();
 	}
 
 	/// <summary>
