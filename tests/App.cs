@@ -21,6 +21,7 @@ public class App
 	/// </summary>
 	public App(Dictionary<string, string> settings = null, Dictionary<string, int> prefs = null)
 	{
+		Network.Disconnect();
 		Engine.Reset();
 		Engine.Out = output;
 		if (settings != null)
@@ -52,6 +53,18 @@ public class App
 		return app;
 	}
 
+	/// <summary>
+	/// Stored preferences of a unit that has started before: no first-start dialogs, and ports of
+	/// its own so a test's server meets no other.
+	/// </summary>
+	public static Dictionary<string, int> Seasoned(int startupCounter = 5)
+	{
+		return new Dictionary<string, int> {
+			{ "startupCounter", startupCounter }, { "preferenceVersion", Game.VERSION },
+			{ "preferenceServerPort", 26843 }, { "preferenceBroadcastPort", 23144 }
+		};
+	}
+
 	public T Find<T>(string name) where T : Component
 	{
 		return GameObject.Find("/" + name).GetComponent<T>();
@@ -67,9 +80,12 @@ public class App
 		return Session.Visible(name) != null;
 	}
 
+	/// <summary>
+	/// A visible label's words, however its lines are broken.
+	/// </summary>
 	public string Text(string name)
 	{
-		return Session.Visible(name).GetComponent<TextMesh>().text.Trim();
+		return string.Join(" ", Session.Visible(name).GetComponent<TextMesh>().text.Split(new char[] { ' ', '\n' }, StringSplitOptions.RemoveEmptyEntries));
 	}
 
 	/// <summary>
