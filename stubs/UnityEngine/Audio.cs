@@ -53,7 +53,7 @@ namespace UnityEngine {
 	}
 
 	public static class Microphone {
-		private class Recording {
+		internal class Recording {
 			public AudioClip clip;
 			public bool loop;
 			public float startTime;
@@ -62,7 +62,7 @@ namespace UnityEngine {
 			public int wavRate;
 		}
 
-		private static Dictionary<string, Recording> recordings = new Dictionary<string, Recording> ();
+		internal static Dictionary<string, Recording> recordings = new Dictionary<string, Recording> ();
 
 		public static string[] devices {
 			get {

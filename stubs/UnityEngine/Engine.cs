@@ -94,6 +94,8 @@ namespace UnityEngine {
 					Call(m, "OnGUI");
 				}
 				Event.current = null;
+			Microphone.recordings.Clear();
+			AudioListener.volume = 1;
 			}
 			EndOfFrame();
 		}
@@ -137,6 +139,8 @@ namespace UnityEngine {
 			MonoBehaviour.invokes.Clear();
 			Application.loadedLevel = 0;
 			Event.current = null;
+			Microphone.recordings.Clear();
+			AudioListener.volume = 1;
 		}
 
 		// ---- message dispatch by name (any visibility, base classes too) ----

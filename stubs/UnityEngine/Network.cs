@@ -140,6 +140,7 @@ namespace UnityEngine
 				}
 				catch (SocketException) { }
 				catch (ObjectDisposedException) { }
+				catch (InvalidOperationException) { }	// stopped before it listened
 			});
 			accept.IsBackground = true;
 			accept.Start();

@@ -1,0 +1,179 @@
+using System.Collections.Generic;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using UnityEngine;
+using Xunit;
+
+public class MonitorTests
+{
+	private static readonly Vector2 RED = new Vector2(0.5f, 0.5f), YELLOW = new Vector2(0f, 0f), GREEN = new Vector2(0.5f, 0f);
+
+	/// <summary>
+	/// The menu, then the baby unit or the parent unit started by its button.
+	/// </summary>
+	private static App Unit(string button, Dictionary<string, string> settings = null, Dictionary<string, int> prefs = null)
+	{
+		App app = App.Menu(settings, prefs ?? App.Seasoned());
+		app.Tap(button);
+		app.session.Wait(0.2f);
+		return app;
+	}
+
+	private static Monitor MonitorOf(App app)
+	{
+		return app.Find<Monitor>("Monitor");
+	}
+
+	private static Vector2 Lamp(string name)
+	{
+		return Session.Visible(name).GetComponent<MeshFilter>().mesh.uv[0];
+	}
+
+	[Fact]
+	public void TheBabyUnitServesAnnouncesAndShowsTheTrial()
+	{
+		using (UdpClient search = new UdpClient())
+		{
+			search.Client.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
+			search.Client.Bind(new IPEndPoint(IPAddress.Any, 23144));
+			search.Client.ReceiveTimeout = 3000;
+
+			App app = Unit("Server Button");
+			Assert.Equal(Monitor.Mode.Server, MonitorOf(app).mode);
+			Assert.True(Network.isServer);
+			Assert.Equal(app.Game.state.GetDialog(38), app.Text("Title"));
+			Assert.True(app.Shows("Upgrade Button"));
+
+			app.session.Wait(0.1f);
+			IPEndPoint sender = null;
+			Assert.True(search.Receive(ref sender).Length > 0);
+			using (TcpClient client = new TcpClient())
+			{
+				client.Connect(IPAddress.Loopback, 26843);
+			}
+		}
+	}
+
+	[Fact]
+	public void TheTrialEndsAfterTenMinutesBackInTheMenu()
+	{
+		App app = Unit("Server Button");
+		for (int i = 0; i < 601; i++)
+		{
+			Engine.Step(1f);
+		}
+		Assert.Equal(Game.Mode.Menu, app.Game.mode);
+		Assert.False(Network.isServer);
+		Assert.Equal(app.Game.state.GetDialog(38), app.Text("Title"));
+		Assert.Equal(app.Game.state.GetDialog(40), app.Text("Content"));
+	}
+
+	[Fact]
+	public void ABoughtUnitHasNoTrial()
+	{
+		App app = App.Menu(null, App.Seasoned());
+		// The store's callback, as the phone would send it.
+		app.Game.SwitchToProductAcquired(Game.PRODUCT_PLUS);
+		app.Tap("Server Button");
+		app.session.Wait(0.2f);
+		Assert.False(app.Shows("Close Dialog Button"));
+	}
+
+	[Fact]
+	public void HelpOpensAndBackStopsEverything()
+	{
+		App app = Unit("Server Button");
+		app.Tap("Dim Background");
+		app.Tap("Help Button");
+		Assert.Equal(app.Game.state.GetDialog(0), app.Text("Title"));
+		app.Tap("Close Dialog Button");
+
+		app.Tap("Back Button");
+		Assert.Equal(Game.Mode.Menu, app.Game.mode);
+		Assert.False(Network.isServer);
+		Assert.Equal(Monitor.Status.Stopped, MonitorOf(app).status);
+		Assert.False(Microphone.IsRecording(Microphone.devices[0]));
+	}
+
+	[Fact]
+	public void TheParentUnitWaitsForTheBabyUnit()
+	{
+		App app = Unit("Client Button");
+		Assert.True(Network.isClient == false);
+		Assert.Equal(app.Game.state.GetDialog(33), app.Text("Title"));
+		Assert.Equal(YELLOW, Lamp("Connection Lamp Image"));
+		Assert.True(app.Shows("TalkToBaby Button"));
+	}
+
+	[Fact]
+	public void TheScreenSaverDimsAlternatesItsZzzAndATouchHidesIt()
+	{
+		Dictionary<string, int> prefs = App.Seasoned();
+		prefs["preferenceScreenSaverTime"] = 0;
+		App app = Unit("Server Button", null, prefs);
+		app.Tap("Dim Background");
+		app.session.Wait(4f);
+		Assert.False(app.Shows("Screen Saver Image Button"));
+		app.session.Wait(1.5f);
+		Assert.True(app.Shows("Screen Saver Image Button"));
+		Assert.False(app.Shows("Screen Saver ZZZ Big"));
+
+		app.session.Wait(6.5f);
+		Assert.True(app.Shows("Screen Saver ZZZ Big"));
+		app.session.Wait(6.5f);
+		Assert.False(app.Shows("Screen Saver ZZZ Big"));
+		Assert.True(app.Shows("Screen Saver ZZZ Small"));
+
+		app.Tap("Screen Saver Image Button");
+		Assert.False(app.Shows("Screen Saver Image Button"));
+		Assert.False(app.Shows("Screen Saver ZZZ Small"));
+	}
+
+	[Fact]
+	public void BatteryLampsFollowTheLevelAndTheParentIsWarnedOfALowOne()
+	{
+		App app = Unit("Server Button", new Dictionary<string, string> { { "battery", "0.5" } });
+		Assert.Equal(YELLOW, Lamp("Battery Self Lamp Image"));
+		Assert.Equal(YELLOW, Lamp("Battery Recording Lamp Image"));
+		Assert.Equal("50%", app.Text("Battery Percentage"));
+
+		App parent = Unit("Client Button", new Dictionary<string, string> { { "battery", "0.9" } });
+		Monitor monitor = MonitorOf(parent);
+		Assert.Equal(GREEN, Lamp("Battery Self Lamp Image"));
+		monitor.CloseDialog(new mygui.GUIEvent(mygui.MyGUI.GUIEventType.TouchDown));
+		monitor.SetBatteryRecordingLamp(0.1f);
+		parent.session.Wait(0.1f);
+		Assert.Equal(RED, Lamp("Battery Recording Lamp Image"));
+		Assert.Equal(parent.Game.state.GetDialog(35), parent.Text("Content"));
+		Assert.Contains("sound: sound4", parent.Printed);
+	}
+
+	[Fact]
+	public void AnotherVersionWarnsOrAbortsToTheMenu()
+	{
+		App app = Unit("Client Button");
+		Monitor monitor = MonitorOf(app);
+		monitor.CloseDialog(new mygui.GUIEvent(mygui.MyGUI.GUIEventType.TouchDown));
+		monitor.CompareServerVersion(Game.VERSION + 1);
+		app.session.Wait(0.1f);
+		Assert.Equal(app.Game.state.GetDialog(46), app.Text("Content"));
+		Assert.Equal(Game.Mode.Monitor, app.Game.mode);
+
+		monitor.CompareServerVersion(Game.VERSION - 1);
+		app.session.Wait(0.1f);
+		Assert.Equal(Game.Mode.Menu, app.Game.mode);
+		Assert.Equal(app.Game.state.GetDialog(47), app.Text("Content"));
+	}
+
+	[Fact]
+	public void TheServerAbortsOnANewerClientAndWarnsOfAnOlderOne()
+	{
+		App app = Unit("Server Button");
+		Monitor monitor = MonitorOf(app);
+		monitor.CompareClientVersion(Game.VERSION - 1);
+		Assert.Equal(Game.Mode.Monitor, app.Game.mode);
+		monitor.CompareClientVersion(Game.VERSION + 1);
+		Assert.Equal(Game.Mode.Menu, app.Game.mode);
+	}
+}
