@@ -21,7 +21,7 @@ namespace mygui {
 			} 
 		} 
 		
-		public MyGUI.GUIObjectType Type {
+		public virtual MyGUI.GUIObjectType Type {
 			get {
 				return MyGUI.GUIObjectType.Image;
 			}
@@ -55,21 +55,21 @@ namespace mygui {
 			}
 		}
 		
-		public void TouchEvent(GUIEvent e) {
+		public virtual void TouchEvent(GUIEvent e) {
 		}
 		
-		public void PlaySound() {
+		public virtual void PlaySound() {
 		}
 	
 		public Vector3 GetSize(){
 			return transform.lossyScale;
 		}
 		
-		public void Hide() {
+		public virtual void Hide() {
 			renderer.enabled = false;
 		}
 
-		public void Show() {
+		public virtual void Show() {
 			renderer.enabled = true;
 		}
 	}

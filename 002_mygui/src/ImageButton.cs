@@ -1,33 +1,21 @@
 /*
  * A touchable GUI image. Awake adds a unit box collider and tags the object for selection level 0.
- * Initialize then builds the image like Image does (a copy of the GUI's quad or nine-patch mesh, a
- * copy of the atlas material textureID, the uv rectangle, the size as scale) and stores the touch
- * handler and the sound index. Touch events go straight to the handler, which SetDelegate may
- * replace; Hide and Show switch the renderer and collider together so a hidden button takes no
- * hits. DefaultSize, the scale the press animations return to, is taken in Start.
+ * Initialize then builds the image as Image does and stores the touch handler and the sound index.
+ * Touch events go straight to the handler, which SetDelegate may replace; Hide and Show switch the
+ * renderer and collider together so a hidden button takes no hits. DefaultSize, the scale the
+ * press animations return to, is taken in Start.
  */
 using UnityEngine;
 
 namespace mygui {
-	public class ImageButton : MonoBehaviour, GUIObject {
+	public class ImageButton : Image {
 		
 		private TouchDelegateInfo touchDelegateInfo;
 		private BoxCollider myCollider;
 		private MyGUI myGUI;
 		private int sound;
-		private Mesh mesh;
-		private MyGUI.GUIImageType imageType;
-		private Vector3 defaultSize; 
-		public Vector3 DefaultSize {
-			get {
-				return defaultSize;
-			} 
-			set {
-				defaultSize = value;
-			} 
-		} 
 		
-		public MyGUI.GUIObjectType Type {
+		public override MyGUI.GUIObjectType Type {
 			get {
 				return MyGUI.GUIObjectType.ImageButton;
 			}
@@ -47,43 +35,19 @@ namespace mygui {
 			myGUI = myGUI_;
 			touchDelegateInfo = touchDelegateInfo_;
 			sound = sound_;
-			gameObject.name = name;
-			gameObject.layer = myGUI.layer;
-			imageType = type;
-			
-			MeshFilter meshFilter = gameObject.AddComponent<MeshFilter>();
-			if (type == MyGUI.GUIImageType.NinePatch) {
-				mesh = Instantiate(myGUI.ninePatch) as Mesh;
-			} else {
-				mesh = Instantiate(myGUI.quad) as Mesh;
-			}
-			meshFilter.mesh = mesh;
-			
-			MeshRenderer meshRenderer = gameObject.AddComponent<MeshRenderer>();
-			meshRenderer.material = new Material(myGUI.textureAtlas[textureID]);
-			
-			if (imageType == MyGUI.GUIImageType.NinePatch) {
-				MyGUI.SetUVMappingNinePatch(mesh, new Vector2(uvMap.x, uvMap.y), new Vector2(uvMap.z, uvMap.w));
-			} else {
-				MyGUI.SetUVMapping(mesh, uvMap);
-			}
-			transform.localScale = size;
+			Initialize(myGUI, textureID, uvMap, size, type, name);
 		}
 		
 		public void SetDelegate(TouchDelegateInfo touchDelegateInfo_) {
 			touchDelegateInfo = touchDelegateInfo_;
 		}
 		
-		public void TouchEvent(GUIEvent e) {
+		public override void TouchEvent(GUIEvent e) {
 			touchDelegateInfo.Invoke(e);
 		}
 
-		public void PlaySound() {
+		public override void PlaySound() {
 			myGUI.PlaySound(sound);
-		}
-	
-		public Vector3 GetSize(){
-			return transform.lossyScale;
 		}
 		
 		public void SetAlpha(float a) {
@@ -91,12 +55,12 @@ namespace mygui {
 			renderer.material.color = new Color(color.r, color.g, color.b, a);
 		}
 		
-		public void Hide() {
+		public override void Hide() {
 			renderer.enabled = false;
 			myCollider.enabled = false;
 		}
 
-		public void Show() {
+		public override void Show() {
 			renderer.enabled = true;
 			myCollider.enabled = true;
 		}
