@@ -111,29 +111,4 @@ public class AudioTests
 		Assert.False(output.isPlaying);
 		Assert.Contains("sound: sound2", app.Printed);
 	}
-
-	[Fact]
-	public void TalkToBabyRecordsWhileHeldAndWarnsWhenTooShort()
-	{
-		App app = App.Menu(null, App.Seasoned());
-		app.Tap("Client Button");
-		app.session.Wait(0.2f);
-		app.Find<Monitor>("Monitor").CloseDialog(new mygui.GUIEvent(mygui.MyGUI.GUIEventType.TouchDown));
-		app.session.Wait(0.1f);
-
-		app.session.Press("TalkToBaby Button", 0);
-		app.session.Wait(1.2f);
-		Assert.True(Microphone.IsRecording(Microphone.devices[0]));
-		Assert.Equal(new Vector2(0.5f, 0.5f), Session.Visible("Talk To Baby Lamp 0").GetComponent<MeshFilter>().mesh.uv[0]);
-		app.session.Release(0);
-		app.session.Wait(0.1f);
-		Assert.False(Microphone.IsRecording(Microphone.devices[0]));
-		Assert.False(app.Shows("Close Dialog Button"));
-
-		app.session.Press("TalkToBaby Button", 0);
-		app.session.Wait(0.3f);
-		app.session.Release(0);
-		app.session.Wait(0.1f);
-		Assert.Equal(app.Game.state.GetDialog((int)State.DialogMessage.RecordingTooShort), app.Text("Title"));
-	}
 }

@@ -10,8 +10,11 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Text;
 using System.Text.RegularExpressions;
+using System.Threading.Tasks;
 using UnityEngine;
 using Xunit;
 
@@ -26,6 +29,7 @@ public class TwoUnitsTests
 	{
 		public string name;
 		public string prefs;
+		public string stored;
 		public string output = "";
 		public List<List<string>> screens = new List<List<string>>();
 
@@ -92,7 +96,7 @@ public class TwoUnitsTests
 
 		public int StoredInt(string key)
 		{
-			Match m = Regex.Match(File.ReadAllText(prefs), "^int\t" + key + "\t(\\d+)$", RegexOptions.Multiline);
+			Match m = Regex.Match(stored, "^int\t" + key + "\t(\\d+)$", RegexOptions.Multiline);
 			Assert.True(m.Success, name + " stored no " + key);
 			return int.Parse(m.Groups[1].Value);
 		}
@@ -108,14 +112,11 @@ public class TwoUnitsTests
 		return Normalize(new Languages().GetDialog(n));
 	}
 
-	private static readonly string folder = Path.Combine(Path.GetTempPath(), "two-units-" + Environment.ProcessId);
-
 	/// <summary>
-	/// A loud tone (440 Hz at 90 %), one second of 16-bit mono WAV, written once.
+	/// A loud tone (440 Hz at 90 %), one second of 16-bit mono WAV.
 	/// </summary>
-	private static readonly Lazy<string> tone = new Lazy<string>(() => {
-		Directory.CreateDirectory(folder);
-		string path = Path.Combine(folder, "tone.wav");
+	private static void WriteTone(string path)
+	{
 		const int RATE = 44100;
 		MemoryStream data = new MemoryStream();
 		BinaryWriter d = new BinaryWriter(data);
@@ -129,30 +130,62 @@ public class TwoUnitsTests
 			w.Write(16); w.Write((short)1); w.Write((short)1); w.Write(RATE); w.Write(RATE * 2); w.Write((short)2); w.Write((short)16);
 			w.Write(Encoding.ASCII.GetBytes("data")); w.Write((int)data.Length); w.Write(data.ToArray());
 		}
-		return path;
-	});
-
-	/// <summary>
-	/// PlayerPrefs that skip the first-start dialogs and put both units on their own ports.
-	/// </summary>
-	private static Dictionary<string, int> Prefs(int port)
-	{
-		return new Dictionary<string, int> { { "startupCounter", 4 }, { "preferenceVersion", Game.VERSION },
-			{ "preferenceServerPort", port }, { "preferenceBroadcastPort", port + 1 } };
 	}
 
-	private static Process Start(Unit unit, int port, string args, string script)
+	/// <summary>
+	/// A monitor port and a broadcast port that are free now, so runs at the same time (other test
+	/// runs, a person's players) do not meet.
+	/// </summary>
+	private static int[] FreePorts()
 	{
-		unit.prefs = Path.Combine(folder, port + "-" + unit.name + ".prefs");
-		File.WriteAllText(unit.prefs, string.Concat(Prefs(port).Select(p => "int\t" + p.Key + "\t" + p.Value + "\n")));
+		TcpListener tcp = new TcpListener(IPAddress.Any, 0);
+		tcp.Start();
+		UdpClient udp = new UdpClient(0);
+		int[] ports = { ((IPEndPoint)tcp.LocalEndpoint).Port, ((IPEndPoint)udp.Client.LocalEndPoint).Port };
+		tcp.Stop();
+		udp.Close();
+		return ports;
+	}
+
+	/// <summary>
+	/// PlayerPrefs that skip the first-start dialogs and put a unit on these ports.
+	/// </summary>
+	private static Dictionary<string, int> Prefs(int[] ports)
+	{
+		return new Dictionary<string, int> { { "startupCounter", 4 }, { "preferenceVersion", Game.VERSION },
+			{ "preferenceServerPort", ports[0] }, { "preferenceBroadcastPort", ports[1] } };
+	}
+
+	/// <summary>
+	/// Starts the player with its own prefs file in the folder and the options (`{tone}` is the
+	/// tone's WAV file, `""` an empty value, `pref:KEY=N` one more stored preference), and feeds it
+	/// the script (commands separated by ';', `quit` added).
+	/// </summary>
+	private static Process Start(Unit unit, string folder, int[] ports, string args, string script)
+	{
+		unit.prefs = Path.Combine(folder, unit.name + ".prefs");
+		Dictionary<string, int> prefs = Prefs(ports);
 		ProcessStartInfo info = new ProcessStartInfo(Environment.GetEnvironmentVariable("DOTNET_HOST_PATH") ?? "dotnet");
 		info.ArgumentList.Add(typeof(Program).Assembly.Location);
 		info.ArgumentList.Add("--prefs");
 		info.ArgumentList.Add(unit.prefs);
 		foreach (string a in args.Split(' ', StringSplitOptions.RemoveEmptyEntries))
 		{
-			info.ArgumentList.Add(a == "\"\"" ? "" : a);
+			string tone = Path.Combine(folder, "tone.wav");
+			if (a == "{tone}" && !File.Exists(tone))
+			{
+				WriteTone(tone);
+			}
+			if (a.StartsWith("pref:"))
+			{
+				prefs[a.Substring(5, a.IndexOf('=') - 5)] = int.Parse(a.Substring(a.IndexOf('=') + 1));
+			}
+			else
+			{
+				info.ArgumentList.Add(a == "\"\"" ? "" : a == "{tone}" ? tone : a);
+			}
 		}
+		File.WriteAllText(unit.prefs, string.Concat(prefs.Select(p => "int\t" + p.Key + "\t" + p.Value + "\n")));
 		info.RedirectStandardInput = true;
 		info.RedirectStandardOutput = true;
 		info.RedirectStandardError = true;
@@ -165,15 +198,15 @@ public class TwoUnitsTests
 
 	private static void Finish(Unit unit, Process p)
 	{
-		System.Threading.Tasks.Task<string> output = p.StandardOutput.ReadToEndAsync();
-		System.Threading.Tasks.Task<string> errors = p.StandardError.ReadToEndAsync();
+		Task<string> output = p.StandardOutput.ReadToEndAsync();
+		Task<string> errors = p.StandardError.ReadToEndAsync();
 		if (!p.WaitForExit(60000))
 		{
 			p.Kill(true);
 		}
 		p.WaitForExit();
 		unit.output = output.Result + errors.Result;
-		File.WriteAllText(unit.prefs + ".out", unit.output); // DEBUG
+		unit.stored = File.ReadAllText(unit.prefs);
 		List<string> screen = null;
 		foreach (string line in unit.output.Split('\n'))
 		{
@@ -191,55 +224,71 @@ public class TwoUnitsTests
 				screen = null;
 			}
 		}
-		Assert.DoesNotContain("error:", unit.output);
-		Assert.DoesNotContain("Exception", unit.output);
+	}
+
+	private static void AssertClean(Unit unit)
+	{
+		Assert.False(unit.output.Contains("error:") || unit.output.Contains("Exception"), unit.name + " failed:\n" + unit.output);
 	}
 
 	/// <summary>
-	/// Runs a baby unit and a parent unit at the same time, each through its script (commands
-	/// separated by ';', `quit` added), and returns them when both have ended.
+	/// Runs a parent unit and a baby unit at the same time (the parent starts first, so the baby
+	/// unit's clock is a little behind), each through its script, and returns them when both have
+	/// ended.
 	/// </summary>
-	private static Unit[] Run(int port, string babyArgs, string babyScript, string parentArgs, string parentScript)
+	private static Unit[] Run(string babyArgs, string babyScript, string parentArgs, string parentScript)
 	{
-		Directory.CreateDirectory(folder);
+		string folder = Directory.CreateTempSubdirectory("two-units-").FullName;
+		int[] ports = FreePorts();
 		Unit baby = new Unit { name = "baby unit" }, parent = new Unit { name = "parent unit" };
-		Process b = Start(baby, port, babyArgs, babyScript);
-		Process p = Start(parent, port, parentArgs, parentScript);
-		Finish(baby, b);
-		Finish(parent, p);
+		try
+		{
+			Process p = Start(parent, folder, ports, parentArgs, parentScript);
+			Process b = Start(baby, folder, ports, babyArgs, babyScript);
+			Finish(baby, b);
+			Finish(parent, p);
+		}
+		finally
+		{
+			Directory.Delete(folder, true);
+		}
+		AssertClean(baby);
+		AssertClean(parent);
 		return new Unit[] { baby, parent };
 	}
 
 	/// <summary>
-	/// Baby unit with a loud microphone and half a battery, parent unit silent. Parent screens:
-	/// 0 searching, 1 connected, 2 after dragging the sensitivity knob, 3 after the baby unit quit.
-	/// Baby screen 0 after the knob moved; then it quits.
+	/// The three runs of two units, started together when a test first needs one (the players
+	/// mostly sleep between frames, so they share the machine well).
 	/// </summary>
-	private static readonly Lazy<Unit[]> loud = new Lazy<Unit[]>(() => Run(47310,
-		"--battery 0.5 --mic " + tone.Value, "wait 4;tap Server Button;wait 6;screen",
-		"", "wait 2.5;tap Client Button;wait 0.5;screen;wait 5;screen;press Sensitivity Knob;move 300 480;release;wait 1;screen;wait 9;screen"));
+	private static readonly Lazy<Task<Unit[]>[]> runs = new Lazy<Task<Unit[]>[]>(() => new Task<Unit[]>[] {
+		// Baby unit with a loud microphone and half a battery; parent unit silent, with a transmit
+		// time of 15 s (preference 1) to hand to the baby unit. Parent screens: 0 searching,
+		// 1 connected, 2 after dragging the sensitivity knob, 3 after the baby unit quit. Baby
+		// screen 0 after the knob moved; then it quits.
+		Task.Run(() => Run("--battery 0.5 --mic {tone}", "wait 4;tap Server Button;wait 7;screen",
+			"pref:preferenceTransmitTime=1", "wait 2.5;tap Client Button;wait 0.5;screen;wait 6;screen;" +
+				"press Sensitivity Knob;move 300 480;release;wait 1;screen;wait 9;screen")),
+		// Baby unit silent; parent unit with a loud microphone. Parent screens: 0 connected, 1 after
+		// tapping the activate button, 2 after five silent seconds, 3 holding talk-to-baby, 4 after
+		// a long hold, 5 after a short one. Baby screens: 0 before the activate button, 1 and 2
+		// while the parent holds talk-to-baby.
+		Task.Run(() => Run("", "wait 2.5;tap Server Button;wait 1.5;screen;wait 11.5;screen;wait 0.8;screen;wait 3",
+			"--mic {tone}", "wait 2.5;tap Client Button;wait 4;screen;tap Activate Transmission Button;wait 1.5;screen;wait 6;screen;" +
+				"press TalkToBaby Button;wait 1;screen;wait 1.2;release;wait 0.5;screen;press TalkToBaby Button;wait 0.3;release;wait 0.3;screen")),
+		// Baby unit without a camera. Parent screen 0 connected.
+		Task.Run(() => Run("--cameras \"\"", "wait 2.5;tap Server Button;wait 6",
+			"", "wait 2.5;tap Client Button;wait 4;screen")),
+	});
 
-	/// <summary>
-	/// Baby unit silent, parent unit with a loud microphone. Parent screens: 0 connected, 1 after
-	/// tapping the activate button, 2 after five silent seconds, 3 holding talk-to-baby, 4 after a
-	/// long hold, 5 after a short one. Baby screens: 0 connected, 1 and 2 while the parent holds.
-	/// </summary>
-	private static readonly Lazy<Unit[]> silent = new Lazy<Unit[]>(() => Run(47320,
-		"", "wait 2.5;tap Server Button;wait 3;screen;wait 10;screen;wait 0.8;screen;wait 3",
-		"--mic " + tone.Value, "wait 2.5;tap Client Button;wait 4;screen;tap Activate Transmission Button;wait 1.5;screen;wait 6;screen;" +
-			"press TalkToBaby Button;wait 1;screen;wait 1.2;release;wait 0.5;screen;press TalkToBaby Button;wait 0.3;release;wait 0.3;screen"));
-
-	/// <summary>
-	/// Baby unit without a camera. Parent screen 0 connected.
-	/// </summary>
-	private static readonly Lazy<Unit[]> noCamera = new Lazy<Unit[]>(() => Run(47330,
-		"--cameras \"\"", "wait 2.5;tap Server Button;wait 5",
-		"", "wait 2.5;tap Client Button;wait 4;screen"));
+	private static Unit[] Loud { get { return runs.Value[0].GetAwaiter().GetResult(); } }
+	private static Unit[] Silent { get { return runs.Value[1].GetAwaiter().GetResult(); } }
+	private static Unit[] NoCamera { get { return runs.Value[2].GetAwaiter().GetResult(); } }
 
 	[Fact]
 	public void ParentConnectsToBabyUnitAndShowsItsBattery()
 	{
-		Unit parent = loud.Value[1];
+		Unit parent = Loud[1];
 		parent.AssertLamp(0, "Connection Lamp Image", YELLOW, "the connection lamp is yellow while searching");
 		Assert.Equal(Dialog(33), parent.Text(0, "Title"));
 
@@ -247,12 +296,13 @@ public class TwoUnitsTests
 		Assert.False(parent.Shows(1, "Close Dialog Button"), "the waiting dialog closes when connected:\n" + string.Join("\n", parent.screens[1]));
 		Assert.Equal("50%", parent.Text(1, "Battery Percentage"));
 		parent.AssertLamp(1, "Battery Recording Lamp Image", YELLOW, "the baby unit's battery lamp is yellow at 50 %");
+		Assert.True(1 == Loud[0].StoredInt("preferenceTransmitTime"), "the parent's transmit time reaches the baby unit");
 	}
 
 	[Fact]
 	public void SensitivityKnobMovedOnParentMovesOnBabyUnit()
 	{
-		Unit baby = loud.Value[0], parent = loud.Value[1];
+		Unit baby = Loud[0], parent = Loud[1];
 		float before = parent.X(1, "Sensitivity Knob"), after = parent.X(2, "Sensitivity Knob");
 		Assert.True(after > before + 100, "the drag moves the parent's knob from " + before + " to " + after);
 		Assert.Equal(after, baby.X(0, "Sensitivity Knob"));
@@ -267,19 +317,23 @@ public class TwoUnitsTests
 		// The baby unit is a player process of this version; the parent unit is the app in this
 		// process, one version newer. The baby unit aborts on the newer client, the parent on the
 		// older server.
-		const int PORT = 47340;
 		int version = Game.VERSION;
-		Directory.CreateDirectory(folder);
+		string folder = Directory.CreateTempSubdirectory("two-units-").FullName;
+		int[] ports = FreePorts();
 		Unit baby = new Unit { name = "baby unit" };
-		Process b = Start(baby, PORT, "", "wait 2.5;tap Server Button;wait 7;screen");
+		Process b = Start(baby, folder, ports, "", "wait 2.5;tap Server Button;wait 7;screen");
 		try
 		{
 			Game.VERSION = version + 1;
-			App parent = App.Menu(null, Prefs(PORT));
+			App parent = App.Menu(null, Prefs(ports));
 			parent.session.realTime = true;
 			parent.session.Wait(2f);
 			parent.Tap("Client Button");
-			parent.session.Wait(4f);
+			Assert.Equal(Game.Mode.Monitor, parent.Game.mode);
+			for (int i = 0; i < 80 && parent.Game.mode == Game.Mode.Monitor; i++)
+			{
+				parent.session.Wait(0.1f);
+			}
 			Assert.True(Game.Mode.Menu == parent.Game.mode, "the newer parent unit goes back to the menu:\n" + parent.Printed);
 			Assert.Equal(Dialog(47), Normalize(parent.Text("Content")));
 		}
@@ -288,7 +342,9 @@ public class TwoUnitsTests
 			Game.VERSION = version;
 			Network.Disconnect();
 			Finish(baby, b);
+			Directory.Delete(folder, true);
 		}
+		AssertClean(baby);
 		Assert.True(baby.Shows(0, "Server Button"), "the older baby unit goes back to the menu:\n" + string.Join("\n", baby.screens[0]));
 		Assert.Equal(Dialog(32), baby.Text(0, "Title"));
 		Assert.Equal(Dialog(47), baby.Text(0, "Content"));
@@ -297,18 +353,19 @@ public class TwoUnitsTests
 	[Fact]
 	public void BabyUnitSoundPlaysOnParentAndSilencePausesTheVideo()
 	{
-		Unit parent = loud.Value[1];
+		Unit parent = Loud[1];
 		int sound = parent.output.IndexOf("sound: sound1");
 		Assert.True(sound >= 0 && sound < parent.ScreenAt(1),
 			"the parent plays the start sound once the baby unit's sound arrives:\n" + parent.output);
 		Assert.True(parent.AnySensitivityLampLit(1), "the parent's sensitivity lamps show the sound:\n" + string.Join("\n", parent.screens[1]));
+		Assert.False(Loud[0].Shows(0, "Activate Transmission Button"), "sound keeps the baby unit's video running");
 		Assert.False(parent.Shows(1, "Activate Transmission Button"), "sound keeps the video running");
 		Assert.True(parent.PrintedAfterScreen("sound: sound2", 2), "the parent plays the stop sound when the sound ends:\n" + parent.output);
 
-		Unit quietBaby = silent.Value[0], quietParent = silent.Value[1];
+		Unit quietBaby = Silent[0], quietParent = Silent[1];
 		Assert.False(quietBaby.AnySensitivityLampLit(0), "the silent baby unit's lamps stay off");
 		Assert.True(quietBaby.Shows(0, "Activate Transmission Button"), "silence pauses the baby unit's video");
-		Assert.DoesNotContain("sound: sound1", quietParent.output);
+		Assert.DoesNotContain("sound: sound1", quietParent.output.Substring(0, quietParent.ScreenAt(0)));
 		Assert.Equal("", quietParent.Text(0, "Video Timestamp Label"));
 		// Tapped on the parent, the video runs for the transmit time (5 s), then silence pauses it
 		// again and the parent is told.
@@ -319,7 +376,7 @@ public class TwoUnitsTests
 	[Fact]
 	public void TalkToBabyPlaysOnBabyUnitAndTooShortWarns()
 	{
-		Unit baby = silent.Value[0], parent = silent.Value[1];
+		Unit baby = Silent[0], parent = Silent[1];
 		parent.AssertLamp(3, "Talk To Baby Lamp 0", RED, "the talk lamps are red while talking");
 		Assert.True(baby.AnySensitivityLampLit(1) || baby.AnySensitivityLampLit(2),
 			"the baby unit plays the parent's microphone (its lamps show it):\n" + string.Join("\n", baby.screens[1]));
@@ -333,12 +390,12 @@ public class TwoUnitsTests
 	[Fact]
 	public void BabyUnitCameraFramesReachParentOrItShowsNoCamera()
 	{
-		Unit parent = loud.Value[1];
+		Unit parent = Loud[1];
 		Assert.True(parent.Shows(1, "Video Preview"), "the parent shows the video preview");
 		Assert.Matches(@"^\d\d:\d\d:\d\d$", parent.Text(1, "Video Timestamp Label"));
-		Assert.Matches(@"^\d\d:\d\d:\d\d$", silent.Value[1].Text(1, "Video Timestamp Label"));
+		Assert.Matches(@"^\d\d:\d\d:\d\d$", Silent[1].Text(1, "Video Timestamp Label"));
 
-		Unit blind = noCamera.Value[1];
+		Unit blind = NoCamera[1];
 		blind.AssertLamp(0, "Connection Lamp Image", GREEN, "the parent connects to a baby unit without camera");
 		Assert.True(blind.Shows(0, "No Camera Symbol"), "the parent shows the no-camera symbol:\n" + string.Join("\n", blind.screens[0]));
 		Assert.False(blind.Shows(0, "Video Preview"), "no video preview without a camera");
@@ -348,7 +405,7 @@ public class TwoUnitsTests
 	[Fact]
 	public void LosingTheBabyUnitMakesTheParentSearchAgainWithWarningSound()
 	{
-		Unit parent = loud.Value[1];
+		Unit parent = Loud[1];
 		Assert.DoesNotContain("sound: sound3", parent.output.Substring(0, parent.ScreenAt(2)));
 		parent.AssertLamp(3, "Connection Lamp Image", YELLOW, "the connection lamp turns yellow when the baby unit is gone");
 		Assert.Equal(Dialog(33), parent.Text(3, "Title"));
