@@ -1,10 +1,9 @@
 // Stand-in for the engine: the phone's Java side is not here. Each call is printed ("java: ...") and answers the
 // type's default (a further stand-in object where a Java object is asked for), so nothing is ever bought.
-using System;
 using System.Linq;
 
 namespace UnityEngine {
-	public class AndroidJavaObject : IDisposable {
+	public class AndroidJavaObject {
 		protected string className;
 		public AndroidJavaObject(string className, params object[] args) {
 			this.className = className;
@@ -23,13 +22,7 @@ namespace UnityEngine {
 
 		public void Call(string methodName, params object[] args) { Answer<object>(methodName, args); }
 		public T Call<T>(string methodName, params object[] args) { return Answer<T>(methodName, args); }
-		public void CallStatic(string methodName, params object[] args) { Answer<object>(methodName, args); }
-		public T CallStatic<T>(string methodName, params object[] args) { return Answer<T>(methodName, args); }
-		public T Get<T>(string fieldName) { return Answer<T>(fieldName, null); }
 		public T GetStatic<T>(string fieldName) { return Answer<T>(fieldName, null); }
-		public void Set<T>(string fieldName, T val) { Engine.Print("java: " + className + "." + fieldName + " = " + Args(new object[] { val })); }
-		public void SetStatic<T>(string fieldName, T val) { Set(fieldName, val); }
-		public void Dispose() { }
 	}
 
 	public class AndroidJavaClass : AndroidJavaObject {

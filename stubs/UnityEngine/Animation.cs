@@ -3,22 +3,19 @@ using System;
 using System.Collections.Generic;
 
 namespace UnityEngine {
-	public enum AnimationCullingType { AlwaysAnimate, BasedOnRenderers, BasedOnClipBounds, BasedOnUserBounds }
-	public enum WrapMode { Default = 0, Once = 1, Clamp = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
-	public enum PlayMode { StopSameLayer = 0, StopAll = 4 }
+	public enum AnimationCullingType { AlwaysAnimate, BasedOnRenderers }
+	public enum WrapMode { Loop = 2, ClampForever = 8 }
 
 	public struct Keyframe {
-		public float time, value, inTangent, outTangent;
-		public Keyframe(float time, float value) { this.time = time; this.value = value; inTangent = 0; outTangent = 0; }
+		public float time, value;
+		public Keyframe(float time, float value) { this.time = time; this.value = value; }
 	}
 
 	// Evaluated linearly between keys, held constant outside them.
 	public class AnimationCurve {
 		List<Keyframe> list = new List<Keyframe>();
 		public AnimationCurve() { }
-		public AnimationCurve(params Keyframe[] keys) { foreach (var k in keys) AddKey(k); }
-		public Keyframe[] keys { get { return list.ToArray(); } set { list.Clear(); foreach (var k in value) AddKey(k); } }
-		public int length { get { return list.Count; } }
+		public Keyframe[] keys { get { return list.ToArray(); } }
 		public int AddKey(float time, float value) { return AddKey(new Keyframe(time, value)); }
 		public int AddKey(Keyframe key) {
 			int i = 0;
@@ -42,11 +39,6 @@ namespace UnityEngine {
 	public sealed class AnimationEvent {
 		public float time;
 		public string functionName;
-		public string stringParameter;
-		public float floatParameter;
-		public int intParameter;
-		public Object objectReferenceParameter;
-		public AnimationState animationState;
 	}
 
 	public sealed class AnimationClip : Object {
@@ -77,7 +69,6 @@ namespace UnityEngine {
 		public float speed = 1f;
 		public bool enabled;
 		public WrapMode wrapMode;
-		public float length { get { return clip.length; } }
 	}
 
 	public sealed class Animation : Behaviour {
@@ -99,17 +90,9 @@ namespace UnityEngine {
 			states.Add(new AnimationState { name = newName, clip = clip, wrapMode = clip.wrapMode });
 			if (this.clip == null) this.clip = clip;
 		}
-		public void RemoveClip(string clipName) { states.RemoveAll(s => s.name == clipName); }
 		public AnimationClip GetClip(string name) { var s = this[name]; return s != null ? s.clip : null; }
 		public AnimationState this[string name] { get { return states.Find(s => s.name == name); } }
-		public int GetClipCount() { return states.Count; }
 
-		public bool isPlaying { get { return states.Exists(s => s.enabled); } }
-		public bool IsPlaying(string name) { var s = this[name]; return s != null && s.enabled; }
-
-		public bool Play() { return clip != null && Play(states.Find(s => s.clip == clip).name); }
-		public bool Play(PlayMode mode) { return Play(); }
-		public bool Play(string animation, PlayMode mode) { return Play(animation); }
 		// Starts the clip from its beginning and stops the others.
 		public bool Play(string animation) {
 			var st = this[animation];
@@ -122,8 +105,6 @@ namespace UnityEngine {
 			return true;
 		}
 		public void Stop() { foreach (var s in states) s.enabled = false; session++; }
-		public void Stop(string name) { var s = this[name]; if (s != null) s.enabled = false; session++; }
-		public void Rewind() { foreach (var s in states) s.time = 0; }
 
 		void Sample(AnimationState st) {
 			foreach (var c in st.clip.curves) {
@@ -159,7 +140,6 @@ namespace UnityEngine {
 						? (e.time > from || (from == 0 && e.time == 0)) || e.time <= to - len
 						: (e.time > from || (from == 0 && e.time == 0)) && e.time <= to;
 					if (!passed) continue;
-					e.animationState = st;
 					gameObject.SendMessage(e.functionName, e, SendMessageOptions.DontRequireReceiver);
 					if (destroyed || session != mine) break;
 				}

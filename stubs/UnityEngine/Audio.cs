@@ -22,7 +22,6 @@ namespace UnityEngine {
 		public int samples { get; private set; }
 		public int channels { get; private set; }
 		public int frequency { get; private set; }
-		public float length { get { return samples / (float)frequency; } }
 
 		public static AudioClip Create (string name, int lengthSamples, int channels, int frequency, bool _3D, bool stream) {
 			AudioClip clip = new AudioClip ();

@@ -1,5 +1,4 @@
 // Stand-in for the engine: Component, Behaviour and MonoBehaviour (messages, Invoke timers, the Unity 4 shortcuts).
-using System;
 using System.Collections.Generic;
 
 namespace UnityEngine {
@@ -7,42 +6,23 @@ namespace UnityEngine {
 		public GameObject gameObject { get; internal set; }
 		public Transform transform { get { return gameObject.transform; } }
 		public override string name { get { return gameObject.name; } set { gameObject.name = value; } }
-		public string tag { get { return gameObject.tag; } set { gameObject.tag = value; } }
-		public bool CompareTag(string t) { return gameObject.tag == t; }
 
 		// Hooks for engine components: right after AddComponent, and after Instantiate copied the fields.
 		internal virtual void OnAdded() { }
 		internal virtual void OnCloned() { }
 
-		public Component GetComponent(Type type) { return gameObject.GetComponent(type); }
 		public T GetComponent<T>() { return gameObject.GetComponent<T>(); }
 		public T[] GetComponents<T>() { return gameObject.GetComponents<T>(); }
-		public Component[] GetComponents(Type type) { return gameObject.GetComponents(type); }
-		public Component GetComponentInChildren(Type type) { return gameObject.GetComponentInChildren(type); }
 		public T GetComponentInChildren<T>() { return gameObject.GetComponentInChildren<T>(); }
-		public T[] GetComponentsInChildren<T>() { return gameObject.GetComponentsInChildren<T>(false); }
-		public T[] GetComponentsInChildren<T>(bool includeInactive) { return gameObject.GetComponentsInChildren<T>(includeInactive); }
-
-		public void SendMessage(string methodName) { gameObject.SendMessage(methodName); }
-		public void SendMessage(string methodName, object value) { gameObject.SendMessage(methodName, value); }
-		public void SendMessage(string methodName, object value, SendMessageOptions options) { gameObject.SendMessage(methodName, value, options); }
 
 		public Renderer renderer { get { return gameObject.renderer; } }
 		public Collider collider { get { return gameObject.collider; } }
-		public Animation animation { get { return gameObject.animation; } }
-		public Camera camera { get { return gameObject.camera; } }
 	}
 
 	public class Behaviour : Component {
 		internal bool enabledField = true;
 		public bool enabled {
 			get { return enabledField; }
-			set {
-				if (enabledField == value) return;
-				enabledField = value;
-				var m = this as MonoBehaviour;
-				if (m != null && m.awoken && gameObject.activeInHierarchy) Engine.Call(m, value ? "OnEnable" : "OnDisable");
-			}
 		}
 	}
 
@@ -56,22 +36,15 @@ namespace UnityEngine {
 			if (enabledField && !destroyed) Engine.Call(this, "OnEnable");
 		}
 
-		public static void print(object message) { Debug.Log(message); }
-
 		// ---- Invoke timers, run once per frame after Update ----
 		internal class Timer { public MonoBehaviour target; public string method; public float due, rate; }
 		internal static List<Timer> invokes = new List<Timer>();
 
-		public void Invoke(string methodName, float time) {
-			invokes.Add(new Timer { target = this, method = methodName, due = Time.time + time, rate = -1 });
-		}
 		public void InvokeRepeating(string methodName, float time, float repeatRate) {
 			invokes.Add(new Timer { target = this, method = methodName, due = Time.time + time, rate = repeatRate });
 		}
 		public void CancelInvoke() { invokes.RemoveAll(t => t.target == (object)this); }
 		public void CancelInvoke(string methodName) { invokes.RemoveAll(t => t.target == (object)this && t.method == methodName); }
-		public bool IsInvoking(string methodName) { return invokes.Exists(t => t.target == (object)this && t.method == methodName); }
-		public bool IsInvoking() { return invokes.Exists(t => t.target == (object)this); }
 
 		internal static void RunInvokes() {
 			invokes.RemoveAll(t => t.target.destroyed);

@@ -45,7 +45,6 @@ namespace UnityEngine {
 			foreach (var go in SceneObjects())
 				if (go.transform.parent == null && !go.dontDestroy) DestroyNow(go);
 			objects.RemoveAll(o => o.destroyed);
-			Application.loadedLevel = index;
 			int first = objects.Count;
 			building = true;
 			try { scenes[index](); } finally { building = false; }
@@ -94,8 +93,6 @@ namespace UnityEngine {
 					Call(m, "OnGUI");
 				}
 				Event.current = null;
-			Microphone.recordings.Clear();
-			AudioListener.volume = 1;
 			}
 			EndOfFrame();
 		}
@@ -137,7 +134,6 @@ namespace UnityEngine {
 			TouchScreenKeyboard.current = null;
 			PlayerPrefs.Forget();
 			MonoBehaviour.invokes.Clear();
-			Application.loadedLevel = 0;
 			Event.current = null;
 			Microphone.recordings.Clear();
 			AudioListener.volume = 1;

@@ -20,18 +20,13 @@ namespace UnityEngine {
 			components.Add(transform);
 			Engine.objects.Add(this);
 		}
-		public GameObject(string name, params Type[] components) : this(name) {
-			foreach (var t in components) AddComponent(t);
-		}
 
 		public override string name { get { return goName; } set { goName = value; } }
-		public GameObject gameObject { get { return this; } }
 
 		internal bool IsAsset { get { return transform.root.gameObject.asset; } }
 
 		public bool activeSelf { get { return activeField; } internal set { activeField = value; } }
 		public bool activeInHierarchy { get { return activeField && (transform.parentT == null || transform.parentT.gameObject.activeInHierarchy); } }
-		public bool active { get { return activeInHierarchy; } set { SetActive(value); } }
 
 		public void SetActive(bool value) {
 			if (activeField == value) return;
@@ -83,8 +78,6 @@ namespace UnityEngine {
 			destroyed = true;
 		}
 
-		public bool CompareTag(string t) { return tag == t; }
-
 		public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
 		public Component AddComponent(Type type) {
 			var c = (Component)Activator.CreateInstance(type, true);
@@ -106,11 +99,6 @@ namespace UnityEngine {
 			foreach (var c in components) if (c is T) l.Add((T)(object)c);
 			return l.ToArray();
 		}
-		public Component[] GetComponents(Type type) {
-			var l = new List<Component>();
-			foreach (var c in components) if (type.IsInstanceOfType(c)) l.Add(c);
-			return l.ToArray();
-		}
 
 		// The object itself first, then its children depth first; active objects only.
 		public Component GetComponentInChildren(Type type) {
@@ -121,21 +109,9 @@ namespace UnityEngine {
 			return null;
 		}
 		public T GetComponentInChildren<T>() { return (T)(object)GetComponentInChildren(typeof(T)); }
-		public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
-		public T[] GetComponentsInChildren<T>(bool includeInactive) {
-			var tree = new List<GameObject>();
-			Collect(tree);
-			var l = new List<T>();
-			foreach (var g in tree)
-				if (includeInactive || g.activeInHierarchy)
-					foreach (var c in g.components) if (c is T) l.Add((T)(object)c);
-			return l.ToArray();
-		}
 
 		// Calls methodName on every script of this object (any visibility); a method without parameters is called without the value.
-		public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
 		public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
-		public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
 		public void SendMessage(string methodName, object value, SendMessageOptions options) {
 			if (destroyed || !activeInHierarchy) return;
 			foreach (var m in Behaviours()) if (!m.destroyed) Engine.CallWith(m, methodName, value, true);
@@ -144,7 +120,6 @@ namespace UnityEngine {
 		public Renderer renderer { get { return GetComponent<Renderer>(); } }
 		public Collider collider { get { return GetComponent<Collider>(); } }
 		public Animation animation { get { return GetComponent<Animation>(); } }
-		public Camera camera { get { return GetComponent<Camera>(); } }
 
 		// "/Name" (or "/A/B"): root objects only; "Name" (or "A/B"): any object. Active objects only.
 		public static GameObject Find(string name) {
@@ -158,17 +133,6 @@ namespace UnityEngine {
 				if (t != null && t.gameObject.activeInHierarchy) return t.gameObject;
 			}
 			return null;
-		}
-
-		public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
-		public static GameObject FindGameObjectWithTag(string tag) {
-			var all = FindGameObjectsWithTag(tag);
-			return all.Length > 0 ? all[0] : null;
-		}
-		public static GameObject[] FindGameObjectsWithTag(string tag) {
-			var l = new List<GameObject>();
-			foreach (var go in Engine.objects) if (!go.destroyed && !go.IsAsset && go.activeInHierarchy && go.tag == tag) l.Add(go);
-			return l.ToArray();
 		}
 	}
 }

@@ -3,14 +3,11 @@ using System;
 using System.Collections.Generic;
 
 namespace UnityEngine {
-	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+	public enum TouchPhase { Began, Moved, Stationary, Ended }
 
 	public struct Touch {
 		public int fingerId { get; internal set; }
 		public Vector2 position { get; internal set; }
-		public Vector2 deltaPosition { get; internal set; }
-		public float deltaTime { get; internal set; }
-		public int tapCount { get; internal set; }
 		public TouchPhase phase { get; internal set; }
 	}
 
@@ -83,25 +80,18 @@ namespace UnityEngine {
 		public static bool GetMouseButtonDown(int button) { var f = Mouse; return button == 0 && f != null && f.phase == TouchPhase.Began; }
 		public static bool GetMouseButtonUp(int button) { var f = Mouse; return button == 0 && f != null && f.phase == TouchPhase.Ended; }
 
-		public static bool multiTouchEnabled = true;
-		public static int touchCount { get { return Mobile ? fingers.Count : 0; } }
 		public static Touch[] touches {
 			get {
 				var l = new List<Touch>();
 				if (Mobile)
 					foreach (var kv in fingers)
-						l.Add(new Touch { fingerId = kv.Key, position = kv.Value.pos, deltaPosition = kv.Value.pos - kv.Value.lastPos, deltaTime = Time.deltaTime, tapCount = 1, phase = kv.Value.phase });
+						l.Add(new Touch { fingerId = kv.Key, position = kv.Value.pos, phase = kv.Value.phase });
 				return l.ToArray();
 			}
 		}
-		public static Touch GetTouch(int index) { return touches[index]; }
-
-		public static bool GetKeyDown(KeyCode key) { return frameEvents.Exists(e => e.keyCode == key); }
-		public static bool GetKey(KeyCode key) { return GetKeyDown(key); }
-		public static bool anyKeyDown { get { return frameEvents.Count > 0; } }
 	}
 
-	public enum TouchScreenKeyboardType { Default, ASCIICapable, NumbersAndPunctuation, URL, NumberPad, PhonePad, NamePhonePad, EmailAddress }
+	public enum TouchScreenKeyboardType { NumberPad = 4 }
 
 	// The on-screen keyboard of mobile platforms; the player types into the one open.
 	public class TouchScreenKeyboard {
@@ -109,12 +99,8 @@ namespace UnityEngine {
 		public string text;
 		public bool done { get; private set; }
 		public bool active { get; set; }
-		public bool wasCanceled { get; private set; }
-		public static bool hideInput;
 		public static bool visible { get { return current != null && current.active; } }
 
-		public static TouchScreenKeyboard Open(string text) { return Open(text, TouchScreenKeyboardType.Default, true, false, false, false, ""); }
-		public static TouchScreenKeyboard Open(string text, TouchScreenKeyboardType keyboardType) { return Open(text, keyboardType, true, false, false, false, ""); }
 		public static TouchScreenKeyboard Open(string text, TouchScreenKeyboardType keyboardType, bool autocorrection, bool multiline, bool secure, bool alert, string textPlaceholder) {
 			current = new TouchScreenKeyboard { text = text ?? "", active = true };
 			return current;
@@ -127,8 +113,7 @@ namespace UnityEngine {
 	}
 
 	public enum EventType {
-		MouseDown = 0, MouseUp = 1, MouseMove = 2, MouseDrag = 3, KeyDown = 4, KeyUp = 5, ScrollWheel = 6, Repaint = 7, Layout = 8,
-		DragUpdated = 9, DragPerform = 10, DragExited = 15, Ignore = 11, Used = 12, ValidateCommand = 13, ExecuteCommand = 14, ContextClick = 16
+		KeyDown = 4, KeyUp = 5, Used = 12
 	}
 
 	public class Event {
@@ -136,21 +121,13 @@ namespace UnityEngine {
 		public EventType type;
 		public KeyCode keyCode;
 		public char character;
-		public Vector2 mousePosition;
 		public bool isKey { get { return type == EventType.KeyDown || type == EventType.KeyUp; } }
-		public bool isMouse { get { return type == EventType.MouseDown || type == EventType.MouseUp || type == EventType.MouseMove || type == EventType.MouseDrag; } }
 		public void Use() { type = EventType.Used; }
 	}
 
 	public enum KeyCode {
-		None = 0, Backspace = 8, Tab = 9, Clear = 12, Return = 13, Pause = 19, Escape = 27, Space = 32,
-		Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
-		A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
+		None = 0, Backspace = 8, Return = 13,
 		Delete = 127,
-		Keypad0 = 256, Keypad1, Keypad2, Keypad3, Keypad4, Keypad5, Keypad6, Keypad7, Keypad8, Keypad9,
-		KeypadPeriod = 266, KeypadEnter = 271,
-		UpArrow = 273, DownArrow = 274, RightArrow = 275, LeftArrow = 276, Insert = 277, Home = 278, End = 279, PageUp = 280, PageDown = 281,
-		F1 = 282, F2, F3, F4, F5, F6, F7, F8, F9, F10, F11, F12,
-		Menu = 319, Mouse0 = 323, Mouse1 = 324, Mouse2 = 325
+		RightArrow = 275, LeftArrow = 276
 	}
 }

@@ -96,19 +96,6 @@ namespace UnityEngine
 		private static readonly ConcurrentQueue<Action> inbox = new ConcurrentQueue<Action>();
 		private static int nextPlayerId, nextViewId;
 
-		public static NetworkPlayer[] connections
-		{
-			get
-			{
-				if (isClient)
-					return new NetworkPlayer[] { server.player };
-				List<NetworkPlayer> list = new List<NetworkPlayer>();
-				foreach (Connection c in clients)
-					list.Add(c.player);
-				return list.ToArray();
-			}
-		}
-
 		public static NetworkConnectionError InitializeServer(int connections, int listenPort, bool useNat)
 		{
 			Listen();

@@ -32,7 +32,6 @@ namespace UnityEngine {
 			if (Dead(obj)) return;
 			Engine.pendingDestroy.Add(new KeyValuePair<Object, float>(obj, Time.time + t));
 		}
-		public static void DestroyImmediate(Object obj) { Engine.DestroyNow(obj); }
 
 		public static void DontDestroyOnLoad(Object target) {
 			var go = target as GameObject;

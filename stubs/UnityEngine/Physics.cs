@@ -5,16 +5,13 @@ using System.Collections.Generic;
 namespace UnityEngine {
 	public class Collider : Component {
 		public bool enabled = true;
-		public bool isTrigger;
-		public Bounds bounds { get { return Box(); } }
-		internal virtual Bounds Box() { return new Bounds(transform.position, Vector3.zero); }
 		internal virtual bool Hit(Ray ray, out float distance) { distance = 0; return false; }
 
 		public bool Raycast(Ray ray, out RaycastHit hitInfo, float distance) {
 			hitInfo = new RaycastHit();
 			float d;
 			if (!enabled || !Hit(ray, out d) || d > distance) return false;
-			hitInfo = new RaycastHit { point = ray.GetPoint(d), distance = d, collider = this, normal = -ray.direction };
+			hitInfo = new RaycastHit { point = ray.GetPoint(d), distance = d, collider = this };
 			return true;
 		}
 	}
@@ -27,13 +24,6 @@ namespace UnityEngine {
 		internal override void OnAdded() {
 			var f = gameObject.GetComponent<MeshFilter>();
 			if (f != null && f.sharedMesh != null) { center = f.sharedMesh.bounds.center; size = f.sharedMesh.bounds.size; }
-		}
-
-		internal override Bounds Box() {
-			var pts = new Vector3[8];
-			for (int i = 0; i < 8; i++)
-				pts[i] = center + Vector3.Scale(size * 0.5f, new Vector3((i & 1) == 0 ? -1 : 1, (i & 2) == 0 ? -1 : 1, (i & 4) == 0 ? -1 : 1));
-			return Renderer.WorldBox(transform, pts);
 		}
 
 		// Slab test against the box's own axes; a flat box gets a tiny thickness. A ray starting inside does not hit.
@@ -63,10 +53,6 @@ namespace UnityEngine {
 	}
 
 	public static class Physics {
-		public const int IgnoreRaycastLayer = 4;
-		public const int DefaultRaycastLayers = ~IgnoreRaycastLayer;
-		public const int AllLayers = -1;
-
 		// Hits with enabled colliders of live, active scene objects whose layer is in the mask, nearest first.
 		public static RaycastHit[] RaycastAll(Ray ray, float distance, int layerMask) {
 			var hits = new List<RaycastHit>();
@@ -81,20 +67,11 @@ namespace UnityEngine {
 			hits.Sort((a, b) => a.distance.CompareTo(b.distance));
 			return hits.ToArray();
 		}
-		public static RaycastHit[] RaycastAll(Ray ray, float distance) { return RaycastAll(ray, distance, DefaultRaycastLayers); }
-		public static RaycastHit[] RaycastAll(Ray ray) { return RaycastAll(ray, Mathf.Infinity, DefaultRaycastLayers); }
 
 		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float distance, int layerMask) {
 			var all = RaycastAll(ray, distance, layerMask);
 			hitInfo = all.Length > 0 ? all[0] : new RaycastHit();
 			return all.Length > 0;
-		}
-		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float distance) { return Raycast(ray, out hitInfo, distance, DefaultRaycastLayers); }
-		public static bool Raycast(Ray ray, out RaycastHit hitInfo) { return Raycast(ray, out hitInfo, Mathf.Infinity, DefaultRaycastLayers); }
-		public static bool Raycast(Ray ray, float distance, int layerMask) { RaycastHit h; return Raycast(ray, out h, distance, layerMask); }
-		public static bool Raycast(Ray ray, float distance) { RaycastHit h; return Raycast(ray, out h, distance, DefaultRaycastLayers); }
-		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float distance, int layerMask) {
-			return Raycast(new Ray(origin, direction), out hitInfo, distance, layerMask);
 		}
 	}
 }

@@ -11,7 +11,7 @@ namespace UnityEngine {
 		WindowsEditor = 7, IPhonePlayer = 8, PS3 = 9, XBOX360 = 10, Android = 11, NaCl = 12, LinuxPlayer = 13, FlashPlayer = 15,
 		MetroPlayerX86 = 18, MetroPlayerX64 = 19, MetroPlayerARM = 20, WP8Player = 21, BB10Player = 22
 	}
-	public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
+	public enum NetworkReachability { ReachableViaLocalAreaNetwork = 2 }
 
 	public static class SleepTimeout {
 		public const int NeverSleep = -1;
@@ -26,7 +26,6 @@ namespace UnityEngine {
 		}
 		public static int width { get { return Dim(0); } }
 		public static int height { get { return Dim(1); } }
-		public static float dpi { get { return 160f; } }
 		public static int sleepTimeout = SleepTimeout.SystemSetting;
 		public static bool showCursor = true;
 		public static bool lockCursor;
@@ -36,8 +35,6 @@ namespace UnityEngine {
 		public static float time { get; internal set; }
 		public static float deltaTime { get; internal set; }
 		public static int frameCount { get; internal set; }
-		public static float realtimeSinceStartup { get { return time; } }
-		public static float timeSinceLevelLoad { get { return time; } }
 	}
 
 	// Kept in the file named by the setting "prefs" (written on every change, read on first use); memory only without it.
@@ -91,17 +88,8 @@ namespace UnityEngine {
 		}
 
 		public static void SetInt(string key, int value) { Set(key, value); }
-		public static void SetFloat(string key, float value) { Set(key, value); }
-		public static void SetString(string key, string value) { Set(key, value); }
 		public static int GetInt(string key) { return GetInt(key, 0); }
 		public static int GetInt(string key, int defaultValue) { object v; return Values.TryGetValue(key, out v) && v is int ? (int)v : defaultValue; }
-		public static float GetFloat(string key) { return GetFloat(key, 0f); }
-		public static float GetFloat(string key, float defaultValue) { object v; return Values.TryGetValue(key, out v) && v is float ? (float)v : defaultValue; }
-		public static string GetString(string key) { return GetString(key, ""); }
-		public static string GetString(string key, string defaultValue) { object v; return Values.TryGetValue(key, out v) && v is string ? (string)v : defaultValue; }
-		public static bool HasKey(string key) { return Values.ContainsKey(key); }
-		public static void DeleteKey(string key) { if (Values.Remove(key)) Save(); }
-		public static void DeleteAll() { Values.Clear(); Save(); }
 	}
 
 	public static class Application {
@@ -110,11 +98,9 @@ namespace UnityEngine {
 			get { return (RuntimePlatform)Enum.Parse(typeof(RuntimePlatform), Engine.Setting("platform", "LinuxPlayer"), true); }
 		}
 		public static bool isMobilePlatform { get { var p = platform; return p == RuntimePlatform.Android || p == RuntimePlatform.IPhonePlayer; } }
-		public static bool isEditor { get { return false; } }
 		public static bool runInBackground;
 		public static int targetFrameRate = -1;
 		public static NetworkReachability internetReachability { get { return NetworkReachability.ReachableViaLocalAreaNetwork; } }
-		public static int loadedLevel { get; internal set; }
 		// The scene registered under this index is built at the end of the frame.
 		public static void LoadLevel(int index) { Engine.pendingLevel = index; }
 		public static void Quit() { Engine.IsQuitting = true; }
@@ -123,21 +109,14 @@ namespace UnityEngine {
 
 	public static class Debug {
 		public static void Log(object message) { Engine.Print("log: " + message); }
-		public static void LogWarning(object message) { Engine.Print("log: " + message); }
-		public static void LogError(object message) { Engine.Print("log: " + message); }
 	}
 
 	public static class SystemInfo {
 		public static int maxTextureSize { get { return 4096; } }
 		// From the setting "battery" (0..1), default 1.
 		public static float batteryLevel { get { return float.Parse(Engine.Setting("battery", "1"), CultureInfo.InvariantCulture); } }
-		public static string deviceUniqueIdentifier { get { return "stand-in-device"; } }
-		public static string deviceModel { get { return "stand-in"; } }
-		public static string operatingSystem { get { return Environment.OSVersion.ToString(); } }
 	}
 
 	public class TextAsset : Object {
-		public string text = "";
-		public byte[] bytes = new byte[0];
 	}
 }

@@ -8,7 +8,6 @@ namespace UnityEngine {
 		Material mat;
 		bool ownMat;
 
-		public Material sharedMaterial { get { return mat; } set { mat = value; ownMat = false; } }
 		// The renderer's own copy of its material, made on first access (as the engine does).
 		public Material material {
 			get {
@@ -18,8 +17,6 @@ namespace UnityEngine {
 			}
 			set { mat = value; ownMat = false; }
 		}
-		public Material[] sharedMaterials { get { return mat == null ? new Material[0] : new[] { mat }; } set { sharedMaterial = value.Length > 0 ? value[0] : null; } }
-		public Material[] materials { get { return mat == null ? new Material[0] : new[] { material }; } set { material = value.Length > 0 ? value[0] : null; } }
 		internal override void OnCloned() { ownMat = false; }
 
 		internal virtual Mesh BoundsMesh() { var f = gameObject.GetComponent<MeshFilter>(); return f != null ? f.sharedMesh : null; }
@@ -62,7 +59,7 @@ namespace UnityEngine {
 	public class MeshFilter : Component {
 		Mesh m;
 		bool own;
-		public Mesh sharedMesh { get { return m; } set { m = value; own = false; } }
+		public Mesh sharedMesh { get { return m; } }
 		// The object's own copy of its mesh, made on first access; a mesh assigned here counts as its own.
 		public Mesh mesh {
 			get {
@@ -77,28 +74,21 @@ namespace UnityEngine {
 
 	public sealed class Mesh : Object {
 		internal Vector3[] verts = new Vector3[0];
-		Vector3[] norms = new Vector3[0];
 		Vector2[] uvs = new Vector2[0];
-		Color[] cols = new Color[0];
 		int[] tris = new int[0];
 		public Bounds bounds;
 
 		public Mesh() { }
 		// Arrays are copied in and out, as the engine does.
 		public Vector3[] vertices { get { return (Vector3[])verts.Clone(); } set { verts = (Vector3[])value.Clone(); RecalculateBounds(); } }
-		public Vector3[] normals { get { return (Vector3[])norms.Clone(); } set { norms = (Vector3[])value.Clone(); } }
 		public Vector2[] uv { get { return (Vector2[])uvs.Clone(); } set { uvs = (Vector2[])value.Clone(); } }
-		public Color[] colors { get { return (Color[])cols.Clone(); } set { cols = (Color[])value.Clone(); } }
-		public int[] triangles { get { return (int[])tris.Clone(); } set { tris = (int[])value.Clone(); } }
-		public int vertexCount { get { return verts.Length; } }
+		public int[] triangles { set { tris = (int[])value.Clone(); } }
 		public void RecalculateBounds() {
 			if (verts.Length == 0) { bounds = new Bounds(); return; }
 			var b = new Bounds(verts[0], Vector3.zero);
 			foreach (var v in verts) b.Encapsulate(v);
 			bounds = b;
 		}
-		public void RecalculateNormals() { }
-		public void Clear() { verts = new Vector3[0]; norms = new Vector3[0]; uvs = new Vector2[0]; cols = new Color[0]; tris = new int[0]; bounds = new Bounds(); }
 		internal override Object CloneAsset() { var c = (Mesh)base.CloneAsset(); c.destroyed = false; return c; }
 	}
 
@@ -119,7 +109,6 @@ namespace UnityEngine {
 			name = source.name; shader = source.shader; color = source.color; mainTexture = source.mainTexture;
 			mainTextureScale = source.mainTextureScale; mainTextureOffset = source.mainTextureOffset; renderQueue = source.renderQueue;
 		}
-		public Material(string contents) { name = contents; }
 		internal override Object CloneAsset() { return new Material(this); }
 	}
 
@@ -127,30 +116,21 @@ namespace UnityEngine {
 		internal int w, h;
 		public virtual int width { get { return w; } set { w = value; } }
 		public virtual int height { get { return h; } set { h = value; } }
-		public FilterMode filterMode = FilterMode.Bilinear;
-		public TextureWrapMode wrapMode = TextureWrapMode.Repeat;
 	}
 
-	public enum FilterMode { Point, Bilinear, Trilinear }
-	public enum TextureWrapMode { Repeat, Clamp }
-	public enum TextureFormat { Alpha8 = 1, ARGB4444 = 2, RGB24 = 3, RGBA32 = 4, ARGB32 = 5, RGB565 = 7, DXT1 = 10, DXT5 = 12, BGRA32 = 14 }
+	public enum TextureFormat { RGB24 = 3, RGBA32 = 4 }
 
 	public partial class Texture2D : Texture {
-		public TextureFormat format { get; internal set; }
 		public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true) { }
-		public Texture2D(int width, int height, TextureFormat format, bool mipmap) { w = width; h = height; this.format = format; }
-		public void Apply() { }
+		public Texture2D(int width, int height, TextureFormat format, bool mipmap) { w = width; h = height; }
 	}
 
 	public sealed class Font : Object {
-		public Material material;
-		public Font() { }
 		public Font(string name) { this.name = name; }
 	}
 
-	public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
-	public enum TextAlignment { Left, Center, Right }
-	public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
+	public enum TextAnchor { UpperLeft, MiddleLeft = 3, MiddleCenter }
+	public enum TextAlignment { Left, Center }
 
 	// 3D text. Its renderer's bounds: each character is characterSize * fontSize / 100 wide and each line
 	// as high (font size 0 counts as 16), placed around the position by the anchor, through the transform.
@@ -162,8 +142,6 @@ namespace UnityEngine {
 		public int fontSize;
 		public float characterSize = 1f;
 		public float lineSpacing = 1f;
-		public Color color = Color.white;
-		public FontStyle fontStyle;
 
 		internal override void OnAdded() { if (gameObject.GetComponent<Renderer>() == null) gameObject.AddComponent<MeshRenderer>(); }
 
@@ -180,8 +158,6 @@ namespace UnityEngine {
 		}
 	}
 
-	public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Depth = 3, Nothing = 4 }
-
 	// Looks along its forward axis; the screen is Screen.width x Screen.height pixels with (0,0) at the bottom left.
 	public sealed class Camera : Behaviour {
 		public bool orthographic;
@@ -189,16 +165,9 @@ namespace UnityEngine {
 		public float fieldOfView = 60f;
 		public float nearClipPlane = 0.3f;
 		public float farClipPlane = 1000f;
-		public float depth;
 		public int cullingMask = -1;
-		public Color backgroundColor = Color.black;
-		public CameraClearFlags clearFlags = CameraClearFlags.Skybox;
-		float fixedAspect = -1;
 
-		public float aspect { get { return fixedAspect > 0 ? fixedAspect : Screen.width / (float)Screen.height; } set { fixedAspect = value; } }
-		public void ResetAspect() { fixedAspect = -1; }
-		public int pixelWidth { get { return Screen.width; } }
-		public int pixelHeight { get { return Screen.height; } }
+		public float aspect { get { return Screen.width / (float)Screen.height; } }
 
 		static bool Live(Camera c) { return c.enabled && !c.destroyed && c.gameObject.activeInHierarchy && !c.gameObject.IsAsset; }
 		public static Camera main {
@@ -228,8 +197,6 @@ namespace UnityEngine {
 			float hh = HalfHeight(local.z);
 			return new Vector3((local.x / (hh * aspect) + 1) / 2 * Screen.width, (local.y / hh + 1) / 2 * Screen.height, local.z);
 		}
-		public Vector3 ScreenToViewportPoint(Vector3 p) { return new Vector3(p.x / Screen.width, p.y / Screen.height, p.z); }
-		public Vector3 WorldToViewportPoint(Vector3 p) { return ScreenToViewportPoint(WorldToScreenPoint(p)); }
 		public Ray ScreenPointToRay(Vector3 p) {
 			var o = ScreenToWorldPoint(new Vector3(p.x, p.y, nearClipPlane));
 			return new Ray(o, orthographic ? transform.forward : o - transform.position);

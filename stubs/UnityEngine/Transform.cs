@@ -1,12 +1,11 @@
 // Stand-in for the engine: Transform, local position/rotation/scale in a parent hierarchy, with world values derived exactly from the chain.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 
 namespace UnityEngine {
-	public enum Space { World, Self }
+	public enum Space { Self = 1 }
 
-	public class Transform : Component, IEnumerable {
+	public class Transform : Component {
 		internal Transform parentT;
 		internal List<Transform> children = new List<Transform>();
 		public Vector3 localPosition = Vector3.zero;
@@ -29,14 +28,8 @@ namespace UnityEngine {
 			}
 		}
 		static float Div(float a, float b) { return b == 0 ? a : a / b; }
-		public void SetParent(Transform p) { parent = p; }
 
 		public Transform root { get { var t = this; while (t.parentT != null) t = t.parentT; return t; } }
-		public int childCount { get { return children.Count; } }
-		public Transform GetChild(int index) { return children[index]; }
-		public IEnumerator GetEnumerator() { return children.ToArray().GetEnumerator(); }
-		public void DetachChildren() { foreach (var c in children.ToArray()) c.parent = null; }
-		public bool IsChildOf(Transform p) { for (var t = this; t != null; t = t.parentT) if (t == p) return true; return false; }
 
 		// A path of child names separated by '/'.
 		public Transform Find(string name) {
@@ -59,8 +52,6 @@ namespace UnityEngine {
 			get { return parentT == null ? localRotation : parentT.rotation * localRotation; }
 			set { localRotation = parentT == null ? value : Quaternion.Inverse(parentT.rotation) * value; }
 		}
-		public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
-		public Vector3 localEulerAngles { get { return localRotation.eulerAngles; } set { localRotation = Quaternion.Euler(value); } }
 
 		// The scale along this object's own axes, from the world matrix (as the engine computes it).
 		public Vector3 lossyScale {
@@ -73,30 +64,18 @@ namespace UnityEngine {
 		}
 
 		public Vector3 forward { get { return rotation * Vector3.forward; } }
-		public Vector3 up { get { return rotation * Vector3.up; } }
-		public Vector3 right { get { return rotation * Vector3.right; } }
 
 		public Vector3 TransformPoint(Vector3 p) {
 			var v = localPosition + localRotation * Vector3.Scale(localScale, p);
 			return parentT == null ? v : parentT.TransformPoint(v);
 		}
-		public Vector3 TransformPoint(float x, float y, float z) { return TransformPoint(new Vector3(x, y, z)); }
 		public Vector3 InverseTransformPoint(Vector3 p) {
 			var v = parentT == null ? p : parentT.InverseTransformPoint(p);
 			v = Quaternion.Inverse(localRotation) * (v - localPosition);
 			return new Vector3(Div(v.x, localScale.x), Div(v.y, localScale.y), Div(v.z, localScale.z));
 		}
-		public Vector3 InverseTransformPoint(float x, float y, float z) { return InverseTransformPoint(new Vector3(x, y, z)); }
-		public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
 		public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
-		public Vector3 InverseTransformDirection(float x, float y, float z) { return InverseTransformDirection(new Vector3(x, y, z)); }
 
-		public void Translate(Vector3 t) { Translate(t, Space.Self); }
-		public void Translate(Vector3 t, Space space) { position += space == Space.Self ? TransformDirection(t) : t; }
-
-		public void Rotate(Vector3 eulers) { Rotate(eulers, Space.Self); }
-		public void Rotate(Vector3 eulers, Space space) { Turn(Quaternion.Euler(eulers), space); }
-		public void Rotate(float x, float y, float z) { Rotate(new Vector3(x, y, z), Space.Self); }
 		public void Rotate(Vector3 axis, float angle) { Rotate(axis, angle, Space.Self); }
 		public void Rotate(Vector3 axis, float angle, Space space) { Turn(Quaternion.AngleAxis(angle, axis), space); }
 		void Turn(Quaternion q, Space space) {

@@ -16,7 +16,6 @@ using System.Runtime.InteropServices;
 namespace UnityEngine {
 	public struct WebCamDevice {
 		public string name { get; internal set; }
-		public bool isFrontFacing { get; internal set; }
 	}
 
 	public sealed class WebCamTexture : Texture {
@@ -58,8 +57,6 @@ namespace UnityEngine {
 				picture = DecodeJpeg (path);
 			}
 		}
-
-		public bool isPlaying { get { return playing; } }
 
 		/// <summary>True on the frames in which a new camera frame is due at the requested rate.</summary>
 		public bool didUpdateThisFrame {
