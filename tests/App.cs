@@ -97,6 +97,24 @@ public class App
 		session.Wait(0.5f);
 	}
 
+	/// <summary>
+	/// One second of a 440 Hz tone of this loudness, as 16-bit mono WAV, for a microphone.
+	/// </summary>
+	public static void WriteTone(string path, float loudness)
+	{
+		int rate = 44100;
+		using (BinaryWriter w = new BinaryWriter(File.Create(path)))
+		{
+			w.Write("RIFF".ToCharArray()); w.Write(36 + rate * 2); w.Write("WAVEfmt ".ToCharArray());
+			w.Write(16); w.Write((short)1); w.Write((short)1); w.Write(rate); w.Write(rate * 2); w.Write((short)2); w.Write((short)16);
+			w.Write("data".ToCharArray()); w.Write(rate * 2);
+			for (int i = 0; i < rate; i++)
+			{
+				w.Write((short)(Math.Sin(2 * Math.PI * 440 * i / rate) * loudness * short.MaxValue));
+			}
+		}
+	}
+
 	public string Printed
 	{
 		get { return output.ToString(); }

@@ -113,26 +113,6 @@ public class TwoUnitsTests
 	}
 
 	/// <summary>
-	/// A loud tone (440 Hz at 90 %), one second of 16-bit mono WAV.
-	/// </summary>
-	private static void WriteTone(string path)
-	{
-		const int RATE = 44100;
-		MemoryStream data = new MemoryStream();
-		BinaryWriter d = new BinaryWriter(data);
-		for (int i = 0; i < RATE; i++)
-		{
-			d.Write((short)(0.9 * short.MaxValue * Math.Sin(2 * Math.PI * 440 * i / RATE)));
-		}
-		using (BinaryWriter w = new BinaryWriter(File.Create(path)))
-		{
-			w.Write(Encoding.ASCII.GetBytes("RIFF")); w.Write((int)(36 + data.Length)); w.Write(Encoding.ASCII.GetBytes("WAVEfmt "));
-			w.Write(16); w.Write((short)1); w.Write((short)1); w.Write(RATE); w.Write(RATE * 2); w.Write((short)2); w.Write((short)16);
-			w.Write(Encoding.ASCII.GetBytes("data")); w.Write((int)data.Length); w.Write(data.ToArray());
-		}
-	}
-
-	/// <summary>
 	/// A monitor port and a broadcast port that are free now, so runs at the same time (other test
 	/// runs, a person's players) do not meet.
 	/// </summary>
@@ -174,7 +154,7 @@ public class TwoUnitsTests
 			string tone = Path.Combine(folder, "tone.wav");
 			if (a == "{tone}" && !File.Exists(tone))
 			{
-				WriteTone(tone);
+				App.WriteTone(tone, 0.9f);
 			}
 			if (a.StartsWith("pref:"))
 			{
