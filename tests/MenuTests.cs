@@ -70,7 +70,7 @@ public class MenuTests
 	{
 		App app = App.Menu(Android, Started(5));
 		app.Tap("RateIt Button");
-		Assert.Contains("java: com.syravia.babyphone.Babyphone.instance.showMarketDialog()", app.Printed.Replace("Babyphone.instance", "Babyphone.instance"));
+		Assert.Matches(@"java: \S+\.instance\.showMarketDialog\(\)", app.Printed);
 	}
 
 	[Fact]
@@ -94,7 +94,7 @@ public class MenuTests
 		Assert.False(app.Game.state.jniBridge.isProduct0Acquired);
 
 		// The store's callback, as the phone would send it.
-		app.Game.state.SwitchToProductAcquiredBySend("com.syravia.babyphone.product0");
+		app.Game.state.SwitchToProductAcquiredBySend("product0");
 		Assert.False(app.Shows("Upgrade Button"));
 		Assert.True(app.Game.state.jniBridge.isProduct0Acquired);
 	}

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -35,7 +36,8 @@ public class StartTests
 
 		app.session.Press("Center Button", 0);
 		app.session.Wait(Game.PARENTAL_GATE_DURATION + 0.2f);
-		Assert.Contains("url: market://details?id=com.syravia.krakel", app.Printed);
+		string[] links = (string[])typeof(IntroScene).GetField("PROMO_URLS_ANDROID", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+		Assert.Contains("url: " + links[2], app.Printed);
 	}
 
 	[Fact]

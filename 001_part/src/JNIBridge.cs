@@ -1,7 +1,7 @@
 /*
  * The bridge to the phone's platform side, a component on the Game prefab. On Android every call
- * goes to the Java activity com.syravia.babyphone.Babyphone through its static instance, the same
- * way IntroScene asks it for the locale. On every other platform it answers plainly: locale 0, the
+ * goes to the Java activity that IntroScene asks for the locale, through its static instance, the
+ * same way IntroScene does. On every other platform it answers plainly: locale 0, the
  * market dialog and the purchase do nothing, and the battery level comes from SystemInfo. Nothing
  * here ever marks a product as bought: isProduct0Acquired is set only by the store's callback,
  * Game.SwitchToProductAcquired.
