@@ -51,11 +51,16 @@ public class PreferencesTests
 		}
 		app.session.Type("2a6b9x01234");
 		Assert.Equal("26901", app.Text("Value"));
+		app.session.Key("LeftArrow");
+		app.session.Key("LeftArrow");
+		app.session.Key("Delete");
+		app.session.Type("5");
+		Assert.Equal("26951", app.Text("Value"));
 
 		app.session.Key("Return");
 		app.session.Wait(0.1f);
-		Assert.Equal(26901, PlayerPrefs.GetInt("preferenceServerPort"));
-		Assert.Equal("26901", app.Text("Item Monitor Port"));
+		Assert.Equal(26951, PlayerPrefs.GetInt("preferenceServerPort"));
+		Assert.Equal("26951", app.Text("Item Monitor Port"));
 	}
 
 	[Fact]

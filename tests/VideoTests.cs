@@ -84,13 +84,16 @@ public class VideoTests
 	}
 
 	[Fact]
-	public void AWideCameraAnnouncesHalfItsSize()
+	public void AWideCameraSendsJpegsOfTheAnnouncedHalfSize()
 	{
 		App app = App.Menu(new Dictionary<string, string> { { "camera", WideJpeg() } }, Instant());
 		app.Tap("Server Button");
 		app.session.Wait(1.2f);
 		Assert.Equal(new Vector3(320, 240, 0), app.Find<Monitor>("Monitor").GetVideoDimension());
-		Assert.True(new Texture2D(1, 1).LoadImage(LastFrame(app)));
+		Texture2D frame = new Texture2D(1, 1);
+		Assert.True(frame.LoadImage(LastFrame(app)));
+		Assert.Equal(320, frame.width);
+		Assert.Equal(240, frame.height);
 	}
 
 	/// <summary>

@@ -235,7 +235,7 @@ public class VideoManager : MonoBehaviour {
 		Color32ToByteArray(webCamTexture.width, webCamTexture.height);
 
         //size is not constant -> must be set as pointer on native c++ side
-        int jpegSize = VideoManager.EncodeTurboJPEG(25, webCamTexture.width, webCamTexture.height, ref pixelResult[0], out unmanagedPointer);
+        int jpegSize = VideoManager.EncodeTurboJPEG(25, (int)dimension.x, (int)dimension.y, ref pixelResult[0], out unmanagedPointer);
 
 		// casting from nint to c#
 		jpegBytes = new byte[jpegSize];
@@ -248,9 +248,9 @@ public class VideoManager : MonoBehaviour {
 
 		//skipping every second pixel is crazy fast for 50% dimension
 	private void Color32ToByteArray(int w, int h){
-		// Chooses the half-size copy when the stored dimension is wider than WEB_CAM_MAX_WIDTH,
-		// and the full copy otherwise.
-		if (dimension.x > WEB_CAM_MAX_WIDTH) {
+		// Chooses the half-size copy when the camera is wider than WEB_CAM_MAX_WIDTH, as
+		// DetermineDimension does, and the full copy otherwise.
+		if (w > WEB_CAM_MAX_WIDTH) {
 			Color32ToByteArrayReduced (w, h);
 		} else
 			Color32ToByteArrayNormal (w, h);

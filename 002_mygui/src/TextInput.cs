@@ -100,7 +100,7 @@ public class TextInput : MonoBehaviour {
 					cursorPos++;
 					SetCursorPosition();
 				} else if (textMesh.text.Length < maxLength && char.IsDigit(e.character)) {
-					textMesh.text += e.character;
+					textMesh.text = textMesh.text.Insert(cursorPos, e.character.ToString());
 					cursorPos++;
 					AlignLabel();
 					SetCursorPosition();
