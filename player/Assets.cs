@@ -52,8 +52,8 @@ public static class Assets
 	{
 		GameObject o = new GameObject("GUI");
 		Engine.MakeAsset(o);
-		// The visible area: twice the camera's orthographic size; MyGUI widens x by the aspect.
-		o.transform.localScale = new Vector3(2f, 2f, 1f);
+		// The visible area is one world unit high (twice the camera's orthographic size), the GUI
+		// size the app's code works in; MyGUI widens x by the aspect.
 
 		GameObject c = new GameObject("GUI Camera");
 		c.transform.parent = o.transform;
@@ -61,7 +61,7 @@ public static class Assets
 		c.tag = "MainCamera";
 		Camera camera = c.AddComponent<Camera>();
 		camera.orthographic = true;
-		camera.orthographicSize = 1f;
+		camera.orthographicSize = 0.5f;
 		camera.nearClipPlane = 0.3f;
 		camera.farClipPlane = 1000f;
 

@@ -84,13 +84,10 @@ public class Session
 		return new Vector2(p.x, p.y);
 	}
 
+	/// <summary>
+	/// Puts the finger down at the target, or drags it there while it is down.
+	/// </summary>
 	public void Press(string target, int finger)
-	{
-		Input.SetPointer(finger, PointOf(target), true);
-		Frame();
-	}
-
-	public void Move(string target, int finger)
 	{
 		Input.SetPointer(finger, PointOf(target), true);
 		Frame();
@@ -193,12 +190,9 @@ public class Session
 				Tap(rest);
 				break;
 			case "press":
+			case "move":
 				KeyValuePair<string, int> pressed = TargetAndFinger(rest);
 				Press(pressed.Key, pressed.Value);
-				break;
-			case "move":
-				KeyValuePair<string, int> moved = TargetAndFinger(rest);
-				Move(moved.Key, moved.Value);
 				break;
 			case "release":
 				Release(rest == "" ? 0 : int.Parse(rest));

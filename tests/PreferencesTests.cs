@@ -100,7 +100,7 @@ public class PreferencesTests
 		app.session.Press("Label Broadcast Port", 0);
 		for (int y = 400; y <= 800; y += 50)
 		{
-			app.session.Move("240 " + y, 0);
+			app.session.Press("240 " + y, 0);
 		}
 		app.session.Release(0);
 		Assert.True(app.Shows("Button Dropdown Mirror Camera"));

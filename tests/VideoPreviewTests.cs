@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
@@ -26,13 +27,11 @@ public class VideoPreviewTests
 		Transform preview = Session.Visible("Video Preview").transform;
 		Assert.Equal(0, PlayerPrefs.GetInt("preferenceVideoPreviewRotation"));
 
-		// Beside the activate button, which lies on the preview's centre.
+		// Beside the activate button, which lies on the preview's centre. The preview's corner
+		// lies 180 px from its pivot, so the 10 degrees that turn it take about 31 px of drag.
 		Vector3 p = Camera.main.WorldToScreenPoint(preview.position);
 		app.session.Press((p.x + 110) + " " + p.y, 0);
-		for (int x = 0; x <= 200; x += 50)
-		{
-			app.session.Move((p.x + 110 - x) + " " + p.y, 0);
-		}
+		app.session.Press((p.x + 70) + " " + p.y, 0);
 		app.session.Release(0);
 		app.session.Wait(1.5f);
 		Assert.NotEqual(0, PlayerPrefs.GetInt("preferenceVideoPreviewRotation"));
@@ -46,7 +45,7 @@ public class VideoPreviewTests
 		Transform preview = Session.Visible("Video Preview").transform;
 		Vector3 p = Camera.main.WorldToScreenPoint(preview.position);
 		app.session.Press((p.x + 110) + " " + p.y, 0);
-		app.session.Move((p.x + 100) + " " + p.y, 0);
+		app.session.Press((p.x + 100) + " " + p.y, 0);
 		app.session.Release(0);
 		app.session.Wait(1.5f);
 		Assert.Equal(0, PlayerPrefs.GetInt("preferenceVideoPreviewRotation"));
@@ -54,13 +53,23 @@ public class VideoPreviewTests
 	}
 
 	[Fact]
-	public void TheDesktopZoomGrowsThePreviewAndTheDimBackgroundEndsIt()
+	public void TheDesktopZoomGrowsThePreviewUnderThePointerAndTheDimBackgroundEndsIt()
 	{
 		App app = BabyUnit();
 		Transform preview = Session.Visible("Video Preview").transform;
+		Transform zoom = Session.Visible("Video Zoom").transform;
 		float width = preview.lossyScale.x;
+		// Outward on the line from the preview's centre through the button, as the corner grows.
+		Vector3 centre = Camera.main.WorldToScreenPoint(preview.position);
+		Vector3 start = Camera.main.WorldToScreenPoint(zoom.position);
 		app.session.Press("Video Zoom", 0);
-		app.session.Move("470 380", 0);
+		for (float k = 1.1f; k < 1.45f; k += 0.1f)
+		{
+			Vector3 pointer = centre + (start - centre) * k;
+			app.session.Press(pointer.x + " " + pointer.y, 0);
+			Vector3 at = Camera.main.WorldToScreenPoint(zoom.position);
+			Assert.True(Vector2.Distance(new Vector2(at.x, at.y), new Vector2(pointer.x, pointer.y)) < 4, "the zoom button is at " + at + ", the pointer at " + pointer);
+		}
 		app.session.Release(0);
 		app.session.Wait(1.5f);
 		Assert.True(preview.lossyScale.x > width * 1.3f);
@@ -71,6 +80,22 @@ public class VideoPreviewTests
 		app.session.Wait(0.1f);
 		Assert.Equal(width, preview.lossyScale.x, 3);
 		Assert.False(app.Shows("Video Zoom Dim Background"));
+	}
+
+	[Fact]
+	public void APinchOnThePhoneGrowsThePreviewToTheFingersDistance()
+	{
+		App app = App.Menu(new Dictionary<string, string> { { "platform", "Android" } }, App.Seasoned());
+		app.Tap("Server Button");
+		app.session.Wait(0.2f);
+		app.Tap("Dim Background");
+		Transform preview = Session.Visible("Video Preview").transform;
+		app.session.Press("160 320", 0);
+		app.session.Press("320 320", 1);
+		app.session.Press("470 320", 1);
+		app.session.Press("100 320", 0);
+		Vector3 half = new Vector3(preview.lossyScale.x / 2, 0, 0);
+		Assert.Equal(370f, Camera.main.WorldToScreenPoint(preview.position + half).x - Camera.main.WorldToScreenPoint(preview.position - half).x, 1f);
 	}
 
 	[Fact]
