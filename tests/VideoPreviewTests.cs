@@ -13,11 +13,11 @@ public class VideoPreviewTests
 		return app;
 	}
 
-	// The preview's turn in degrees between -180 and 180.
+	// The preview's turn on the screen in degrees between -180 and 180: where its right edge lies from its centre.
 	private static float Turn(Transform t)
 	{
-		float z = t.rotation.eulerAngles.z % 360f;
-		return z > 180f ? z - 360f : z;
+		Vector3 c = Camera.main.WorldToScreenPoint(t.position), r = Camera.main.WorldToScreenPoint(t.TransformPoint(Vector3.right));
+		return (float)(System.Math.Atan2(r.y - c.y, r.x - c.x) * 180 / System.Math.PI);
 	}
 
 	[Fact]

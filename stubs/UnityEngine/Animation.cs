@@ -4,7 +4,6 @@ using System.Collections.Generic;
 
 namespace UnityEngine {
 	public enum AnimationCullingType { AlwaysAnimate, BasedOnRenderers }
-	public enum WrapMode { Loop = 2, ClampForever = 8 }
 
 	public struct Keyframe {
 		public float time, value;
@@ -44,7 +43,6 @@ namespace UnityEngine {
 	public sealed class AnimationClip : Object {
 		internal List<KeyValuePair<string, AnimationCurve>> curves = new List<KeyValuePair<string, AnimationCurve>>();
 		internal List<AnimationEvent> events = new List<AnimationEvent>();
-		public WrapMode wrapMode;
 
 		// Curves on the object's own Transform (relativePath ""): localScale.x/y/z and localPosition.x/y/z.
 		public void SetCurve(string relativePath, Type type, string propertyName, AnimationCurve curve) {
@@ -66,15 +64,12 @@ namespace UnityEngine {
 		public string name;
 		public AnimationClip clip;
 		public float time;
-		public float speed = 1f;
 		public bool enabled;
-		public WrapMode wrapMode;
 	}
 
 	public sealed class Animation : Behaviour {
 		public bool playAutomatically = true;
 		public AnimationCullingType cullingType = AnimationCullingType.AlwaysAnimate;
-		public WrapMode wrapMode;
 		public AnimationClip clip;
 		List<AnimationState> states = new List<AnimationState>();
 		int session;
@@ -82,12 +77,12 @@ namespace UnityEngine {
 		internal override void OnCloned() {
 			var old = states;
 			states = new List<AnimationState>();
-			foreach (var s in old) states.Add(new AnimationState { name = s.name, clip = s.clip, wrapMode = s.wrapMode });
+			foreach (var s in old) states.Add(new AnimationState { name = s.name, clip = s.clip });
 		}
 
 		public void AddClip(AnimationClip clip, string newName) {
 			states.RemoveAll(s => s.name == newName);
-			states.Add(new AnimationState { name = newName, clip = clip, wrapMode = clip.wrapMode });
+			states.Add(new AnimationState { name = newName, clip = clip });
 			if (this.clip == null) this.clip = clip;
 		}
 		public AnimationClip GetClip(string name) { var s = this[name]; return s != null ? s.clip : null; }
@@ -124,26 +119,21 @@ namespace UnityEngine {
 		}
 
 		// Moves each playing clip on by dt: curves set the transform, and every event whose time is passed
-		// calls its function by SendMessage with the AnimationEvent. A clip that is not looping stops at its end.
+		// calls its function by SendMessage with the AnimationEvent. A clip stops at its end.
 		void Advance(float dt) {
 			foreach (var st in states.ToArray()) {
 				if (!st.enabled) continue;
 				float from = st.time, len = st.clip.length;
-				bool loop = (st.wrapMode == WrapMode.Loop || wrapMode == WrapMode.Loop) && len > 0;
-				float to = from + dt * st.speed;
-				if (!loop && to > len) to = len;
-				st.time = loop ? to % len : to;
+				float to = Math.Min(from + dt, len);
+				st.time = to;
 				Sample(st);
 				int mine = session;
 				foreach (var e in st.clip.events.ToArray()) {
-					bool passed = loop && to >= len
-						? (e.time > from || (from == 0 && e.time == 0)) || e.time <= to - len
-						: (e.time > from || (from == 0 && e.time == 0)) && e.time <= to;
-					if (!passed) continue;
+					if (!(e.time > from || (from == 0 && e.time == 0)) || e.time > to) continue;
 					gameObject.SendMessage(e.functionName, e, SendMessageOptions.DontRequireReceiver);
 					if (destroyed || session != mine) break;
 				}
-				if (!loop && session == mine && to >= len && st.wrapMode != WrapMode.ClampForever) st.enabled = false;
+				if (session == mine && to >= len) st.enabled = false;
 			}
 		}
 

@@ -71,7 +71,6 @@ namespace UnityEngine {
 		static bool Runs(MonoBehaviour m) { return !m.destroyed && m.enabled && m.gameObject.activeInHierarchy && m.awoken; }
 
 		public static void Step(float deltaTime) {
-			Time.frameCount++;
 			Time.time += deltaTime;
 			Time.deltaTime = deltaTime;
 			Input.BeginFrame();
@@ -129,7 +128,7 @@ namespace UnityEngine {
 			building = false;
 			Settings = new Dictionary<string, string>();
 			IsQuitting = false;
-			Time.time = 0; Time.deltaTime = 0; Time.frameCount = 0;
+			Time.time = 0; Time.deltaTime = 0;
 			Input.Reset();
 			TouchScreenKeyboard.current = null;
 			PlayerPrefs.Forget();

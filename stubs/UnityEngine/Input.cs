@@ -113,7 +113,7 @@ namespace UnityEngine {
 	}
 
 	public enum EventType {
-		KeyDown = 4, KeyUp = 5, Used = 12
+		KeyDown = 4, Used = 12
 	}
 
 	public class Event {
@@ -121,7 +121,7 @@ namespace UnityEngine {
 		public EventType type;
 		public KeyCode keyCode;
 		public char character;
-		public bool isKey { get { return type == EventType.KeyDown || type == EventType.KeyUp; } }
+		public bool isKey { get { return type == EventType.KeyDown; } }
 		public void Use() { type = EventType.Used; }
 	}
 

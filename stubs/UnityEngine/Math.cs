@@ -81,24 +81,6 @@ namespace UnityEngine {
 			return AngleAxis(y, Vector3.up) * AngleAxis(x, Vector3.right) * AngleAxis(z, Vector3.forward);
 		}
 
-		public Vector3 eulerAngles {
-			get {
-				float r12 = 2 * (y * z - w * x);
-				double ex, ey, ez;
-				if (Math.Abs(r12) < 0.99999f) {
-					ex = Math.Asin(-r12);
-					ey = Math.Atan2(2 * (x * z + w * y), 1 - 2 * (x * x + y * y));
-					ez = Math.Atan2(2 * (x * y + w * z), 1 - 2 * (x * x + z * z));
-				} else {
-					ex = r12 < 0 ? Math.PI / 2 : -Math.PI / 2;
-					ey = Math.Atan2(-2 * (x * z - w * y), 1 - 2 * (y * y + z * z));
-					ez = 0;
-				}
-				return new Vector3(Deg(ex), Deg(ey), Deg(ez));
-			}
-		}
-		static float Deg(double r) { var d = (float)(r * Mathf.Rad2Deg) % 360f; return d < 0 ? d + 360f : d; }
-
 		public static Quaternion Inverse(Quaternion q) {
 			float n = q.x * q.x + q.y * q.y + q.z * q.z + q.w * q.w;
 			return new Quaternion(-q.x / n, -q.y / n, -q.z / n, q.w / n);
@@ -164,7 +146,6 @@ namespace UnityEngine {
 	public static class Mathf {
 		public const float PI = (float)Math.PI;
 		public const float Deg2Rad = PI / 180f;
-		public const float Rad2Deg = 180f / PI;
 		public static float Abs(float f) { return Math.Abs(f); }
 		public static float Sign(float f) { return f >= 0 ? 1f : -1f; }
 		public static float Pow(float f, float p) { return (float)Math.Pow(f, p); }

@@ -3,8 +3,8 @@
  * this machine. One peer per process: the server listens, clients connect with a password. Each
  * message is a length-prefixed frame. Socket threads only read frames and queue them; everything
  * that touches objects or scripts runs on the frame loop (Engine.BeforeUpdate). The server keeps
- * the buffered calls (Network.Instantiate, buffered RPCs) and replays them to a later joiner, and
- * relays a client's RPCs for Others/All to the other clients.
+ * the network instantiations and replays them to a later joiner, and relays a client's RPCs for
+ * Others to the other clients.
  */
 using System;
 using System.Collections.Concurrent;
@@ -17,7 +17,7 @@ using System.Threading;
 
 namespace UnityEngine
 {
-	public enum RPCMode { Server, Others, OthersBuffered, All, AllBuffered }
+	public enum RPCMode { Server, Others }
 
 	public enum NetworkConnectionError { NoError, CreateSocketOrThreadFailure, AlreadyConnectedToAnotherServer, ConnectionFailed, TooManyConnectedPlayers, InvalidPassword }
 
@@ -48,7 +48,6 @@ namespace UnityEngine
 	public struct NetworkMessageInfo
 	{
 		public NetworkPlayer sender;
-		public double timestamp;
 	}
 
 	public class NetworkView : Behaviour
@@ -77,7 +76,6 @@ namespace UnityEngine
 		private class Buffered
 		{
 			public int owner;
-			public int view;
 			public byte[] frame;
 		}
 
@@ -203,20 +201,19 @@ namespace UnityEngine
 			w.Write(rotation.x); w.Write(rotation.y); w.Write(rotation.z); w.Write(rotation.w);
 			byte[] frame = ms.ToArray();
 			Forward(frame, null);
-			Keep(id.owner, id.id, frame);
+			Keep(id.owner, frame);
 			return Create((GameObject)prefab, id, position, rotation, player);
 		}
 
-		/// <summary>Forgets the buffered calls (instantiations and RPCs) of that player.</summary>
+		/// <summary>Forgets the buffered instantiations of that player.</summary>
 		public static void RemoveRPCs(NetworkPlayer playerToRemove)
 		{
 			buffer.RemoveAll(b => b.owner == playerToRemove.id);
 		}
 
-		/// <summary>Forgets the buffered RPCs on that view; its instantiation stays buffered.</summary>
+		/// <summary>Forgets the buffered RPCs on that view: none are kept, and its instantiation stays buffered.</summary>
 		public static void RemoveRPCs(NetworkViewID viewID)
 		{
-			buffer.RemoveAll(b => b.view == viewID.id && b.frame[0] == RPC);
 		}
 
 		/// <summary>Destroys the objects that player network-instantiated, here and on every client.</summary>
@@ -238,15 +235,13 @@ namespace UnityEngine
 
 		internal static void SendRPC(NetworkView view, string name, RPCMode mode, object[] args)
 		{
-			NetworkMessageInfo info = new NetworkMessageInfo { sender = player, timestamp = Now() };
-			if (mode == RPCMode.All || mode == RPCMode.AllBuffered || (mode == RPCMode.Server && isServer))
-				Invoke(view, name, args, info);
+			NetworkMessageInfo info = new NetworkMessageInfo { sender = player };
 			if (mode == RPCMode.Server && isServer)
+			{
+				Invoke(view, name, args, info);
 				return;
-			byte[] frame = RpcFrame(view.viewID.id, info, mode, name, args);
-			Forward(frame, null);
-			if (mode == RPCMode.OthersBuffered || mode == RPCMode.AllBuffered)
-				Keep(player.id, view.viewID.id, frame);
+			}
+			Forward(RpcFrame(view.viewID.id, info, mode, name, args), null);
 		}
 
 		private static byte[] RpcFrame(int view, NetworkMessageInfo info, RPCMode mode, string name, object[] args)
@@ -257,7 +252,6 @@ namespace UnityEngine
 			w.Write(view);
 			w.Write(info.sender.id);
 			w.Write(info.sender.ipAddress);
-			w.Write(info.timestamp);
 			w.Write((int)mode);
 			w.Write(name);
 			w.Write(args.Length);
@@ -374,7 +368,7 @@ namespace UnityEngine
 				if (isServer)
 				{
 					Forward(frame, c);
-					Keep(id.owner, id.id, frame);
+					Keep(id.owner, frame);
 				}
 				Create(Engine.FindAsset(prefab), id, position, rotation, isServer ? c.player : server.player);
 			}
@@ -385,7 +379,7 @@ namespace UnityEngine
 			else if (type == RPC)
 			{
 				int view = r.ReadInt32();
-				NetworkMessageInfo info = new NetworkMessageInfo { sender = new NetworkPlayer(r.ReadInt32(), r.ReadString()), timestamp = r.ReadDouble() };
+				NetworkMessageInfo info = new NetworkMessageInfo { sender = new NetworkPlayer(r.ReadInt32(), r.ReadString()) };
 				RPCMode mode = (RPCMode)r.ReadInt32();
 				string name = r.ReadString();
 				object[] args = new object[r.ReadInt32()];
@@ -393,15 +387,10 @@ namespace UnityEngine
 					args[i] = ReadArg(r);
 				if (isServer)
 				{
-					// The server knows the true sender, and relays Others/All to the other clients.
+					// The server knows the true sender, and relays Others to the other clients.
 					info.sender = c.player;
 					if (mode != RPCMode.Server)
-					{
-						byte[] relay = RpcFrame(view, info, mode, name, args);
-						Forward(relay, c);
-						if (mode == RPCMode.OthersBuffered || mode == RPCMode.AllBuffered)
-							Keep(c.player.id, view, relay);
-					}
+						Forward(RpcFrame(view, info, mode, name, args), c);
 				}
 				NetworkView v;
 				if (views.TryGetValue(view, out v) && v != null)
@@ -419,7 +408,7 @@ namespace UnityEngine
 			NetworkView view = o.GetComponent<NetworkView>();
 			view.viewID = id;
 			views[id.id] = view;
-			o.SendMessage("OnNetworkInstantiate", new NetworkMessageInfo { sender = sender, timestamp = Now() });
+			o.SendMessage("OnNetworkInstantiate", new NetworkMessageInfo { sender = sender });
 			return o;
 		}
 
@@ -474,11 +463,11 @@ namespace UnityEngine
 			}
 		}
 
-		/// <summary>The server keeps a buffered call for later joiners.</summary>
-		private static void Keep(int owner, int view, byte[] frame)
+		/// <summary>The server keeps a network instantiation for later joiners.</summary>
+		private static void Keep(int owner, byte[] frame)
 		{
 			if (isServer)
-				buffer.Add(new Buffered { owner = owner, view = view, frame = frame });
+				buffer.Add(new Buffered { owner = owner, frame = frame });
 		}
 
 		private static void Send(Connection c, byte[] frame)
@@ -534,11 +523,6 @@ namespace UnityEngine
 		}
 
 		// ---- arguments ----
-
-		private static double Now()
-		{
-			return (DateTime.UtcNow - DateTime.UnixEpoch).TotalSeconds;
-		}
 
 		private static void WriteVector(BinaryWriter w, Vector3 v)
 		{

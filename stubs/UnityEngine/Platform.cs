@@ -7,9 +7,7 @@ using System.Text;
 
 namespace UnityEngine {
 	public enum RuntimePlatform {
-		OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, OSXWebPlayer = 3, OSXDashboardPlayer = 4, WindowsWebPlayer = 5,
-		WindowsEditor = 7, IPhonePlayer = 8, PS3 = 9, XBOX360 = 10, Android = 11, NaCl = 12, LinuxPlayer = 13, FlashPlayer = 15,
-		MetroPlayerX86 = 18, MetroPlayerX64 = 19, MetroPlayerARM = 20, WP8Player = 21, BB10Player = 22
+		IPhonePlayer = 8, Android = 11, LinuxPlayer = 13
 	}
 	public enum NetworkReachability { ReachableViaLocalAreaNetwork = 2 }
 
@@ -34,7 +32,6 @@ namespace UnityEngine {
 	public static class Time {
 		public static float time { get; internal set; }
 		public static float deltaTime { get; internal set; }
-		public static int frameCount { get; internal set; }
 	}
 
 	// Kept in the file named by the setting "prefs" (written on every change, read on first use); memory only without it.

@@ -43,7 +43,7 @@ namespace UnityEngine {
 			get {
 				if (!enabled || destroyed || !gameObject.activeInHierarchy || gameObject.IsAsset) return false;
 				var b = bounds;
-				foreach (var cam in Camera.allCameras) if ((cam.cullingMask & (1 << gameObject.layer)) != 0 && cam.Sees(b)) return true;
+				foreach (var cam in Camera.allCameras) if (cam.Sees(b)) return true;
 				return false;
 			}
 		}
@@ -102,12 +102,11 @@ namespace UnityEngine {
 		public Texture mainTexture;
 		public Vector2 mainTextureScale = Vector2.one;
 		public Vector2 mainTextureOffset = Vector2.zero;
-		public int renderQueue = 2000;
 
 		public Material(Shader shader) { this.shader = shader; name = shader != null ? shader.name : ""; }
 		public Material(Material source) {
 			name = source.name; shader = source.shader; color = source.color; mainTexture = source.mainTexture;
-			mainTextureScale = source.mainTextureScale; mainTextureOffset = source.mainTextureOffset; renderQueue = source.renderQueue;
+			mainTextureScale = source.mainTextureScale; mainTextureOffset = source.mainTextureOffset;
 		}
 		internal override Object CloneAsset() { return new Material(this); }
 	}
@@ -141,7 +140,6 @@ namespace UnityEngine {
 		public Font font;
 		public int fontSize;
 		public float characterSize = 1f;
-		public float lineSpacing = 1f;
 
 		internal override void OnAdded() { if (gameObject.GetComponent<Renderer>() == null) gameObject.AddComponent<MeshRenderer>(); }
 
@@ -150,7 +148,7 @@ namespace UnityEngine {
 			int longest = 0;
 			foreach (var l in lines) longest = Math.Max(longest, l.Length);
 			float u = characterSize * (fontSize == 0 ? 16 : fontSize) / 100f;
-			float wd = longest * u, ht = longest == 0 ? 0 : lines.Length * u * lineSpacing;
+			float wd = longest * u, ht = longest == 0 ? 0 : lines.Length * u;
 			int a = (int)anchor;
 			float x0 = a % 3 == 0 ? 0 : a % 3 == 1 ? -wd / 2 : -wd;
 			float y1 = a / 3 == 0 ? 0 : a / 3 == 1 ? ht / 2 : ht;
@@ -158,14 +156,13 @@ namespace UnityEngine {
 		}
 	}
 
-	// Looks along its forward axis; the screen is Screen.width x Screen.height pixels with (0,0) at the bottom left.
+	// Orthographic only (the scripts set orthographic): looks along its forward axis, seeing orthographicSize
+	// up and down; the screen is Screen.width x Screen.height pixels with (0,0) at the bottom left.
 	public sealed class Camera : Behaviour {
 		public bool orthographic;
 		public float orthographicSize = 5f;
-		public float fieldOfView = 60f;
 		public float nearClipPlane = 0.3f;
 		public float farClipPlane = 1000f;
-		public int cullingMask = -1;
 
 		public float aspect { get { return Screen.width / (float)Screen.height; } }
 
@@ -185,21 +182,19 @@ namespace UnityEngine {
 			}
 		}
 
-		float HalfHeight(float z) { return orthographic ? orthographicSize : z * (float)Math.Tan(fieldOfView * Mathf.Deg2Rad / 2); }
-
 		public Vector3 ScreenToWorldPoint(Vector3 p) {
-			float hh = HalfHeight(p.z);
+			float hh = orthographicSize;
 			var local = new Vector3((p.x / Screen.width * 2 - 1) * hh * aspect, (p.y / Screen.height * 2 - 1) * hh, p.z);
 			return transform.position + transform.rotation * local;
 		}
 		public Vector3 WorldToScreenPoint(Vector3 p) {
 			var local = Quaternion.Inverse(transform.rotation) * (p - transform.position);
-			float hh = HalfHeight(local.z);
+			float hh = orthographicSize;
 			return new Vector3((local.x / (hh * aspect) + 1) / 2 * Screen.width, (local.y / hh + 1) / 2 * Screen.height, local.z);
 		}
 		public Ray ScreenPointToRay(Vector3 p) {
 			var o = ScreenToWorldPoint(new Vector3(p.x, p.y, nearClipPlane));
-			return new Ray(o, orthographic ? transform.forward : o - transform.position);
+			return new Ray(o, transform.forward);
 		}
 
 		// Whether a world box overlaps the view volume.
@@ -212,7 +207,7 @@ namespace UnityEngine {
 				x0 = Math.Min(x0, p.x); x1 = Math.Max(x1, p.x); y0 = Math.Min(y0, p.y); y1 = Math.Max(y1, p.y); z0 = Math.Min(z0, p.z); z1 = Math.Max(z1, p.z);
 			}
 			if (z1 < nearClipPlane || z0 > farClipPlane) return false;
-			float hh = HalfHeight(Math.Max(z1, nearClipPlane)), hw = hh * aspect;
+			float hh = orthographicSize, hw = hh * aspect;
 			return x1 >= -hw && x0 <= hw && y1 >= -hh && y0 <= hh;
 		}
 	}

@@ -3,8 +3,6 @@ using System;
 using System.Collections.Generic;
 
 namespace UnityEngine {
-	public enum Space { Self = 1 }
-
 	public class Transform : Component {
 		internal Transform parentT;
 		internal List<Transform> children = new List<Transform>();
@@ -76,12 +74,8 @@ namespace UnityEngine {
 		}
 		public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
 
-		public void Rotate(Vector3 axis, float angle) { Rotate(axis, angle, Space.Self); }
-		public void Rotate(Vector3 axis, float angle, Space space) { Turn(Quaternion.AngleAxis(angle, axis), space); }
-		void Turn(Quaternion q, Space space) {
-			if (space == Space.Self) localRotation = localRotation * q;
-			else rotation = q * rotation;
-		}
+		// Around an axis of its own.
+		public void Rotate(Vector3 axis, float angle) { localRotation = localRotation * Quaternion.AngleAxis(angle, axis); }
 
 		public void RotateAround(Vector3 point, Vector3 axis, float angle) {
 			var q = Quaternion.AngleAxis(angle, axis);
