@@ -3,13 +3,14 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
+using System.Net.NetworkInformation;
 using System.Text;
 
 namespace UnityEngine {
 	public enum RuntimePlatform {
 		IPhonePlayer = 8, Android = 11, LinuxPlayer = 13
 	}
-	public enum NetworkReachability { ReachableViaLocalAreaNetwork = 2 }
+	public enum NetworkReachability { NotReachable = 0, ReachableViaLocalAreaNetwork = 2 }
 
 	public static class SleepTimeout {
 		public const int NeverSleep = -1;
@@ -97,7 +98,15 @@ namespace UnityEngine {
 		public static bool isMobilePlatform { get { var p = platform; return p == RuntimePlatform.Android || p == RuntimePlatform.IPhonePlayer; } }
 		public static bool runInBackground;
 		public static int targetFrameRate = -1;
-		public static NetworkReachability internetReachability { get { return NetworkReachability.ReachableViaLocalAreaNetwork; } }
+		// From this machine's network interfaces: one that is up, not loopback and has an address is the local network.
+		public static NetworkReachability internetReachability {
+			get {
+				foreach (var nic in NetworkInterface.GetAllNetworkInterfaces())
+					if (nic.OperationalStatus == OperationalStatus.Up && nic.NetworkInterfaceType != NetworkInterfaceType.Loopback && nic.GetIPProperties().UnicastAddresses.Count > 0)
+						return NetworkReachability.ReachableViaLocalAreaNetwork;
+				return NetworkReachability.NotReachable;
+			}
+		}
 		// The scene registered under this index is built at the end of the frame.
 		public static void LoadLevel(int index) { Engine.pendingLevel = index; }
 		public static void Quit() { Engine.IsQuitting = true; }
