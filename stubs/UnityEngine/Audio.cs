@@ -23,8 +23,8 @@ namespace UnityEngine {
 		public int channels { get; private set; }
 		public int frequency { get; private set; }
 
-		public static AudioClip Create (string name, int lengthSamples, int channels, int frequency, bool _3D, bool stream) {
-			AudioClip clip = new AudioClip ();
+		public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool _3D, bool stream) {
+			AudioClip clip = new AudioClip();
 			clip.name = name;
 			clip.samples = lengthSamples;
 			clip.channels = channels;
@@ -34,16 +34,16 @@ namespace UnityEngine {
 		}
 
 		/// <summary>Writes data from sample offsetSamples on, wrapping around the clip's end.</summary>
-		public void SetData (float[] data, int offsetSamples) {
+		public void SetData(float[] data, int offsetSamples) {
 			for (int i = 0; i < data.Length; i++) {
 				this.data[(offsetSamples * channels + i) % this.data.Length] = data[i];
 			}
 		}
 
 		/// <summary>Reads data from sample offsetSamples on, wrapping around the clip's end.</summary>
-		public void GetData (float[] data, int offsetSamples) {
+		public void GetData(float[] data, int offsetSamples) {
 			if (beforeRead != null) {
-				beforeRead ();
+				beforeRead();
 			}
 			for (int i = 0; i < data.Length; i++) {
 				data[i] = this.data[(offsetSamples * channels + i) % this.data.Length];
@@ -61,54 +61,54 @@ namespace UnityEngine {
 			public int wavRate;
 		}
 
-		internal static Dictionary<string, Recording> recordings = new Dictionary<string, Recording> ();
+		internal static Dictionary<string, Recording> recordings = new Dictionary<string, Recording>();
 
 		public static string[] devices {
 			get {
-				string names = Engine.Setting ("microphones", "Microphone");
-				return names == "" ? new string[0] : names.Split (',');
+				string names = Engine.Setting("microphones", "Microphone");
+				return names == "" ? new string[0] : names.Split(',');
 			}
 		}
 
-		public static AudioClip Start (string deviceName, bool loop, int lengthSec, int frequency) {
-			Recording r = new Recording ();
-			r.clip = AudioClip.Create ("Microphone", lengthSec * frequency, 1, frequency, false, false);
+		public static AudioClip Start(string deviceName, bool loop, int lengthSec, int frequency) {
+			Recording r = new Recording();
+			r.clip = AudioClip.Create("Microphone", lengthSec * frequency, 1, frequency, false, false);
 			r.loop = loop;
 			r.startTime = Time.time;
-			string path = Engine.Setting ("mic", "");
+			string path = Engine.Setting("mic", "");
 			if (path != "") {
-				r.wav = ReadWav (path, out r.wavRate);
+				r.wav = ReadWav(path, out r.wavRate);
 			}
-			r.clip.beforeRead = () => Fill (r);
+			r.clip.beforeRead = () => Fill(r);
 			recordings[deviceName] = r;
 			return r.clip;
 		}
 
-		public static void End (string deviceName) {
-			recordings.Remove (deviceName);
+		public static void End(string deviceName) {
+			recordings.Remove(deviceName);
 		}
 
-		public static bool IsRecording (string deviceName) {
+		public static bool IsRecording(string deviceName) {
 			Recording r;
-			if (!recordings.TryGetValue (deviceName, out r)) {
+			if (!recordings.TryGetValue(deviceName, out r)) {
 				return false;
 			}
-			Fill (r);
+			Fill(r);
 			return r.loop || r.written < r.clip.samples;
 		}
 
 		/// <summary>The next sample the recording writes: samples written modulo the clip's length.</summary>
-		public static int GetPosition (string deviceName) {
+		public static int GetPosition(string deviceName) {
 			Recording r;
-			if (!recordings.TryGetValue (deviceName, out r)) {
+			if (!recordings.TryGetValue(deviceName, out r)) {
 				return 0;
 			}
-			Fill (r);
+			Fill(r);
 			return (int)(r.written % r.clip.samples);
 		}
 
 		/// <summary>Writes the samples due by Time.time; more than one clip length skips the older ones.</summary>
-		private static void Fill (Recording r) {
+		private static void Fill(Recording r) {
 			int length = r.clip.samples;
 			long due = (long)((Time.time - r.startTime) * (double)r.clip.frequency);
 			if (!r.loop && due > length) {
@@ -123,35 +123,35 @@ namespace UnityEngine {
 		}
 
 		/// <summary>The file's samples as mono floats in -1..1, and its rate.</summary>
-		private static float[] ReadWav (string path, out int rate) {
-			byte[] b = File.ReadAllBytes (path);
+		private static float[] ReadWav(string path, out int rate) {
+			byte[] b = File.ReadAllBytes(path);
 			int format = 0, channels = 1, bits = 0;
 			rate = 0;
 			int i = 12;
 			while (i + 8 <= b.Length) {
-				string id = Encoding.ASCII.GetString (b, i, 4);
-				long size = BitConverter.ToUInt32 (b, i + 4);
+				string id = Encoding.ASCII.GetString(b, i, 4);
+				long size = BitConverter.ToUInt32(b, i + 4);
 				if (id == "fmt ") {
-					format = BitConverter.ToInt16 (b, i + 8);
-					channels = BitConverter.ToInt16 (b, i + 10);
-					rate = BitConverter.ToInt32 (b, i + 12);
-					bits = BitConverter.ToInt16 (b, i + 22);
+					format = BitConverter.ToInt16(b, i + 8);
+					channels = BitConverter.ToInt16(b, i + 10);
+					rate = BitConverter.ToInt32(b, i + 12);
+					bits = BitConverter.ToInt16(b, i + 22);
 				} else if (id == "data") {
 					if (format != 1 || bits != 16) {
-						throw new NotSupportedException (path + ": not a 16-bit PCM WAV file");
+						throw new NotSupportedException(path + ": not a 16-bit PCM WAV file");
 					}
-					int frames = (int)(Math.Min (size, b.Length - i - 8) / (2 * channels));
+					int frames = (int)(Math.Min(size, b.Length - i - 8) / (2 * channels));
 					float[] mono = new float[frames];
 					for (int f = 0; f < frames; f++) {
 						for (int c = 0; c < channels; c++) {
-							mono[f] += BitConverter.ToInt16 (b, i + 8 + 2 * (f * channels + c)) / 32768f / channels;
+							mono[f] += BitConverter.ToInt16(b, i + 8 + 2 * (f * channels + c)) / 32768f / channels;
 						}
 					}
 					return mono;
 				}
 				i += 8 + (int)size + (int)(size & 1);
 			}
-			throw new InvalidDataException (path + ": no WAV data");
+			throw new InvalidDataException(path + ": no WAV data");
 		}
 	}
 
@@ -166,15 +166,15 @@ namespace UnityEngine {
 
 		public bool isPlaying {
 			get {
-				Advance ();
+				Advance();
 				return playing;
 			}
 		}
 
 		public int timeSamples {
 			get {
-				Advance ();
-				return playing ? Position () : startSample;
+				Advance();
+				return playing ? Position() : startSample;
 			}
 			set {
 				startSample = value;
@@ -183,24 +183,24 @@ namespace UnityEngine {
 		}
 
 		/// <summary>Plays the clip from timeSamples on.</summary>
-		public void Play () {
+		public void Play() {
 			startSample = timeSamples;
 			playing = clip != null;
 			startTime = Time.time;
 		}
 
 		/// <summary>Stops and rewinds to the start.</summary>
-		public void Stop () {
+		public void Stop() {
 			playing = false;
 			startSample = 0;
 		}
 
-		public void PlayOneShot (AudioClip clip) {
-			Engine.Print ("sound: " + clip.name);
+		public void PlayOneShot(AudioClip clip) {
+			Engine.Print("sound: " + clip.name);
 		}
 
 		/// <summary>The clip's samples of this channel from the play position on, times volume; zeros when not playing.</summary>
-		public void GetOutputData (float[] samples, int channel) {
+		public void GetOutputData(float[] samples, int channel) {
 			int position = timeSamples;
 			for (int i = 0; i < samples.Length; i++) {
 				samples[i] = playing ? clip.data[(position + i) % clip.samples * clip.channels + channel] * volume : 0;
@@ -208,14 +208,14 @@ namespace UnityEngine {
 		}
 
 		/// <summary>The position at Play (or the last timeSamples set) plus the samples due since then, wrapped when looping.</summary>
-		private int Position () {
+		private int Position() {
 			long position = startSample + (long)((Time.time - startTime) * (double)clip.frequency);
 			return (int)(loop ? position % clip.samples : position);
 		}
 
 		/// <summary>A clip that does not loop stops at its end and rewinds.</summary>
-		private void Advance () {
-			if (playing && !loop && Position () >= clip.samples) {
+		private void Advance() {
+			if (playing && !loop && Position() >= clip.samples) {
 				playing = false;
 				startSample = 0;
 			}

@@ -1,4 +1,7 @@
-// Stand-in for the engine: the base of every engine object, with Unity's identity, "== null" for destroyed objects, Instantiate and Destroy.
+/*
+ * Stand-in for the engine: the base of every engine object, with Unity's identity, "== null" for
+ * destroyed objects, Instantiate and Destroy.
+ */
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -11,32 +14,63 @@ namespace UnityEngine {
 		internal bool destroyed;
 		string objName = "";
 
-		public virtual string name { get { return objName; } set { objName = value; } }
+		public virtual string name {
+			get {
+				return objName;
+			}
+			set {
+				objName = value;
+			}
+		}
 
-		public int GetInstanceID() { return id; }
-		public override int GetHashCode() { return id; }
-		public override bool Equals(object o) { return o is Object && this == (Object)o; }
-		public override string ToString() { return name + " (" + GetType().FullName + ")"; }
+		public int GetInstanceID() {
+			return id;
+		}
+		public override int GetHashCode() {
+			return id;
+		}
+		public override bool Equals(object o) {
+			return o is Object && this == (Object)o;
+		}
+		public override string ToString() {
+			return name + " (" + GetType().FullName + ")";
+		}
 
-		static bool Dead(Object o) { return (object)o == null || o.destroyed; }
+		static bool Dead(Object o) {
+			return (object)o == null || o.destroyed;
+		}
 		public static bool operator ==(Object a, Object b) {
 			bool an = Dead(a), bn = Dead(b);
-			if (an || bn) return an && bn;
+			if (an || bn) {
+				return an && bn;
+			}
 			return ReferenceEquals(a, b);
 		}
-		public static bool operator !=(Object a, Object b) { return !(a == b); }
-		public static implicit operator bool(Object o) { return !Dead(o); }
+		public static bool operator !=(Object a, Object b) {
+			return !(a == b);
+		}
+		public static implicit operator bool(Object o) {
+			return !Dead(o);
+		}
 
-		public static void Destroy(Object obj) { Destroy(obj, 0f); }
+		public static void Destroy(Object obj) {
+			Destroy(obj, 0f);
+		}
 		public static void Destroy(Object obj, float t) {
-			if (Dead(obj)) return;
+			if (Dead(obj)) {
+				return;
+			}
 			Engine.pendingDestroy.Add(new KeyValuePair<Object, float>(obj, Time.time + t));
 		}
 
 		public static void DontDestroyOnLoad(Object target) {
 			var go = target as GameObject;
-			if (go == null && target is Component) go = ((Component)target).gameObject;
-			if (go != null) go.transform.root.gameObject.dontDestroy = true;
+			if (go == null && target is Component) {
+				go = ((Component)target).gameObject;
+			}
+			if (go != null) {
+				go.transform.root.gameObject.dontDestroy = true;
+			}
 		}
 
 		public static Object Instantiate(Object original) {
@@ -54,17 +88,30 @@ namespace UnityEngine {
 			clone.transform.localPosition = src.transform.position;
 			clone.transform.localRotation = src.transform.rotation;
 			var fields = new List<KeyValuePair<Component, Component>>();
-			foreach (var kv in map) if (kv.Key is Component) fields.Add(new KeyValuePair<Component, Component>((Component)kv.Key, (Component)kv.Value));
-			foreach (var kv in fields) CopyFields(kv.Key, kv.Value, map);
-			foreach (var kv in fields) kv.Value.OnCloned();
-			if (!Engine.building && clone.activeInHierarchy) clone.AwakeTree();
+			foreach (var kv in map) {
+				if (kv.Key is Component) {
+					fields.Add(new KeyValuePair<Component, Component>((Component)kv.Key, (Component)kv.Value));
+				}
+			}
+			foreach (var kv in fields) {
+				CopyFields(kv.Key, kv.Value, map);
+			}
+			foreach (var kv in fields) {
+				kv.Value.OnCloned();
+			}
+			if (!Engine.building && clone.activeInHierarchy) {
+				clone.AwakeTree();
+			}
 			return go != null ? clone : map[comp];
 		}
 
 		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) {
 			var o = Instantiate(original);
 			var t = o is GameObject ? ((GameObject)o).transform : o is Component ? ((Component)o).transform : null;
-			if (t != null) { t.position = position; t.rotation = rotation; }
+			if (t != null) {
+				t.position = position;
+				t.rotation = rotation;
+			}
 			return o;
 		}
 
@@ -83,48 +130,69 @@ namespace UnityEngine {
 			go.activeSelf = src.activeSelf;
 			var t = go.transform;
 			map[src.transform] = t;
-			if (parent != null) { t.parentT = parent; parent.children.Add(t); }
+			if (parent != null) {
+				t.parentT = parent;
+				parent.children.Add(t);
+			}
 			t.localPosition = src.transform.localPosition;
 			t.localRotation = src.transform.localRotation;
 			t.localScale = src.transform.localScale;
 			foreach (var c in src.components) {
-				if (c is Transform) continue;
+				if (c is Transform) {
+					continue;
+				}
 				var nc = (Component)Activator.CreateInstance(c.GetType(), true);
 				nc.gameObject = go;
 				go.components.Add(nc);
 				map[c] = nc;
 			}
-			foreach (var ch in src.transform.children.ToArray()) CloneTree(ch.gameObject, t, map);
+			foreach (var ch in src.transform.children.ToArray()) {
+				CloneTree(ch.gameObject, t, map);
+			}
 			return go;
 		}
 
 		// Copies the instance fields declared below the engine's base classes, remapping references into the cloned hierarchy.
 		static void CopyFields(Component src, Component dst, Dictionary<Object, Object> map) {
-			for (var ty = src.GetType(); ty != typeof(MonoBehaviour) && ty != typeof(Behaviour) && ty != typeof(Component) && ty != typeof(Transform); ty = ty.BaseType)
-				foreach (var f in ty.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+			for (var ty = src.GetType(); ty != typeof(MonoBehaviour) && ty != typeof(Behaviour) && ty != typeof(Component) && ty != typeof(Transform); ty = ty.BaseType) {
+				foreach (var f in ty.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) {
 					f.SetValue(dst, Remap(f.GetValue(src), map));
+				}
+			}
 			var b = src as Behaviour;
-			if (b != null) ((Behaviour)dst).enabledField = b.enabledField;
+			if (b != null) {
+				((Behaviour)dst).enabledField = b.enabledField;
+			}
 		}
 
 		static object Remap(object v, Dictionary<Object, Object> map) {
 			var o = v as Object;
-			if (o != null) { Object n; return map.TryGetValue(o, out n) ? n : o; }
+			if (o != null) {
+				Object n;
+				return map.TryGetValue(o, out n) ? n : o;
+			}
 			var arr = v as Array;
 			if (arr != null) {
 				var copy = (Array)arr.Clone();
-				if (typeof(Object).IsAssignableFrom(arr.GetType().GetElementType()))
-					for (int i = 0; i < copy.Length; i++) copy.SetValue(Remap(copy.GetValue(i), map), i);
+				if (typeof(Object).IsAssignableFrom(arr.GetType().GetElementType())) {
+					for (int i = 0; i < copy.Length; i++) {
+						copy.SetValue(Remap(copy.GetValue(i), map), i);
+					}
+				}
 				return copy;
 			}
 			if (v is IList && v.GetType().IsGenericType && typeof(Object).IsAssignableFrom(v.GetType().GetGenericArguments()[0])) {
 				var list = (IList)Activator.CreateInstance(v.GetType());
-				foreach (var e in (IList)v) list.Add(Remap(e, map));
+				foreach (var e in (IList)v) {
+					list.Add(Remap(e, map));
+				}
 				return list;
 			}
 			return v;
 		}
 	}
 
-	public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
+	public enum SendMessageOptions {
+		RequireReceiver, DontRequireReceiver
+	}
 }

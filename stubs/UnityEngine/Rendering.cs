@@ -1,4 +1,7 @@
-// Stand-in for the engine: renderers, meshes, materials, textures, fonts, 3D text and the camera. Nothing is drawn; bounds and visibility are computed.
+/*
+ * Stand-in for the engine: renderers, meshes, materials, textures, fonts, 3D text and the camera.
+ * Nothing is drawn; bounds and visibility are computed.
+ */
 using System;
 using System.Collections.Generic;
 
@@ -11,65 +14,102 @@ namespace UnityEngine {
 		// The renderer's own copy of its material, made on first access (as the engine does).
 		public Material material {
 			get {
-				if (!ownMat && mat != null) { mat = new Material(mat); mat.name = mat.name + " (Instance)"; }
+				if (!ownMat && mat != null) {
+					mat = new Material(mat);
+					mat.name = mat.name + " (Instance)";
+				}
 				ownMat = true;
 				return mat;
 			}
-			set { mat = value; ownMat = false; }
+			set {
+				mat = value;
+				ownMat = false;
+			}
 		}
-		internal override void OnCloned() { ownMat = false; }
+		internal override void OnCloned() {
+			ownMat = false;
+		}
 
-		internal virtual Mesh BoundsMesh() { var f = gameObject.GetComponent<MeshFilter>(); return f != null ? f.sharedMesh : null; }
+		internal virtual Mesh BoundsMesh() {
+			var f = gameObject.GetComponent<MeshFilter>();
+			return f != null ? f.sharedMesh : null;
+		}
 
 		// World axis-aligned box of the mesh vertices (or of the text) through the transform.
 		public Bounds bounds {
 			get {
 				var tm = gameObject.GetComponent<TextMesh>();
-				if (tm != null) return tm.WorldBounds();
+				if (tm != null) {
+					return tm.WorldBounds();
+				}
 				var m = BoundsMesh();
-				if (m == null || m.verts.Length == 0) return new Bounds(transform.position, Vector3.zero);
+				if (m == null || m.verts.Length == 0) {
+					return new Bounds(transform.position, Vector3.zero);
+				}
 				return WorldBox(transform, m.verts);
 			}
 		}
 
 		internal static Bounds WorldBox(Transform t, Vector3[] pts) {
 			var b = new Bounds(t.TransformPoint(pts[0]), Vector3.zero);
-			foreach (var p in pts) b.Encapsulate(t.TransformPoint(p));
+			foreach (var p in pts) {
+				b.Encapsulate(t.TransformPoint(p));
+			}
 			return b;
 		}
 
 		// Enabled, on an active object, and inside the view of an enabled camera.
 		public bool isVisible {
 			get {
-				if (!enabled || destroyed || !gameObject.activeInHierarchy || gameObject.IsAsset) return false;
+				if (!enabled || destroyed || !gameObject.activeInHierarchy || gameObject.IsAsset) {
+					return false;
+				}
 				var b = bounds;
-				foreach (var cam in Camera.allCameras) if (cam.Sees(b)) return true;
+				foreach (var cam in Camera.allCameras) {
+					if (cam.Sees(b)) {
+						return true;
+					}
+				}
 				return false;
 			}
 		}
 	}
 
-	public class MeshRenderer : Renderer { }
+	public class MeshRenderer : Renderer {
+	}
 
 	public class SkinnedMeshRenderer : Renderer {
 		public Mesh sharedMesh;
-		internal override Mesh BoundsMesh() { return sharedMesh; }
+		internal override Mesh BoundsMesh() {
+			return sharedMesh;
+		}
 	}
 
 	public class MeshFilter : Component {
 		Mesh m;
 		bool own;
-		public Mesh sharedMesh { get { return m; } }
+		public Mesh sharedMesh {
+			get {
+				return m;
+			}
+		}
 		// The object's own copy of its mesh, made on first access; a mesh assigned here counts as its own.
 		public Mesh mesh {
 			get {
-				if (!own) m = m != null ? (Mesh)m.CloneAsset() : new Mesh();
+				if (!own) {
+					m = m != null ? (Mesh)m.CloneAsset() : new Mesh();
+				}
 				own = true;
 				return m;
 			}
-			set { m = value; own = true; }
+			set {
+				m = value;
+				own = true;
+			}
 		}
-		internal override void OnCloned() { own = false; }
+		internal override void OnCloned() {
+			own = false;
+		}
 	}
 
 	public sealed class Mesh : Object {
@@ -78,22 +118,55 @@ namespace UnityEngine {
 		int[] tris = new int[0];
 		public Bounds bounds;
 
-		public Mesh() { }
+		public Mesh() {
+		}
 		// Arrays are copied in and out, as the engine does.
-		public Vector3[] vertices { get { return (Vector3[])verts.Clone(); } set { verts = (Vector3[])value.Clone(); RecalculateBounds(); } }
-		public Vector2[] uv { get { return (Vector2[])uvs.Clone(); } set { uvs = (Vector2[])value.Clone(); } }
-		public int[] triangles { set { tris = (int[])value.Clone(); } }
+		public Vector3[] vertices {
+			get {
+				return (Vector3[])verts.Clone();
+			}
+			set {
+				verts = (Vector3[])value.Clone();
+				RecalculateBounds();
+			}
+		}
+		public Vector2[] uv {
+			get {
+				return (Vector2[])uvs.Clone();
+			}
+			set {
+				uvs = (Vector2[])value.Clone();
+			}
+		}
+		public int[] triangles {
+			set {
+				tris = (int[])value.Clone();
+			}
+		}
 		public void RecalculateBounds() {
-			if (verts.Length == 0) { bounds = new Bounds(); return; }
+			if (verts.Length == 0) {
+				bounds = new Bounds();
+				return;
+			}
 			var b = new Bounds(verts[0], Vector3.zero);
-			foreach (var v in verts) b.Encapsulate(v);
+			foreach (var v in verts) {
+				b.Encapsulate(v);
+			}
 			bounds = b;
 		}
-		internal override Object CloneAsset() { var c = (Mesh)base.CloneAsset(); c.destroyed = false; return c; }
+		internal override Object CloneAsset() {
+			var c = (Mesh)base.CloneAsset();
+			c.destroyed = false;
+			return c;
+		}
 	}
 
 	public class Shader : Object {
-		public static Shader Find(string name) { var s = new Shader(); s.name = name; return s; }
+		public static Shader Find(string name) {
+			var s = new Shader();
+			s.name = name;
+			return s;
+		}
 	}
 
 	public class Material : Object {
@@ -103,33 +176,68 @@ namespace UnityEngine {
 		public Vector2 mainTextureScale = Vector2.one;
 		public Vector2 mainTextureOffset = Vector2.zero;
 
-		public Material(Shader shader) { this.shader = shader; name = shader != null ? shader.name : ""; }
-		public Material(Material source) {
-			name = source.name; shader = source.shader; color = source.color; mainTexture = source.mainTexture;
-			mainTextureScale = source.mainTextureScale; mainTextureOffset = source.mainTextureOffset;
+		public Material(Shader shader) {
+			this.shader = shader;
+			name = shader != null ? shader.name : "";
 		}
-		internal override Object CloneAsset() { return new Material(this); }
+		public Material(Material source) {
+			name = source.name;
+			shader = source.shader;
+			color = source.color;
+			mainTexture = source.mainTexture;
+			mainTextureScale = source.mainTextureScale;
+			mainTextureOffset = source.mainTextureOffset;
+		}
+		internal override Object CloneAsset() {
+			return new Material(this);
+		}
 	}
 
 	public class Texture : Object {
 		internal int w, h;
-		public virtual int width { get { return w; } set { w = value; } }
-		public virtual int height { get { return h; } set { h = value; } }
+		public virtual int width {
+			get {
+				return w;
+			}
+			set {
+				w = value;
+			}
+		}
+		public virtual int height {
+			get {
+				return h;
+			}
+			set {
+				h = value;
+			}
+		}
 	}
 
-	public enum TextureFormat { RGB24 = 3, RGBA32 = 4 }
+	public enum TextureFormat {
+		RGB24 = 3, RGBA32 = 4
+	}
 
 	public partial class Texture2D : Texture {
-		public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true) { }
-		public Texture2D(int width, int height, TextureFormat format, bool mipmap) { w = width; h = height; }
+		public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true) {
+		}
+		public Texture2D(int width, int height, TextureFormat format, bool mipmap) {
+			w = width;
+			h = height;
+		}
 	}
 
 	public sealed class Font : Object {
-		public Font(string name) { this.name = name; }
+		public Font(string name) {
+			this.name = name;
+		}
 	}
 
-	public enum TextAnchor { UpperLeft, MiddleLeft = 3, MiddleCenter }
-	public enum TextAlignment { Left, Center }
+	public enum TextAnchor {
+		UpperLeft, MiddleLeft = 3, MiddleCenter
+	}
+	public enum TextAlignment {
+		Left, Center
+	}
 
 	// 3D text. Its renderer's bounds: each character is characterSize * fontSize / 100 wide and each line
 	// as high (font size 0 counts as 16), placed around the position by the anchor, through the transform.
@@ -141,12 +249,18 @@ namespace UnityEngine {
 		public int fontSize;
 		public float characterSize = 1f;
 
-		internal override void OnAdded() { if (gameObject.GetComponent<Renderer>() == null) gameObject.AddComponent<MeshRenderer>(); }
+		internal override void OnAdded() {
+			if (gameObject.GetComponent<Renderer>() == null) {
+				gameObject.AddComponent<MeshRenderer>();
+			}
+		}
 
 		internal Bounds WorldBounds() {
 			var lines = (text ?? "").Split('\n');
 			int longest = 0;
-			foreach (var l in lines) longest = Math.Max(longest, l.Length);
+			foreach (var l in lines) {
+				longest = Math.Max(longest, l.Length);
+			}
 			float u = characterSize * (fontSize == 0 ? 16 : fontSize) / 100f;
 			float wd = longest * u, ht = longest == 0 ? 0 : lines.Length * u;
 			int a = (int)anchor;
@@ -164,20 +278,37 @@ namespace UnityEngine {
 		public float nearClipPlane = 0.3f;
 		public float farClipPlane = 1000f;
 
-		public float aspect { get { return Screen.width / (float)Screen.height; } }
+		public float aspect {
+			get {
+				return Screen.width / (float)Screen.height;
+			}
+		}
 
-		static bool Live(Camera c) { return c.enabled && !c.destroyed && c.gameObject.activeInHierarchy && !c.gameObject.IsAsset; }
+		static bool Live(Camera c) {
+			return c.enabled && !c.destroyed && c.gameObject.activeInHierarchy && !c.gameObject.IsAsset;
+		}
 		public static Camera main {
 			get {
-				foreach (var c in allCameras) if (c.gameObject.tag == "MainCamera") return c;
+				foreach (var c in allCameras) {
+					if (c.gameObject.tag == "MainCamera") {
+						return c;
+					}
+				}
 				return null;
 			}
 		}
 		public static Camera[] allCameras {
 			get {
 				var l = new List<Camera>();
-				foreach (var go in Engine.objects)
-					if (!go.destroyed) foreach (var c in go.components) if (c is Camera && Live((Camera)c)) l.Add((Camera)c);
+				foreach (var go in Engine.objects) {
+					if (!go.destroyed) {
+						foreach (var c in go.components) {
+							if (c is Camera && Live((Camera)c)) {
+								l.Add((Camera)c);
+							}
+						}
+					}
+				}
 				return l.ToArray();
 			}
 		}
@@ -204,9 +335,16 @@ namespace UnityEngine {
 			var inv = Quaternion.Inverse(transform.rotation);
 			for (int i = 0; i < 8; i++) {
 				var p = inv * (new Vector3((i & 1) == 0 ? mn.x : mx.x, (i & 2) == 0 ? mn.y : mx.y, (i & 4) == 0 ? mn.z : mx.z) - transform.position);
-				x0 = Math.Min(x0, p.x); x1 = Math.Max(x1, p.x); y0 = Math.Min(y0, p.y); y1 = Math.Max(y1, p.y); z0 = Math.Min(z0, p.z); z1 = Math.Max(z1, p.z);
+				x0 = Math.Min(x0, p.x);
+				x1 = Math.Max(x1, p.x);
+				y0 = Math.Min(y0, p.y);
+				y1 = Math.Max(y1, p.y);
+				z0 = Math.Min(z0, p.z);
+				z1 = Math.Max(z1, p.z);
 			}
-			if (z1 < nearClipPlane || z0 > farClipPlane) return false;
+			if (z1 < nearClipPlane || z0 > farClipPlane) {
+				return false;
+			}
 			float hh = orthographicSize, hw = hh * aspect;
 			return x1 >= -hw && x0 <= hw && y1 >= -hh && y0 <= hh;
 		}
