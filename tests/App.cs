@@ -21,6 +21,13 @@ public class App
 	/// </summary>
 	public App(Dictionary<string, string> settings = null, Dictionary<string, int> prefs = null)
 	{
+		// The last app's search socket would stay bound until collected and, sharing the port,
+		// take datagrams meant for this one.
+		GameObject net = GameObject.Find("/Net");
+		if (net != null)
+		{
+			net.GetComponent<LANBroadcastService>().StopBroadCasting();
+		}
 		Network.Disconnect();
 		Engine.Reset();
 		Engine.Out = output;
