@@ -72,6 +72,22 @@ public class App
 		};
 	}
 
+	/// <summary>
+	/// The menu, then the baby unit or the parent unit started by its button; with closed, the
+	/// dialog it opens with (the trial or the waiting dialog) is tapped away.
+	/// </summary>
+	public static App Unit(string button, Dictionary<string, string> settings = null, Dictionary<string, int> prefs = null, bool closed = false)
+	{
+		App app = Menu(settings, prefs ?? Seasoned());
+		app.Tap(button);
+		app.session.Wait(0.2f);
+		if (closed)
+		{
+			app.Tap("Dim Background");
+		}
+		return app;
+	}
+
 	public T Find<T>(string name) where T : Component
 	{
 		return GameObject.Find("/" + name).GetComponent<T>();

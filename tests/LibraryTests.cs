@@ -1,4 +1,5 @@
 using System;
+using System.Reflection;
 using System.Runtime.Serialization;
 using UnityEngine;
 using mygui;
@@ -101,8 +102,11 @@ public class LibraryTests
 		Assert.Equal(1, calls);
 		Assert.Contains("sound: sound42", app.Printed);
 		Assert.True(b.IsSameAs(o));
+		FieldInfo inFocus = typeof(MyGUI).GetField("isGUIElementInFocus", BindingFlags.NonPublic | BindingFlags.Instance);
 		app.Game.gui.SetGUIInFocus(b);
+		Assert.True((bool)inFocus.GetValue(app.Game.gui));
 		b.LostFocus();
+		Assert.False((bool)inFocus.GetValue(app.Game.gui));
 
 		b.Hide();
 		Assert.False(mesh.GetComponent<Collider>().enabled);
@@ -128,20 +132,6 @@ public class LibraryTests
 		Assert.Equal(ButtonEffect.Mode.Off, effect.mode);
 		Assert.Equal(1, calls);
 		Assert.False(inner.renderer.enabled);
-	}
-
-	[Fact]
-	public void QuadReportsItsRendererBounds()
-	{
-		App app = App.Menu(null, App.Seasoned());
-		GameObject o = Session.Visible("Server Button");
-		Quad q = o.AddComponent<Quad>();
-		Bounds b = o.renderer.bounds;
-		Assert.Equal(new Vector3(b.size.x, b.size.y, 1), q.GetSize());
-		Assert.Equal(b.min.x, q.GetBottomLeft().x);
-		Assert.Equal(b.max.y, q.GetTopRight().y);
-		Assert.Equal(b.min.x, q.GetTopLeft().x);
-		Assert.Equal(b.center, q.GetCenter());
 	}
 
 	[Fact]

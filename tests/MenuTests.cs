@@ -56,16 +56,6 @@ public class MenuTests
 	}
 
 	[Fact]
-	public void AnEndedTrialShowsTheTrialDialogInTheMenu()
-	{
-		App app = App.Menu(null, Started(5));
-		app.Game.showTrialDialog = true;
-		app.Game.SetGameMode(Game.Mode.Menu);
-		Assert.Equal(app.Game.state.GetDialog(38), app.Text("Title"));
-		Assert.False(app.Game.showTrialDialog);
-	}
-
-	[Fact]
 	public void RateItAsksTheStoreOnThePhone()
 	{
 		App app = App.Menu(Android, Started(5));

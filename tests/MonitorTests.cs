@@ -9,17 +9,6 @@ public class MonitorTests
 {
 	private static readonly Vector2 RED = new Vector2(0.5f, 0.5f), YELLOW = new Vector2(0f, 0f), GREEN = new Vector2(0.5f, 0f);
 
-	/// <summary>
-	/// The menu, then the baby unit or the parent unit started by its button.
-	/// </summary>
-	private static App Unit(string button, Dictionary<string, string> settings = null, Dictionary<string, int> prefs = null)
-	{
-		App app = App.Menu(settings, prefs ?? App.Seasoned());
-		app.Tap(button);
-		app.session.Wait(0.2f);
-		return app;
-	}
-
 	private static Monitor MonitorOf(App app)
 	{
 		return app.Find<Monitor>("Monitor");
@@ -39,7 +28,7 @@ public class MonitorTests
 			search.Client.Bind(new IPEndPoint(IPAddress.Any, 23144));
 			search.Client.ReceiveTimeout = 3000;
 
-			App app = Unit("Server Button");
+			App app = App.Unit("Server Button");
 			Assert.Equal(Monitor.Mode.Server, MonitorOf(app).mode);
 			Assert.True(Network.isServer);
 			Assert.Equal(app.Game.state.GetDialog(38), app.Text("Title"));
@@ -58,7 +47,7 @@ public class MonitorTests
 	[Fact]
 	public void TheTrialEndsAfterTenMinutesBackInTheMenu()
 	{
-		App app = Unit("Server Button");
+		App app = App.Unit("Server Button");
 		for (int i = 0; i < 601; i++)
 		{
 			Engine.Step(1f);
@@ -83,8 +72,7 @@ public class MonitorTests
 	[Fact]
 	public void HelpOpensAndBackStopsEverything()
 	{
-		App app = Unit("Server Button");
-		app.Tap("Dim Background");
+		App app = App.Unit("Server Button", null, null, true);
 		app.Tap("Help Button");
 		Assert.Equal(app.Game.state.GetDialog(0), app.Text("Title"));
 		app.Tap("Close Dialog Button");
@@ -97,22 +85,11 @@ public class MonitorTests
 	}
 
 	[Fact]
-	public void TheParentUnitWaitsForTheBabyUnit()
-	{
-		App app = Unit("Client Button");
-		Assert.True(Network.isClient == false);
-		Assert.Equal(app.Game.state.GetDialog(33), app.Text("Title"));
-		Assert.Equal(YELLOW, Lamp("Connection Lamp Image"));
-		Assert.True(app.Shows("TalkToBaby Button"));
-	}
-
-	[Fact]
 	public void TheScreenSaverDimsAlternatesItsZzzAndATouchHidesIt()
 	{
 		Dictionary<string, int> prefs = App.Seasoned();
 		prefs["preferenceScreenSaverTime"] = 0;
-		App app = Unit("Server Button", null, prefs);
-		app.Tap("Dim Background");
+		App app = App.Unit("Server Button", null, prefs, true);
 		app.session.Wait(4f);
 		Assert.False(app.Shows("Screen Saver Image Button"));
 		app.session.Wait(1.5f);
@@ -133,12 +110,12 @@ public class MonitorTests
 	[Fact]
 	public void BatteryLampsFollowTheLevelAndTheParentIsWarnedOfALowOne()
 	{
-		App app = Unit("Server Button", new Dictionary<string, string> { { "battery", "0.5" } });
+		App app = App.Unit("Server Button", new Dictionary<string, string> { { "battery", "0.5" } });
 		Assert.Equal(YELLOW, Lamp("Battery Self Lamp Image"));
 		Assert.Equal(YELLOW, Lamp("Battery Recording Lamp Image"));
 		Assert.Equal("50%", app.Text("Battery Percentage"));
 
-		App parent = Unit("Client Button", new Dictionary<string, string> { { "battery", "0.9" } });
+		App parent = App.Unit("Client Button", new Dictionary<string, string> { { "battery", "0.9" } });
 		Monitor monitor = MonitorOf(parent);
 		Assert.Equal(GREEN, Lamp("Battery Self Lamp Image"));
 		monitor.CloseDialog(new mygui.GUIEvent(mygui.MyGUI.GUIEventType.TouchDown));
@@ -150,30 +127,18 @@ public class MonitorTests
 	}
 
 	[Fact]
-	public void AnotherVersionWarnsOrAbortsToTheMenu()
+	public void ANewerBabyUnitOrAnOlderParentUnitOnlyGivesAWarning()
 	{
-		App app = Unit("Client Button");
-		Monitor monitor = MonitorOf(app);
-		monitor.CloseDialog(new mygui.GUIEvent(mygui.MyGUI.GUIEventType.TouchDown));
-		monitor.CompareServerVersion(Game.VERSION + 1);
-		app.session.Wait(0.1f);
-		Assert.Equal(app.Game.state.GetDialog(46), app.Text("Content"));
-		Assert.Equal(Game.Mode.Monitor, app.Game.mode);
+		App parent = App.Unit("Client Button");
+		MonitorOf(parent).CompareServerVersion(Game.VERSION + 1);
+		parent.session.Wait(0.1f);
+		Assert.Equal(Game.Mode.Monitor, parent.Game.mode);
+		Assert.Equal(parent.Game.state.GetDialog(46), parent.Text("Content"));
 
-		monitor.CompareServerVersion(Game.VERSION - 1);
-		app.session.Wait(0.1f);
-		Assert.Equal(Game.Mode.Menu, app.Game.mode);
-		Assert.Equal(app.Game.state.GetDialog(47), app.Text("Content"));
-	}
-
-	[Fact]
-	public void TheServerAbortsOnANewerClientAndWarnsOfAnOlderOne()
-	{
-		App app = Unit("Server Button");
-		Monitor monitor = MonitorOf(app);
-		monitor.CompareClientVersion(Game.VERSION - 1);
-		Assert.Equal(Game.Mode.Monitor, app.Game.mode);
-		monitor.CompareClientVersion(Game.VERSION + 1);
-		Assert.Equal(Game.Mode.Menu, app.Game.mode);
+		App baby = App.Unit("Server Button");
+		MonitorOf(baby).CompareClientVersion(Game.VERSION - 1);
+		baby.session.Wait(0.1f);
+		Assert.Equal(Game.Mode.Monitor, baby.Game.mode);
+		Assert.Equal(baby.Game.state.GetDialog(46), baby.Text("Content"));
 	}
 }

@@ -1,18 +1,10 @@
 using System.Collections.Generic;
+using System.IO;
 using UnityEngine;
 using Xunit;
 
 public class VideoPreviewTests
 {
-	private static App BabyUnit()
-	{
-		App app = App.Menu(null, App.Seasoned());
-		app.Tap("Server Button");
-		app.session.Wait(0.2f);
-		app.Tap("Dim Background");
-		return app;
-	}
-
 	// The preview's turn on the screen in degrees between -180 and 180: where its right edge lies from its centre.
 	private static float Turn(Transform t)
 	{
@@ -23,7 +15,7 @@ public class VideoPreviewTests
 	[Fact]
 	public void ADragTurnsThePreviewAQuarterAndTheCornerIsKept()
 	{
-		App app = BabyUnit();
+		App app = App.Unit("Server Button", null, null, true);
 		Transform preview = Session.Visible("Video Preview").transform;
 		Assert.Equal(0, PlayerPrefs.GetInt("preferenceVideoPreviewRotation"));
 
@@ -41,7 +33,7 @@ public class VideoPreviewTests
 	[Fact]
 	public void AShortDragSnapsBack()
 	{
-		App app = BabyUnit();
+		App app = App.Unit("Server Button", null, null, true);
 		Transform preview = Session.Visible("Video Preview").transform;
 		Vector3 p = Camera.main.WorldToScreenPoint(preview.position);
 		app.session.Press((p.x + 110) + " " + p.y, 0);
@@ -55,7 +47,7 @@ public class VideoPreviewTests
 	[Fact]
 	public void TheDesktopZoomGrowsThePreviewUnderThePointerAndTheDimBackgroundEndsIt()
 	{
-		App app = BabyUnit();
+		App app = App.Unit("Server Button", null, null, true);
 		Transform preview = Session.Visible("Video Preview").transform;
 		Transform zoom = Session.Visible("Video Zoom").transform;
 		float width = preview.lossyScale.x;
@@ -85,10 +77,7 @@ public class VideoPreviewTests
 	[Fact]
 	public void APinchOnThePhoneGrowsThePreviewToTheFingersDistance()
 	{
-		App app = App.Menu(new Dictionary<string, string> { { "platform", "Android" } }, App.Seasoned());
-		app.Tap("Server Button");
-		app.session.Wait(0.2f);
-		app.Tap("Dim Background");
+		App app = App.Unit("Server Button", new Dictionary<string, string> { { "platform", "Android" } }, null, true);
 		Transform preview = Session.Visible("Video Preview").transform;
 		app.session.Press("160 320", 0);
 		app.session.Press("320 320", 1);
@@ -99,9 +88,14 @@ public class VideoPreviewTests
 	}
 
 	[Fact]
-	public void SilencePausesTheVideoAndATouchOnThePreviewResumesItForTheTransmitTime()
+	public void SoundBelowTheSensitivityPausesTheVideoAndATouchOnThePreviewResumesItForTheTransmitTime()
 	{
-		App app = BabyUnit();
+		// A tone at half the full scale, below the knob at its top, counts as silence.
+		string tone = Path.Combine(Path.GetTempPath(), "quiet.wav");
+		App.WriteTone(tone, 0.5f);
+		Dictionary<string, int> prefs = App.Seasoned();
+		prefs["preferenceSensitivityKnobPos"] = 15;
+		App app = App.Unit("Server Button", new Dictionary<string, string> { { "mic", tone } }, prefs, true);
 		Assert.True(app.Shows("Activate Transmission Button"));
 
 		app.session.Tap("Video Preview");

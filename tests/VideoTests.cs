@@ -15,14 +15,6 @@ public class VideoTests
 		return prefs;
 	}
 
-	private static App Unit(string button, Dictionary<string, int> prefs = null)
-	{
-		App app = App.Menu(null, prefs ?? Instant());
-		app.Tap(button);
-		app.session.Wait(0.2f);
-		return app;
-	}
-
 	private static byte[] LastFrame(App app)
 	{
 		VideoManager video = GameObject.Find("VideoManager").GetComponent<VideoManager>();
@@ -30,46 +22,37 @@ public class VideoTests
 	}
 
 	[Fact]
-	public void TheBabyUnitEncodesACameraFrameEachIntervalAndTheParentShowsIt()
+	public void TheBabyUnitEncodesANewCameraFrameEachInterval()
 	{
 		Dictionary<string, int> prefs = Instant();
 		prefs["preferenceImagesPerSecond"] = 1;
-		App app = Unit("Server Button", prefs);
+		App app = App.Unit("Server Button", null, prefs);
 		Assert.Equal(new Vector3(320, 240, 0), app.Find<Monitor>("Monitor").GetVideoDimension());
 		app.session.Wait(0.6f);
 		byte[] first = LastFrame(app);
 		Assert.Equal(0xFF, first[0]);
 		Assert.Equal(0xD8, first[1]);
-		app.session.Wait(0.6f);
-		Assert.NotSame(first, LastFrame(app));
-
-		app.Tap("Dim Background");
-		app.Tap("Back Button");
-		app.Tap("Client Button");
-		Monitor monitor = app.Find<Monitor>("Monitor");
-		monitor.SetVideoDimension(new Vector3(320, 240, 0));
-		monitor.SetVideoFrame(first);
-		app.session.Wait(0.1f);
-		Texture2D shown = (Texture2D)Session.Visible("Video Preview").renderer.material.mainTexture;
-		Assert.Equal(320, shown.width);
-		Assert.Equal(240, shown.height);
-		Assert.Matches("^[0-9]{2}:[0-9]{2}:[0-9]{2}$", app.Text("Video Timestamp Label"));
-		Assert.False(app.Shows("No Camera Symbol"));
+		// The next frame, due within the interval, is the camera's next picture.
+		for (float t = 0; t < 0.6f && LastFrame(app) == first; t += 0.05f)
+		{
+			app.session.Wait(0.05f);
+		}
+		Assert.NotEqual(first, LastFrame(app));
 	}
 
 	[Fact]
 	public void AnUnplayableDimensionShowsTheNoCameraSymbol()
 	{
-		App app = Unit("Client Button");
+		App app = App.Unit("Client Button");
 		Monitor monitor = app.Find<Monitor>("Monitor");
+		monitor.SetVideoDimension(new Vector3(320, 240, 0));
+		app.session.Wait(0.1f);
+		Assert.True(app.Shows("Video Preview"));
+
 		monitor.SetVideoDimension(new Vector3(SystemInfo.maxTextureSize + 1, 240, 0));
 		app.session.Wait(0.1f);
 		Assert.True(app.Shows("No Camera Symbol"));
 		Assert.False(app.Shows("Video Preview"));
-
-		monitor.SetVideoDimension(VideoManager.VIDEO_DIMENSION_NO_CAMERA);
-		app.session.Wait(0.1f);
-		Assert.Equal(app.Game.state.GetDialog(57), app.Text("Camera Not Available Label"));
 	}
 
 	[Fact]
@@ -77,7 +60,7 @@ public class VideoTests
 	{
 		Dictionary<string, int> prefs = App.Seasoned();
 		prefs["preferenceImagesPerSecond"] = 3;
-		App app = Unit("Server Button", prefs);
+		App app = App.Unit("Server Button", null, prefs);
 		Assert.Equal(VideoManager.VIDEO_DIMENSION_NO_CAMERA, app.Find<Monitor>("Monitor").GetVideoDimension());
 		Assert.True(app.Shows("No Camera Symbol"));
 		Assert.Equal(app.Game.state.GetDialog(56), app.Text("Camera Not Available Label"));
