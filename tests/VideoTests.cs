@@ -69,9 +69,8 @@ public class VideoTests
 	[Fact]
 	public void AWideCameraSendsJpegsOfTheAnnouncedHalfSize()
 	{
-		App app = App.Menu(new Dictionary<string, string> { { "camera", WideJpeg() } }, Instant());
-		app.Tap("Server Button");
-		app.session.Wait(1.2f);
+		App app = App.Unit("Server Button", new Dictionary<string, string> { { "camera", WideJpeg() } }, Instant());
+		app.session.Wait(1f);
 		Assert.Equal(new Vector3(320, 240, 0), app.Find<Monitor>("Monitor").GetVideoDimension());
 		Texture2D frame = new Texture2D(1, 1);
 		Assert.True(frame.LoadImage(LastFrame(app)));
