@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
@@ -41,6 +42,49 @@ public class MonitorTests
 			{
 				client.Connect(IPAddress.Loopback, 26843);
 			}
+		}
+	}
+
+	[Fact]
+	public void AConnectionLostBeforeTheSharedObjectCameMakesTheParentSearchAgain()
+	{
+		App parent = App.Unit("Client Button", null, null, true);
+		TcpListener server = new TcpListener(IPAddress.Loopback, 26843);
+		server.Start();
+		try
+		{
+			using (UdpClient announce = new UdpClient())
+			{
+				byte[] message = Encoding.UTF8.GetBytes("BABYMONITOR_SERVER");
+				announce.Send(message, message.Length, "127.0.0.1", 23144);
+			}
+			parent.session.realTime = true;
+			for (int i = 0; i < 50 && !server.Pending(); i++)
+			{
+				parent.session.Wait(0.1f);
+			}
+			Assert.True(server.Pending(), "the parent unit connects to the announced server");
+			// A server that welcomes the parent unit (the engine stand-in's frame) and goes before
+			// anything else.
+			using (TcpClient client = server.AcceptTcpClient())
+			{
+				BinaryReader r = new BinaryReader(client.GetStream());
+				r.ReadBytes(r.ReadInt32());
+				BinaryWriter w = new BinaryWriter(client.GetStream());
+				w.Write(1 + 4 + 10);
+				w.Write((byte)2);
+				w.Write(1);
+				w.Write("127.0.0.1");
+			}
+			parent.session.Wait(0.5f);
+			parent.session.realTime = false;
+			parent.session.Wait(5.5f);
+			Assert.DoesNotContain("error:", parent.Printed);
+			Assert.Contains("sound: sound3", parent.Printed);
+		}
+		finally
+		{
+			server.Stop();
 		}
 	}
 

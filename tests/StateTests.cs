@@ -73,12 +73,21 @@ public class StateTests
 	}
 
 	[Fact]
-	public void WithoutACameraTheCameraPreferenceStaysOffAndItsRowIsMissing()
+	public void WithoutACameraOrAMicrophoneTheirRowsAreMissing()
 	{
 		App app = App.Menu(new Dictionary<string, string> { { "cameras", "" } }, App.Seasoned());
 		Assert.Equal(-1, app.Game.state.GetPreferenceCameraDevice());
 		app.Tap("Preferences Button");
 		Assert.False(app.Shows("Label Camera"));
 		Assert.True(app.Shows("Label Microphone"));
+
+		app = App.Menu(new Dictionary<string, string> { { "microphones", "" } }, App.Seasoned());
+		app.Tap("Preferences Button");
+		Assert.False(app.Shows("Label Microphone"));
+		Assert.True(app.Shows("Label Camera"));
+		app.Tap("Menu Button");
+		app.Tap("Client Button");
+		Assert.Equal(Monitor.Mode.Client, app.Find<Monitor>("Monitor").mode);
+		Assert.DoesNotContain("error:", app.Printed);
 	}
 }

@@ -383,6 +383,42 @@ public class TwoUnitsTests
 	}
 
 	[Fact]
+	public void AParentUnitLeavingWhileItTalksGivesTheBabyUnitItsMicrophoneBack()
+	{
+		// The baby unit is the app in this process; the parent unit, a player process, holds
+		// talk-to-baby and quits.
+		string folder = Directory.CreateTempSubdirectory("two-units-").FullName;
+		int[] ports = FreePorts();
+		Unit parent = new Unit { name = "parent unit" };
+		Process p = Start(parent, folder, ports, "", "wait 2.5;tap Client Button;wait 3;press TalkToBaby Button;wait 1");
+		try
+		{
+			App baby = App.Menu(null, Prefs(ports));
+			baby.session.realTime = true;
+			baby.Tap("Server Button");
+			string mic = Microphone.devices[0];
+			for (int i = 0; i < 150 && Microphone.IsRecording(mic); i++)
+			{
+				baby.session.Wait(0.1f);
+			}
+			Assert.False(Microphone.IsRecording(mic), "the parent's talk takes the baby unit's microphone:\n" + baby.Printed);
+			for (int i = 0; i < 100 && Net.connectedClients > 0; i++)
+			{
+				baby.session.Wait(0.1f);
+			}
+			Assert.Equal(0, Net.connectedClients);
+			Assert.True(Microphone.IsRecording(mic), "the baby unit records again once the talking parent is gone");
+		}
+		finally
+		{
+			Network.Disconnect();
+			Finish(parent, p);
+			Directory.Delete(folder, true);
+		}
+		AssertClean(parent);
+	}
+
+	[Fact]
 	public void LosingTheBabyUnitMakesTheParentSearchAgainWithWarningSound()
 	{
 		Unit parent = Loud[1];

@@ -219,7 +219,8 @@ public class AudioManager : MonoBehaviour {
     }
 
     private void InitializeRecording () {
-        defaultDevice = Microphone.devices[state.GetPreferenceMicrophoneDevice ()];
+        // With no microphone the empty name asks for the default device, which records nothing.
+        defaultDevice = Microphone.devices.Length > 0 ? Microphone.devices[state.GetPreferenceMicrophoneDevice ()] : string.Empty;
         sampleFrame = new float[OPUS_FRAME_SIZE];
         opusByteFrame = new byte[OPUS_MAX_BYTE_FRAME_SIZE];
 
@@ -376,7 +377,7 @@ public class AudioManager : MonoBehaviour {
     public void CheckForOpenTalkToBabyConnection (string ipAddress) {
 
         if (ipAddressOfClientInTalkToBaby == ipAddress) {
-            StopServerTalkToBaby (string.Empty);
+            StopServerTalkToBaby (ipAddress);
         }
     }
 

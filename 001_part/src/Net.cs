@@ -182,7 +182,8 @@ public class Net : MonoBehaviour {
 		// status display is refreshed.
 		if (Network.isClient) {
             connectedClients--;
-			Destroy(netSync.gameObject);
+			if(netSync != null)
+				Destroy(netSync.gameObject);
 			netSync = null;
 			lanBroadcastService.StopBroadCasting ();
             if (!deliberateStop)

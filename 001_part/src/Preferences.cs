@@ -200,7 +200,10 @@ public class Preferences : MonoBehaviour {
 
 		// Row order here is the order of entries in the scrolling list. Each GetDefault call runs
 		// before its row exists, so a reset to 0 is already stored when the row shows its caption.
-		CreateDropdownGUI("Microphone", game.state.GetDialog(17), microphoneDevices[GetDefaultMicrophoneDevice()], scrollableContainer, refSize, spacing, refCenter, 0);
+		// The microphone row is built only when there is a microphone to choose.
+		if(microphoneDevices.Length > 0){
+			CreateDropdownGUI("Microphone", game.state.GetDialog(17), microphoneDevices[GetDefaultMicrophoneDevice()], scrollableContainer, refSize, spacing, refCenter, 0);
+		}
 		// The camera row is built only when the stored camera preference is not -1.
 		// GetDefaultCameraDevice returns -1 unchanged, because it resets only values above the
 		// last index.
@@ -524,14 +527,15 @@ public class Preferences : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Convert.ToInt32 returns 0 for null, and throws FormatException for non-numeric text and
-	/// OverflowException outside the int range. A port equal to the stored broadcast port is
-	/// refused. Example: with broadcast 8081, entering 8081 opens the warning, while entering 9000
-	/// is stored and shown.
+	/// Text that is not a port from 1 to 65535, such as an empty field or 99999, is not taken and
+	/// the dialog stays open. A port equal to the stored broadcast port is refused. Example: with
+	/// broadcast 8081, entering 8081 opens the warning, while entering 9000 is stored and shown.
 	/// </summary>
 	public void UpdateServerPort(string t){
 
-		int serverPort = System.Convert.ToInt32(t);
+		int serverPort;
+		if(!int.TryParse(t, out serverPort) || serverPort < 1 || serverPort > 65535)
+			return;
 
 		if(serverPort != state.GetPreferenceBroadcastPort()){
 
@@ -559,7 +563,9 @@ public class Preferences : MonoBehaviour {
 	/// </summary>
 	public void UpdateBroadcastPort(string t){
 
-		int broadcastPort = System.Convert.ToInt32(t);
+		int broadcastPort;
+		if(!int.TryParse(t, out broadcastPort) || broadcastPort < 1 || broadcastPort > 65535)
+			return;
 
 		if(broadcastPort != state.GetPreferenceServerPort()){
 

@@ -61,8 +61,9 @@ public class VideoManager : MonoBehaviour {
 	private float frameTimer = 0;
 	private bool  isIPhoneWebcamtextureInitialized;
 	/// <summary>
-	/// Allocated in InitializeRecording and then set by the native encoder to where it wrote the
-	/// JPEG; freed in OnDisable on the server.
+	/// Allocated in InitializeRecording, which first frees the last recording's block, and handed to
+	/// the native encoder, which writes the JPEG into it and may enlarge it; freed in OnDisable on
+	/// the server.
 	/// </summary>
 	private System.IntPtr unmanagedPointer;
 
@@ -235,7 +236,7 @@ public class VideoManager : MonoBehaviour {
 		Color32ToByteArray(webCamTexture.width, webCamTexture.height);
 
         //size is not constant -> must be set as pointer on native c++ side
-        int jpegSize = VideoManager.EncodeTurboJPEG(25, (int)dimension.x, (int)dimension.y, ref pixelResult[0], out unmanagedPointer);
+        int jpegSize = VideoManager.EncodeTurboJPEG(25, (int)dimension.x, (int)dimension.y, ref pixelResult[0], ref unmanagedPointer);
 
 		// casting from nint to c#
 		jpegBytes = new byte[jpegSize];
@@ -307,6 +308,7 @@ public class VideoManager : MonoBehaviour {
 			videoPreview.SetPosition();
 			videoData = new Color32[webCamTexture.width * webCamTexture.height];
 			frameTimer = Time.time;
+            Marshal.FreeHGlobal(unmanagedPointer);
             unmanagedPointer = Marshal.AllocHGlobal(35000);
 
             isIPhoneWebcamtextureInitialized = false;
@@ -396,5 +398,5 @@ public class VideoManager : MonoBehaviour {
 	}
 
     [DllImport("libjtandroid", EntryPoint = "EncodeTurboJPEG")]
-    private static extern int EncodeTurboJPEG(int quality, int w, int h, ref byte bIn, out System.IntPtr bOut);
+    private static extern int EncodeTurboJPEG(int quality, int w, int h, ref byte bIn, ref System.IntPtr bOut);
 }
