@@ -90,6 +90,7 @@ public class LibraryTests
 		skin.AddComponent<SkinnedMeshRenderer>().sharedMesh = Assets.guiPrefab.GetComponent<MyGUI>().quad;
 
 		GameObject o = new GameObject("Button3D");
+		o.transform.position = new Vector3(3f, -2f, 0f);
 		GameObject mesh = new GameObject("Mesh");
 		mesh.transform.parent = o.transform;
 		mesh.AddComponent<BoxCollider>();

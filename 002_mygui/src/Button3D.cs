@@ -36,7 +36,7 @@ namespace mygui
 
 
 			mySkinnedMeshRenderer = mesh3D.GetComponentInChildren<SkinnedMeshRenderer>();
-			mesh.localScale = transform.InverseTransformPoint(mySkinnedMeshRenderer.bounds.size) * 1.1f;
+			mesh.localScale = transform.InverseTransformPoint(transform.position + mySkinnedMeshRenderer.bounds.size) * 1.1f;
 
 			// This searches the object itself before its children, so it holds the first Renderer
 			// found; GetSize, Hide and Show all rely on it.

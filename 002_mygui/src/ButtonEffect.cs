@@ -70,7 +70,7 @@ namespace mygui
 				var _color = backgroundOuter.renderer.material.color;
 				// With endSize 1, alpha is 1 at a world width of 0.5 and falls to 0 at 1.0, which
 				// is when the effect ends.
-				_color = new Color(_color.r, _color.g, _color.b, endSize - (backgroundOuter.lossyScale.x - endSize / 2) * 2);
+				_color = new Color(_color.r, _color.g, _color.b, 1f - (backgroundOuter.lossyScale.x - endSize / 2) * 2 / endSize);
 				
 				backgroundOuter.renderer.material.color = _color;
 				backgroundInner.renderer.material.color = _color;

@@ -105,8 +105,8 @@ public class TextInput : MonoBehaviour {
 					AlignLabel();
 					SetCursorPosition();
 				}
+				e.Use();
 			}
-			e.Use();
 		}
 	}
 	
