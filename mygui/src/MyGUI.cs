@@ -600,7 +600,7 @@ namespace mygui {
 		/// Gets the digit of a number at a particular position. e.g. digit = 2 and 123 => 1, digit = 0 and 123 => 3
 		/// </summary>
 		public static int GetDigitOfNumber (int digit, int number) {
-			return (int)Mathf.Floor(((((float)number)% ((float) Mathf.Pow(10, digit+1)))  / ((float) Mathf.Pow(10,digit) ))) ;
+			return (int)Mathf.Floor((number % Mathf.Pow(10, digit+1)) / Mathf.Pow(10,digit));
 		}
 		
 		/// <summary>

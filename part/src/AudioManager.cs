@@ -535,7 +535,7 @@ public class AudioManager : MonoBehaviour {
     }
 
     public void SetVolume (int pos) {
-        output.volume = ((float)pos / Monitor.SENSITIVITY_LAMPS_RASTER_STEPS);
+        output.volume = pos / Monitor.SENSITIVITY_LAMPS_RASTER_STEPS;
 
         state.SetPreferenceVolumeKnobPos(pos);
     }

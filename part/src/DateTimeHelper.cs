@@ -6,7 +6,7 @@ using UnityEngine;
 
 public class DateTimeHelper : MonoBehaviour {
 	public static string GetFormattedTime(int sec) {
-		DateTime inTime = new DateTime(Math.Max(0L, (long)sec) * 1000 * 1000 * 10);
+		DateTime inTime = new DateTime(Math.Max(0L, sec) * 1000 * 1000 * 10);
 		return String.Format("{0:H:mm:ss}", inTime);
 	}
 }

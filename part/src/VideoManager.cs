@@ -105,9 +105,9 @@ public class VideoManager : MonoBehaviour {
 	void Update() {
 
         if ( monitor.mode == Monitor.Mode.Server ) {
-			// Casting a Unity object to bool yields false when it is null or destroyed;
+			// A Unity object tests false when it is null or destroyed;
 			// didUpdateThisFrame skips frames with no new camera image.
-			if (recordingMode == RecordingModes.recording && (bool)webCamTexture && webCamTexture.didUpdateThisFrame) {
+			if (recordingMode == RecordingModes.recording && webCamTexture && webCamTexture.didUpdateThisFrame) {
 				if (Time.time > frameTimer + NEXT_FRAME_INTERVAL) {
 					// On iPhone the dimension, pixel buffer, preview and the clients' size are
 					// refreshed once, on the first frame handled after InitializeRecording resets
@@ -165,7 +165,7 @@ public class VideoManager : MonoBehaviour {
 	{
 		if (monitor.mode == Monitor.Mode.Server) {
 
-			if( (bool)webCamTexture ){ 
+			if( webCamTexture ){ 
 				webCamTexture.Stop();  //it is disposed by the Unity engine
 				webCamTexture = null;
 				videoPreview.ResetPreviewTexture();
@@ -181,7 +181,7 @@ public class VideoManager : MonoBehaviour {
 		// Only a recording or sending camera is paused; the activate button is shown and the
 		// clients are told.
 		if(monitor.mode == Monitor.Mode.Server && recordingMode != RecordingModes.off &&  recordingMode != RecordingModes.stopped){
-			if( (bool)webCamTexture )
+			if( webCamTexture )
 				webCamTexture.Pause();
 			EnableActiveButton();
 			net.SendPauseVideoToClients();
@@ -196,7 +196,7 @@ public class VideoManager : MonoBehaviour {
 			DisableActiveButton();
 
 			if (monitor.mode == Monitor.Mode.Server) {
-			if(recordingMode == RecordingModes.stopped && (bool)webCamTexture) {
+			if(recordingMode == RecordingModes.stopped && webCamTexture) {
 				webCamTexture.Play();
 				recordingMode = RecordingModes.recording;
 				net.SendContinueVideoToClients();
@@ -209,7 +209,7 @@ public class VideoManager : MonoBehaviour {
 	}
 	
 	public void EnableActiveButton(){
-		if( (bool)monitor.activateTransmissionButton.transform) {
+		if( monitor.activateTransmissionButton.transform) {
 			monitor.activateTransmissionButton.Show();
 		}
 	}
