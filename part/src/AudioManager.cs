@@ -549,10 +549,9 @@ public class AudioManager : MonoBehaviour {
     }
 
     public void SetSensitivity(int pos) {
-        float s = pos * Monitor.SENSITIVITY_RASTER;
-        sensitivity = s;
+        sensitivity = pos * Monitor.SENSITIVITY_RASTER;
         state.SetPreferenceSensitivityKnobPos(pos);
-        audioSensitivity.CheckLamps(s);
+        audioSensitivity.CheckLamps(sensitivity);
     }
 
     public void ReceiveSensitivityKnobPos(int pos) {

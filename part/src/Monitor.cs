@@ -129,8 +129,7 @@ public class Monitor : MonoBehaviour {
 		talkToBabyLampsPos [1] = gui.refSize * 0.24f;
 		for (int i = 0; i < 2; i++) {
 			id = gui.AddImage ("Talk To Baby Lamp " + i, container, new Vector3 (gui.refSize * 0.06f, gui.refSize * 0.06f, 1f), mygui.MyGUI.GUIImageType.Quad, new Vector3 (gui.GetCenter ().x + talkToBabyLampsPos [i], talkToBabyButton.transform.position.y, talkToBabyButton.transform.position.z), gui.GetUVPixel1 (Game.GUI_FULL), 6);
-			mygui.Image image = gui.Image (id);
-			talkToBabyLamps [i] = new Lamp (image);
+			talkToBabyLamps [i] = new Lamp (gui.Image (id));
 			talkToBabyLamps [i].SetState (Lamp.State.Off);
 		}
 
@@ -741,8 +740,7 @@ public class Monitor : MonoBehaviour {
 	public void UpdateBatteryLamps() {
 	
 		float level = game.state.jniBridge.GetBatteryLevel ();
-		Lamp.State batteryState = GetBatteryState (level);
-		lampBatterySelf.SetState (batteryState);
+		lampBatterySelf.SetState (GetBatteryState (level));
 
 		if (mode == Mode.Server) {
 			net.SendBatteryRecordingLevel (level);
@@ -764,9 +762,7 @@ public class Monitor : MonoBehaviour {
 
 	public void SetBatteryRecordingLamp(float level) {
 
-		Lamp.State s = GetBatteryState (level);
-
-		SetBatteryRecordingLamp(s);
+		SetBatteryRecordingLamp(GetBatteryState (level));
 		SetBatteryPercentage(level);
 	}
 

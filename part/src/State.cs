@@ -72,8 +72,8 @@ public class State : MonoBehaviour
 		{
 			// The flag is stored as 1 or 0. A missing key reads as 1, so sound starts on for a
 			// fresh install.
-			isSoundOn = (PlayerPrefs.GetInt("isSoundOn", 1) == 1) ? true : false;
-			isMusicOn = (PlayerPrefs.GetInt("isMusicOn", 1) == 1) ? true : false;
+			isSoundOn = PlayerPrefs.GetInt("isSoundOn", 1) == 1;
+			isMusicOn = PlayerPrefs.GetInt("isMusicOn", 1) == 1;
 
 			// The counter is written back at once, so the first launch stores 1 and the fourth
 			// stores 4.

@@ -281,8 +281,7 @@ public class VideoPreview : MonoBehaviour {
 	/// </summary>
 	public void SetPosition() {
 		restPosition = new Vector3(upperLeftCorner.x, upperLeftCorner.y, transform.position.z);
-		float length = (new Vector2(rotationCenter.x, rotationCenter.y) - new Vector2(restPosition.x, restPosition.y)).magnitude;
-		radius = length;
+		radius = (new Vector2(rotationCenter.x, rotationCenter.y) - new Vector2(restPosition.x, restPosition.y)).magnitude;
 		perimeter = 2*(float)Math.PI*radius;
 	}
 	
