@@ -164,7 +164,7 @@ public class AudioManager : MonoBehaviour {
                 float xClamped = Mathf.Clamp (pLocal.x, -0.5f, 0.5f);
 
                 // more efficient would be to use Round instead of compare, but lastPos wouldn't be set, so sound wouldn't be played
-                int pos = (int) Mathf.Clamp (Mathf.Round ((xClamped + 0.5f) / Monitor.SENSITIVITY_RASTER), 1, 15);
+                int pos = (int) Mathf.Clamp (Mathf.Round ((xClamped + 0.5f) / Monitor.SENSITIVITY_RASTER), 1, Monitor.NUMBER_OF_SENSITIVITY_LAMPS);
                 if (pos != monitor.audioSensitivityKnob.pos) {
                     state.PlaySound (State.SoundIndex.click.GetHashCode ());
                     SendSensitivityKnobPos (pos);
@@ -184,7 +184,7 @@ public class AudioManager : MonoBehaviour {
                 float xClamped = Mathf.Clamp (pLocal.x, -0.5f, 0.5f);
 
                 // more efficient would be to use Round instead of compare, but lastPos wouldn't be set, so sound wouldn't be played
-                int pos = (int) Mathf.Clamp (Mathf.Round ((xClamped + 0.5f) / Monitor.SENSITIVITY_RASTER), 1, 15);
+                int pos = (int) Mathf.Clamp (Mathf.Round ((xClamped + 0.5f) / Monitor.SENSITIVITY_RASTER), 1, Monitor.NUMBER_OF_SENSITIVITY_LAMPS);
                 if (pos != monitor.audioVolumeKnob.pos) {
                     state.PlaySound (State.SoundIndex.click.GetHashCode ());
                 }

@@ -155,7 +155,7 @@ public class Game : MonoBehaviour{
 	public static int PRODUCT_PLUS = 0;
 	
 	/// <summary>
-	/// Sound index of the button click, an index into audioClips, as the other screens pass 7.
+	/// Sound index of the button click, an index into audioClips, which the screens give their buttons.
 	/// </summary>
 	public static int SOUND_GROUP_ALL = 7;
 	

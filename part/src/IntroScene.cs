@@ -194,7 +194,7 @@ public class IntroScene : MonoBehaviour {
 					MyGUI.GUIAlignment.Top, 0.025f,
 					gui.GetUVPixel1(Game.GUI_EXIT),
 					2,
-					7
+					Game.SOUND_GROUP_ALL
 		);
 		
 		// The full-texture button whose press starts the parental gate.
@@ -208,7 +208,7 @@ public class IntroScene : MonoBehaviour {
 				MyGUI.GUIAlignment.Center, 0,
 				Game.GUI_FULL,
 				0,
-				7
+				Game.SOUND_GROUP_ALL
 		);
 		// Replaces the button's material texture with the chosen promo image, which is why
 		// GUI_FULL is used for its region.

@@ -112,15 +112,15 @@ public class Monitor : MonoBehaviour {
 		gui.AddImage ("Title Image", container, new Vector3 (gui.refSize / 3, gui.refSize / 3, 1f), mygui.MyGUI.GUIImageType.Quad, mygui.MyGUI.GUIAlignment.Center, 0, mygui.MyGUI.GUIAlignment.Top, 0.03f, gui.GetUVPixel1 (Game.GUI_FULL), 5);
 
 		mygui.TouchDelegateInfo helpDelegate = new mygui.TouchDelegateInfo (ToHelp);
-		gui.AddImageButton ("Help Button", container, helpDelegate, new Vector3 (gui.refSize * 0.2f, gui.refSize * 0.2f, 1f), mygui.MyGUI.GUIImageType.Quad, mygui.MyGUI.GUIAlignment.Right, 0.025f, mygui.MyGUI.GUIAlignment.Bottom, 0.025f, gui.GetUVPixel1 (Game.GUI_UV_HELP_BUTTON), 1, 7);
+		gui.AddImageButton ("Help Button", container, helpDelegate, new Vector3 (gui.refSize * 0.2f, gui.refSize * 0.2f, 1f), mygui.MyGUI.GUIImageType.Quad, mygui.MyGUI.GUIAlignment.Right, 0.025f, mygui.MyGUI.GUIAlignment.Bottom, 0.025f, gui.GetUVPixel1 (Game.GUI_UV_HELP_BUTTON), 1, Game.SOUND_GROUP_ALL);
 
 		mygui.TouchDelegateInfo monitorDelegate = new mygui.TouchDelegateInfo (ToMenu);
-		gui.AddImageButton ("Back Button", container, monitorDelegate, new Vector3 (gui.refSize * 0.2f, gui.refSize * 0.2f, 1f), mygui.MyGUI.GUIImageType.Quad, mygui.MyGUI.GUIAlignment.Left, 0.025f, mygui.MyGUI.GUIAlignment.Bottom, 0.025f, gui.GetUVPixel1 (Game.GUI_UV_HOME_BUTTON), 1, 7);
+		gui.AddImageButton ("Back Button", container, monitorDelegate, new Vector3 (gui.refSize * 0.2f, gui.refSize * 0.2f, 1f), mygui.MyGUI.GUIImageType.Quad, mygui.MyGUI.GUIAlignment.Left, 0.025f, mygui.MyGUI.GUIAlignment.Bottom, 0.025f, gui.GetUVPixel1 (Game.GUI_UV_HOME_BUTTON), 1, Game.SOUND_GROUP_ALL);
 
 		int id;
 
 		mygui.TouchDelegateInfo talkToBabyDelegate = new mygui.TouchDelegateInfo (audioManager.StartClientTalkToBaby);
-		int talkToBabyButtonId = gui.AddImageButton ("TalkToBaby Button", container, talkToBabyDelegate, new Vector3 (gui.refSize * 0.4f, gui.refSize * 0.2f, 1f), mygui.MyGUI.GUIImageType.Quad, mygui.MyGUI.GUIAlignment.Center, 0, mygui.MyGUI.GUIAlignment.Bottom, 0.025f, gui.GetUVPixel1 (Game.GUI_UV_TALK_TO_BABY), 2, 7);
+		int talkToBabyButtonId = gui.AddImageButton ("TalkToBaby Button", container, talkToBabyDelegate, new Vector3 (gui.refSize * 0.4f, gui.refSize * 0.2f, 1f), mygui.MyGUI.GUIImageType.Quad, mygui.MyGUI.GUIAlignment.Center, 0, mygui.MyGUI.GUIAlignment.Bottom, 0.025f, gui.GetUVPixel1 (Game.GUI_UV_TALK_TO_BABY), 2, Game.SOUND_GROUP_ALL);
 		talkToBabyButton = gui.ImageButton (talkToBabyButtonId);
 
 		talkToBabyLamps = new Lamp[2];
@@ -153,7 +153,7 @@ public class Monitor : MonoBehaviour {
 		audioSensitivityKnobBackground = gui.Image (audioSensitivityBackgroundId);
 
 		mygui.TouchDelegateInfo selectSensitivity = new mygui.TouchDelegateInfo(audioManager.ToSelectSensitivity);
-		id = gui.AddImageButton ("Sensitivity Knob", container, selectSensitivity, new Vector3 (gui.refSize * 0.2f, gui.refSize * 0.2f, 1f), mygui.MyGUI.GUIImageType.Quad, new Vector3(gui.GetCenter().x, gui.Image(audioSensitivityBackgroundId).transform.position.y, gui.Image(audioSensitivityBackgroundId).transform.position.z - 1), gui.GetUVPixel1 (Game.GUI_FULL), 12, 7);
+		id = gui.AddImageButton ("Sensitivity Knob", container, selectSensitivity, new Vector3 (gui.refSize * 0.2f, gui.refSize * 0.2f, 1f), mygui.MyGUI.GUIImageType.Quad, new Vector3(gui.GetCenter().x, gui.Image(audioSensitivityBackgroundId).transform.position.y, gui.Image(audioSensitivityBackgroundId).transform.position.z - 1), gui.GetUVPixel1 (Game.GUI_FULL), 12, Game.SOUND_GROUP_ALL);
 		mygui.ImageButton sensitivityKnob = gui.ImageButton (id);
 		sensitivityKnob.transform.parent = gui.Image (audioSensitivityBackgroundId).transform;
 		audioSensitivityKnob = new RasteredLever (sensitivityKnob, audioManager.SetSensitivity);
@@ -177,7 +177,7 @@ public class Monitor : MonoBehaviour {
 		audioVolumeKnobBackground = gui.Image (audioVolumeBackgroundId);
 
 		mygui.TouchDelegateInfo selectVolume = new mygui.TouchDelegateInfo(audioManager.ToSelectVolume);
-		id = gui.AddImageButton ("Volume Knob", container, selectVolume, new Vector3 (gui.refSize * 0.2f, gui.refSize * 0.2f, 1f), mygui.MyGUI.GUIImageType.Quad, new Vector3(gui.GetCenter().x, gui.Image(audioVolumeBackgroundId).transform.position.y, gui.Image(audioVolumeBackgroundId).transform.position.z - 1), gui.GetUVPixel1 (Game.GUI_FULL), 12, 7);
+		id = gui.AddImageButton ("Volume Knob", container, selectVolume, new Vector3 (gui.refSize * 0.2f, gui.refSize * 0.2f, 1f), mygui.MyGUI.GUIImageType.Quad, new Vector3(gui.GetCenter().x, gui.Image(audioVolumeBackgroundId).transform.position.y, gui.Image(audioVolumeBackgroundId).transform.position.z - 1), gui.GetUVPixel1 (Game.GUI_FULL), 12, Game.SOUND_GROUP_ALL);
 		mygui.ImageButton volumeKnob = gui.ImageButton (id);
 		volumeKnob.transform.parent = gui.Image (audioVolumeBackgroundId).transform;
 		audioVolumeKnob = new RasteredLever (volumeKnob, audioManager.SetVolume);
@@ -188,7 +188,7 @@ public class Monitor : MonoBehaviour {
 		audioVolumeKnob.SetPositionRemotely (state.GetPreferenceVolumeKnobPos ());
 
 		mygui.TouchDelegateInfo activateTransmission = new mygui.TouchDelegateInfo(ActivateTransmission);
-		id = gui.AddImageButton ("Activate Transmission Button", container, activateTransmission, new Vector3 (gui.refSize * 0.3f, gui.refSize * 0.3f, 1f), mygui.MyGUI.GUIImageType.Quad, new Vector3 (gui.GetCenter ().x, gui.GetCenter ().y - size.y * 0.15f + size.y * 0.05f, gui.Container (container).GetZLevel () - 1f), gui.GetUVPixel1 (Game.GUI_UV_ACTIVITY_ZZZSLEEP), 2, 7);
+		id = gui.AddImageButton ("Activate Transmission Button", container, activateTransmission, new Vector3 (gui.refSize * 0.3f, gui.refSize * 0.3f, 1f), mygui.MyGUI.GUIImageType.Quad, new Vector3 (gui.GetCenter ().x, gui.GetCenter ().y - size.y * 0.15f + size.y * 0.05f, gui.Container (container).GetZLevel () - 1f), gui.GetUVPixel1 (Game.GUI_UV_ACTIVITY_ZZZSLEEP), 2, Game.SOUND_GROUP_ALL);
 		activateTransmissionButton = gui.ImageButton (id);
 
 		int fingerTurnSymbol = gui.AddImage ("Finger Turn Symbol", container, new Vector3 (gui.refSize * 0.1f, gui.refSize * 0.1f, 1f), mygui.MyGUI.GUIImageType.Quad, new Vector3 (gui.GetLeft ().x + gui.refSize * 0.06f, gui.ImageButton (id).transform.position.y, gui.ImageButton (id).transform.position.z), gui.GetUVPixel1 (Game.GUI_UV_FINGER_TURN), 2);
@@ -210,7 +210,7 @@ public class Monitor : MonoBehaviour {
 
 		gui.Container (container).AddZLevel ();
 
-		id = gui.AddImageButton ("Video Preview", container, null, new Vector3 (gui.refSize * 0.75f, gui.refSize * 0.5f, 1f), mygui.MyGUI.GUIImageType.Quad, new Vector3 (gui.GetCenter ().x, activateTransmissionButton.transform.position.y, activateTransmissionButton.transform.position.z + 0.5f), gui.GetUVPixel1 (Game.GUI_FULL), 13, 7);
+		id = gui.AddImageButton ("Video Preview", container, null, new Vector3 (gui.refSize * 0.75f, gui.refSize * 0.5f, 1f), mygui.MyGUI.GUIImageType.Quad, new Vector3 (gui.GetCenter ().x, activateTransmissionButton.transform.position.y, activateTransmissionButton.transform.position.z + 0.5f), gui.GetUVPixel1 (Game.GUI_FULL), 13, Game.SOUND_GROUP_ALL);
 		mygui.ImageButton videoPreviewButton = gui.ImageButton (id);
 		videoPreview = videoPreviewButton.gameObject.AddComponent<VideoPreview>();
 
@@ -218,7 +218,7 @@ public class Monitor : MonoBehaviour {
 		videoPreviewButton.SetDelegate (selectPreview);
 
 		mygui.TouchDelegateInfo zoomDelegate = new mygui.TouchDelegateInfo (videoPreview.DesktopZoom);
-		id = gui.AddImageButton ("Video Zoom", container, zoomDelegate, new Vector3 (gui.refSize * 0.1f, gui.refSize * 0.1f, 1f), mygui.MyGUI.GUIImageType.Quad, videoPreviewButton.transform.position, gui.GetUVPixel1 (Game.GUI_UV_DESKTOP_ZOOM), 1, 7);
+		id = gui.AddImageButton ("Video Zoom", container, zoomDelegate, new Vector3 (gui.refSize * 0.1f, gui.refSize * 0.1f, 1f), mygui.MyGUI.GUIImageType.Quad, videoPreviewButton.transform.position, gui.GetUVPixel1 (Game.GUI_UV_DESKTOP_ZOOM), 1, Game.SOUND_GROUP_ALL);
 		videoPreviewZoom = gui.ImageButton (id);
 
 		videoPreview.Initialize (this, game);
@@ -228,7 +228,7 @@ public class Monitor : MonoBehaviour {
 		videoTimestamp.Hide ();
 
 		mygui.TouchDelegateInfo endZoomDelegate = new mygui.TouchDelegateInfo (videoPreview.EndZoom);
-		id = gui.AddImageButton ("Video Zoom Dim Background", container, endZoomDelegate, size, mygui.MyGUI.GUIImageType.Quad, mygui.MyGUI.GUIAlignment.Center, 0, mygui.MyGUI.GUIAlignment.Center, 0, gui.GetUVPixel1 (Game.GUI_UV_DIM), 4, 7);
+		id = gui.AddImageButton ("Video Zoom Dim Background", container, endZoomDelegate, size, mygui.MyGUI.GUIImageType.Quad, mygui.MyGUI.GUIAlignment.Center, 0, mygui.MyGUI.GUIAlignment.Center, 0, gui.GetUVPixel1 (Game.GUI_UV_DIM), 4, Game.SOUND_GROUP_ALL);
 		videoZoomDim = gui.ImageButton (id);
 		videoZoomDim.Hide ();
 
@@ -243,7 +243,7 @@ public class Monitor : MonoBehaviour {
 
 		mygui.TouchDelegateInfo hideScreenSaverDelegate = new mygui.TouchDelegateInfo (HideScreenSaver);
 
-		screenDimButton = gui.AddImageButton ("Screen Saver Image Button", container, hideScreenSaverDelegate, size, mygui.MyGUI.GUIImageType.Quad, mygui.MyGUI.GUIAlignment.Center, 0, mygui.MyGUI.GUIAlignment.Center, 0, gui.GetUVPixel1 (Game.GUI_UV_BLACK), 4, 7);
+		screenDimButton = gui.AddImageButton ("Screen Saver Image Button", container, hideScreenSaverDelegate, size, mygui.MyGUI.GUIImageType.Quad, mygui.MyGUI.GUIAlignment.Center, 0, mygui.MyGUI.GUIAlignment.Center, 0, gui.GetUVPixel1 (Game.GUI_UV_BLACK), 4, Game.SOUND_GROUP_ALL);
 
 		gui.Container (container).AddZLevel (1f);
 
@@ -498,7 +498,7 @@ public class Monitor : MonoBehaviour {
 		gui.AddImage ("Dim Background", dialogContainer, gui.GetSize (), mygui.MyGUI.GUIImageType.Quad, mygui.MyGUI.GUIAlignment.Center, 0, mygui.MyGUI.GUIAlignment.Center, 0, gui.GetUVPixel1 (Game.GUI_UV_DIM), 4);
 
 		mygui.TouchDelegateInfo touchDelegate = new mygui.TouchDelegateInfo (CloseDialog);
-		gui.AddButton ("Close Dialog Button", dialogContainer, touchDelegate, size, mygui.MyGUI.GUIAlignment.Center, 0, mygui.MyGUI.GUIAlignment.Center, 0, 0);
+		gui.AddButton ("Close Dialog Button", dialogContainer, touchDelegate, size, mygui.MyGUI.GUIAlignment.Center, 0, mygui.MyGUI.GUIAlignment.Center, 0, Game.SOUND_GROUP_NONE);
 
 		gui.Container (dialogContainer).AddZLevel ();
 	}
@@ -541,7 +541,7 @@ public class Monitor : MonoBehaviour {
 				gui.AddImage ("Icon", boxContainer, new Vector3 (size.x / 8, size.x / 8, 1f), mygui.MyGUI.GUIImageType.Quad, new Vector3 (xIcon, gui.Image (id4).transform.position.y + gui.Image (id4).GetSize ().y * 0.3f, gui.Container (boxContainer).GetZLevel ()), gui.GetUVPixel1 (Game.GUI_UV_WARNING_SIGN), 3);
 
 				mygui.TouchDelegateInfo upgradeDelegate = new mygui.TouchDelegateInfo (ToUpgradeFromTrial);
-				upgradeButton = gui.AddImageButton ("Upgrade Button", boxContainer, upgradeDelegate, new Vector3 (size.x * 0.25f, size.x * 0.25f, 1f), mygui.MyGUI.GUIImageType.Quad, mygui.MyGUI.GUIAlignment.Center, 0, mygui.MyGUI.GUIAlignment.Center, -0.15f, gui.GetUVPixel1 (Game.GUI_UV_UPGRADE), 3, 7);
+				upgradeButton = gui.AddImageButton ("Upgrade Button", boxContainer, upgradeDelegate, new Vector3 (size.x * 0.25f, size.x * 0.25f, 1f), mygui.MyGUI.GUIImageType.Quad, mygui.MyGUI.GUIAlignment.Center, 0, mygui.MyGUI.GUIAlignment.Center, -0.15f, gui.GetUVPixel1 (Game.GUI_UV_UPGRADE), 3, Game.SOUND_GROUP_ALL);
 
 				InvokeRepeating ("AnimateUpgradeButton", 0f,4f);
 			}

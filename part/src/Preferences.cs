@@ -173,10 +173,10 @@ public class Preferences : MonoBehaviour {
 		// Help and menu presses go through PlayButtonInOutAnimation first; the real action runs in
 		// the animation callback.
 		TouchDelegateInfo helpButton = new TouchDelegateInfo(this.ToHelp);
-		gui.AddImageButton("Help Button", bottomContainer, helpButton, new Vector3(gui.refSize * 0.2f, gui.refSize * 0.2f, 1.0f), MyGUI.GUIImageType.Quad, MyGUI.GUIAlignment.Right, 0.025f, MyGUI.GUIAlignment.Top, 0.025f, gui.GetUVPixel1(Game.GUI_UV_HELP_BUTTON), 1, 7);
+		gui.AddImageButton("Help Button", bottomContainer, helpButton, new Vector3(gui.refSize * 0.2f, gui.refSize * 0.2f, 1.0f), MyGUI.GUIImageType.Quad, MyGUI.GUIAlignment.Right, 0.025f, MyGUI.GUIAlignment.Top, 0.025f, gui.GetUVPixel1(Game.GUI_UV_HELP_BUTTON), 1, Game.SOUND_GROUP_ALL);
 
 		TouchDelegateInfo menuButton = new TouchDelegateInfo(this.ToMenu);
-		gui.AddImageButton("Menu Button", bottomContainer, menuButton, new Vector3(gui.refSize * 0.2f, gui.refSize * 0.2f, 1.0f), MyGUI.GUIImageType.Quad, MyGUI.GUIAlignment.Left, 0.025f, MyGUI.GUIAlignment.Top, 0.025f, gui.GetUVPixel1(Game.GUI_UV_HOME_BUTTON), 1, 7);
+		gui.AddImageButton("Menu Button", bottomContainer, menuButton, new Vector3(gui.refSize * 0.2f, gui.refSize * 0.2f, 1.0f), MyGUI.GUIImageType.Quad, MyGUI.GUIAlignment.Left, 0.025f, MyGUI.GUIAlignment.Top, 0.025f, gui.GetUVPixel1(Game.GUI_UV_HOME_BUTTON), 1, Game.SOUND_GROUP_ALL);
 
 		// The list fills the gap between the two bars: its height is 1 - 1/8 - 1/6 = 17/24 of the
 		// screen, and its centre sits 1/48 of the screen above the screen centre. With refSize.y
@@ -256,7 +256,7 @@ public class Preferences : MonoBehaviour {
 		// The button's x is the centre plus half the width minus an eighth, that is 3/8 of the
 		// width right of centre: with a width of 8, it sits 3 units right. Its y follows the value
 		// background, and its z is half a unit below the container level.
-		gui.AddImageButton("Button Dropdown "+label, scrollableContainer, dropdownButton, new Vector3(gui.refSize * 0.1f, gui.refSize * 0.1f, 1.0f), MyGUI.GUIImageType.Quad, new Vector3(screenCenter.x + fullSize.x / 2.0f - (fullSize.x / 8.0f), gui.Image(resultItem_bg).transform.position.y, gui.Container(scrollableContainer).GetZLevel() - 0.5f), gui.GetUVPixel1(Game.GUI_UV_DROPDOWN_OPEN), 1, 7);
+		gui.AddImageButton("Button Dropdown "+label, scrollableContainer, dropdownButton, new Vector3(gui.refSize * 0.1f, gui.refSize * 0.1f, 1.0f), MyGUI.GUIImageType.Quad, new Vector3(screenCenter.x + fullSize.x / 2.0f - (fullSize.x / 8.0f), gui.Image(resultItem_bg).transform.position.y, gui.Container(scrollableContainer).GetZLevel() - 0.5f), gui.GetUVPixel1(Game.GUI_UV_DROPDOWN_OPEN), 1, Game.SOUND_GROUP_ALL);
 		// Stores the value label so the matching SetPreference method can rewrite its text.
 		radioBoxResultLabels[radioBoxIndex] = resultItem;
 	}
@@ -282,7 +282,7 @@ public class Preferences : MonoBehaviour {
 		
 		//TOUCH IMAGE BUTTON
 		TouchDelegateInfo textInputButton = new TouchDelegateInfo(this.ToDropDownBox);
-		gui.AddImageButton("Button TextInput "+label, scrollableContainer, textInputButton, new Vector3(gui.refSize * 0.1f, gui.refSize * 0.1f, 1.0f), MyGUI.GUIImageType.Quad, new Vector3(screenCenter.x + fullSize.x / 2.0f - (fullSize.x / 8.0f), gui.Image(resultItem_bg).transform.position.y, gui.Container(scrollableContainer).GetZLevel() - 0.5f), gui.GetUVPixel1(Game.GUI_UV_TEXT_OPEN), 1, 7);
+		gui.AddImageButton("Button TextInput "+label, scrollableContainer, textInputButton, new Vector3(gui.refSize * 0.1f, gui.refSize * 0.1f, 1.0f), MyGUI.GUIImageType.Quad, new Vector3(screenCenter.x + fullSize.x / 2.0f - (fullSize.x / 8.0f), gui.Image(resultItem_bg).transform.position.y, gui.Container(scrollableContainer).GetZLevel() - 0.5f), gui.GetUVPixel1(Game.GUI_UV_TEXT_OPEN), 1, Game.SOUND_GROUP_ALL);
 
 		return resultItem;
 	}
@@ -427,7 +427,7 @@ public class Preferences : MonoBehaviour {
 		gui.AddImage("Dim Background", dialogContainer, gui.GetSize(), MyGUI.GUIImageType.Quad, MyGUI.GUIAlignment.Center, 0.0f, MyGUI.GUIAlignment.Center, 0.0f, gui.GetUVPixel1(Game.GUI_UV_DIM), 4);
 
 		TouchDelegateInfo nullEvent = new TouchDelegateInfo(this.CloseDialog);
-		gui.AddButton("Close Dialog Button", dialogContainer, nullEvent, fullSize, MyGUI.GUIAlignment.Center, 0.0f, MyGUI.GUIAlignment.Center, 0.0f, 0);
+		gui.AddButton("Close Dialog Button", dialogContainer, nullEvent, fullSize, MyGUI.GUIAlignment.Center, 0.0f, MyGUI.GUIAlignment.Center, 0.0f, Game.SOUND_GROUP_NONE);
 
 		gui.Container(dialogContainer).AddZLevel();
 	}
@@ -468,7 +468,7 @@ public class Preferences : MonoBehaviour {
 			// The radio button's x is the centre plus half the width minus a sixth, that is a
 			// third of the width right of centre: with refSize.x 6, it sits 2 units right. Its z
 			// matches the label's.
-			int radioBtn = gui.AddRadioButton(""+i, radioBox, touchDelegateInfo, new Vector3(refSize.x * 0.1f, refSize.x * 0.1f, 1.0f), MyGUI.GUIImageType.Quad, new Vector3(gui.GetCenter().x + refSize.x / 2.0f - (refSize.x / 6.0f), gui.Image(radioBack).transform.position.y, gui.Label(radioItem).transform.position.z), gui.GetUVPixel1(Game.GUI_UV_RADIO_BUTTON_ON), gui.GetUVPixel1(Game.GUI_UV_RADIO_BUTTON_OFF), 1, 7);
+			int radioBtn = gui.AddRadioButton(""+i, radioBox, touchDelegateInfo, new Vector3(refSize.x * 0.1f, refSize.x * 0.1f, 1.0f), MyGUI.GUIImageType.Quad, new Vector3(gui.GetCenter().x + refSize.x / 2.0f - (refSize.x / 6.0f), gui.Image(radioBack).transform.position.y, gui.Label(radioItem).transform.position.z), gui.GetUVPixel1(Game.GUI_UV_RADIO_BUTTON_ON), gui.GetUVPixel1(Game.GUI_UV_RADIO_BUTTON_OFF), 1, Game.SOUND_GROUP_ALL);
 
 			activeRadioBox.AddRadioButton(i, radioBtn);
 		}
