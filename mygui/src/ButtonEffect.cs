@@ -67,13 +67,13 @@ namespace mygui
 				backgroundOuter.Rotate(Vector3.forward, 1f);
 				backgroundInner.Rotate(Vector3.forward, -1f);
 				
-				var _color = backgroundOuter.renderer.material.color;
+				var color = backgroundOuter.renderer.material.color;
 				// With endSize 1, alpha is 1 at a world width of 0.5 and falls to 0 at 1.0, which
 				// is when the effect ends.
-				_color = new Color(_color.r, _color.g, _color.b, 1f - (backgroundOuter.lossyScale.x - endSize / 2) * 2 / endSize);
+				color = new Color(color.r, color.g, color.b, 1f - (backgroundOuter.lossyScale.x - endSize / 2) * 2 / endSize);
 				
-				backgroundOuter.renderer.material.color = _color;
-				backgroundInner.renderer.material.color = _color;
+				backgroundOuter.renderer.material.color = color;
+				backgroundInner.renderer.material.color = color;
 
 				if (backgroundOuter.lossyScale.x > endSize){
 					mode = Mode.Off;

@@ -262,30 +262,30 @@ public class Game : MonoBehaviour{
 		}
 		
 		// The other game parts, these can only be activated after the GUI was installed.
-		GameObject bGo = GameObject.Find("/Net");
+		GameObject partObject = GameObject.Find("/Net");
 		// A leading slash makes Find match only root objects with that exact name.
-		if(bGo != null){
-			net = bGo.GetComponent<Net>();
+		if(partObject != null){
+			net = partObject.GetComponent<Net>();
 			net.Initialize(this);
 		}
 		
-		bGo = GameObject.Find("/Monitor");
-		if(bGo != null){
-			monitor = bGo.GetComponent<Monitor>();
+		partObject = GameObject.Find("/Monitor");
+		if(partObject != null){
+			monitor = partObject.GetComponent<Monitor>();
 			// Monitor receives net, so Net has to be looked up first; if /Net is missing, monitor
 			// gets null.
 			monitor.Initialize(this, net);
 		}
 		
-		bGo = GameObject.Find("/Menu");
-		if(bGo != null){
-			menu = bGo.GetComponent<Menu>();
+		partObject = GameObject.Find("/Menu");
+		if(partObject != null){
+			menu = partObject.GetComponent<Menu>();
 			menu.Initialize(this);
 		}
 		
-		bGo = GameObject.Find("/Preferences");
-		if(bGo != null){
-			preferences = bGo.GetComponent<Preferences>();
+		partObject = GameObject.Find("/Preferences");
+		if(partObject != null){
+			preferences = partObject.GetComponent<Preferences>();
 			preferences.Initialize(this);
 		}
 

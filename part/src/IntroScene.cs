@@ -184,10 +184,10 @@ public class IntroScene : MonoBehaviour {
 		PlayerPrefs.SetInt("lastPromoShown", lastPromoShown);
 	
 		// ToTitle reacts to TouchDown and swaps the promo for the title.
-		TouchDelegateInfo oButton = new TouchDelegateInfo(ToTitle);
+		TouchDelegateInfo cancelDelegate = new TouchDelegateInfo(ToTitle);
 		cancelButton = gui.AddImageButton("Cancel Button",
 					container,
-					oButton,
+					cancelDelegate,
 					new Vector3(gui.refSize * 0.2f, gui.refSize * 0.2f, 1f),
 					MyGUI.GUIImageType.Quad,
 					MyGUI.GUIAlignment.Right, 0.025f,

@@ -101,7 +101,7 @@ public class Languages : MonoBehaviour {
 		return language;
 	}
 
-	public string GetDialog(int taskID){
-		return DIALOGS[taskID];
+	public string GetDialog(int id){
+		return DIALOGS[id];
 	}
 }

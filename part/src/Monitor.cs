@@ -191,17 +191,17 @@ public class Monitor : MonoBehaviour {
 		id = gui.AddImageButton ("Activate Transmission Button", container, activateTransmission, new Vector3 (gui.refSize * 0.3f, gui.refSize * 0.3f, 1f), mygui.MyGUI.GUIImageType.Quad, new Vector3 (gui.GetCenter ().x, gui.GetCenter ().y - size.y * 0.15f + size.y * 0.05f, gui.Container (container).GetZLevel () - 1f), gui.GetUVPixel1 (Game.GUI_UV_ACTIVITY_ZZZSLEEP), 2, Game.SOUND_GROUP_ALL);
 		activateTransmissionButton = gui.ImageButton (id);
 
-		int fingerTurnSymbol = gui.AddImage ("Finger Turn Symbol", container, new Vector3 (gui.refSize * 0.1f, gui.refSize * 0.1f, 1f), mygui.MyGUI.GUIImageType.Quad, new Vector3 (gui.GetLeft ().x + gui.refSize * 0.06f, gui.ImageButton (id).transform.position.y, gui.ImageButton (id).transform.position.z), gui.GetUVPixel1 (Game.GUI_UV_FINGER_TURN), 2);
-		symbolFingerGesture = gui.Image (fingerTurnSymbol);
+		int symbolId = gui.AddImage ("Finger Turn Symbol", container, new Vector3 (gui.refSize * 0.1f, gui.refSize * 0.1f, 1f), mygui.MyGUI.GUIImageType.Quad, new Vector3 (gui.GetLeft ().x + gui.refSize * 0.06f, gui.ImageButton (id).transform.position.y, gui.ImageButton (id).transform.position.z), gui.GetUVPixel1 (Game.GUI_UV_FINGER_TURN), 2);
+		symbolFingerGesture = gui.Image (symbolId);
 
-		fingerTurnSymbol = gui.AddImage ("Finger Zoom Symbol", container, new Vector3 (gui.refSize * 0.1f, gui.refSize * 0.1f, 1f), mygui.MyGUI.GUIImageType.Quad, new Vector3 (gui.GetRight ().x - gui.refSize * 0.06f, gui.ImageButton (id).transform.position.y, gui.ImageButton (id).transform.position.z), gui.GetUVPixel1 (Game.GUI_UV_FINGER_ZOOM), 2);
+		symbolId = gui.AddImage ("Finger Zoom Symbol", container, new Vector3 (gui.refSize * 0.1f, gui.refSize * 0.1f, 1f), mygui.MyGUI.GUIImageType.Quad, new Vector3 (gui.GetRight ().x - gui.refSize * 0.06f, gui.ImageButton (id).transform.position.y, gui.ImageButton (id).transform.position.z), gui.GetUVPixel1 (Game.GUI_UV_FINGER_ZOOM), 2);
 
-		symbolPinchGesture = gui.Image (fingerTurnSymbol);
+		symbolPinchGesture = gui.Image (symbolId);
 		symbolPinchGesture.Hide ();
 
-		fingerTurnSymbol = gui.AddImage ("No Camera Symbol", container, new Vector3 (gui.refSize * 0.1f, gui.refSize * 0.1f, 1f), mygui.MyGUI.GUIImageType.Quad, new Vector3 (gui.GetCenter ().x, gui.ImageButton (id).transform.position.y + size.y * 0.1f, gui.ImageButton (id).transform.position.z), gui.GetUVPixel1 (Game.GUI_UV_NO_CAMERA), 1);
+		symbolId = gui.AddImage ("No Camera Symbol", container, new Vector3 (gui.refSize * 0.1f, gui.refSize * 0.1f, 1f), mygui.MyGUI.GUIImageType.Quad, new Vector3 (gui.GetCenter ().x, gui.ImageButton (id).transform.position.y + size.y * 0.1f, gui.ImageButton (id).transform.position.z), gui.GetUVPixel1 (Game.GUI_UV_NO_CAMERA), 1);
 
-		symbolNoCamera = gui.Image (fingerTurnSymbol);
+		symbolNoCamera = gui.Image (symbolId);
 		symbolNoCamera.Hide ();
 
 		id = gui.AddLabel ("Camera Not Available Label", "", Game.FontSizer (0.0001f), TextAlignment.Center, TextAnchor.MiddleCenter, container, new Vector3 ( game.gui.GetCenter ().x, gui.ImageButton (id).transform.position.y, gui.ImageButton (id).transform.position.z), mygui.MyGUI.NO_LINE_BREAK);

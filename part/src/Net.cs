@@ -99,9 +99,9 @@ public class Net : MonoBehaviour {
         connectedClients = 0;
         deliberateStop = false;
 		lanBroadcastService.ipAddress = Network.player.ipAddress;
-        // ServerIPFOund connects when the search reports a server; ServerStart is an empty
+        // ServerIPFound connects when the search reports a server; ServerStart is an empty
         // callback for the second delegate.
-        LANBroadcastService.delJoinServer delJoin   = ServerIPFOund;
+        LANBroadcastService.delJoinServer delJoin   = ServerIPFound;
         LANBroadcastService.delStartServer delStart = ServerStart;
         lanBroadcastService.StartSearchBroadCasting(delJoin, delStart);
 
@@ -197,7 +197,7 @@ public class Net : MonoBehaviour {
 	}
 
 	//delegate from lan broadcasting
-	public void ServerIPFOund(string ip){
+	public void ServerIPFound(string ip){
 		// Only NoError is logged here; the connection counts as made once OnConnectedToServer
 		// fires.
 		NetworkConnectionError connection = Network.Connect( ip, state.GetPreferenceServerPort(), NET_PASSWORD );

@@ -241,7 +241,7 @@ public class Preferences : MonoBehaviour {
 		// minus half its height. Example: a label 0.4 tall with spacing.y of -0.1 gets a
 		// background 0.6 tall, centred 0.2 below the label's position. The background's z is the
 		// container level plus 1.
-		int labelItem_bg = gui.AddImage("Background Label "+label, scrollableContainer, new Vector3(fullSize.x, gui.Label(labelItem).GetSize().y + Mathf.Abs(spacing.y) * 2.0f, 1.0f), MyGUI.GUIImageType.NinePatch, new Vector3(screenCenter.x, gui.Label(labelItem).transform.position.y - gui.Label(labelItem).GetSize().y / 2.0f, gui.Container(scrollableContainer).GetZLevel() + 1.0f), gui.GetUVPixel1(Game.GUI_UV_LABEL), 4);
+		gui.AddImage("Background Label "+label, scrollableContainer, new Vector3(fullSize.x, gui.Label(labelItem).GetSize().y + Mathf.Abs(spacing.y) * 2.0f, 1.0f), MyGUI.GUIImageType.NinePatch, new Vector3(screenCenter.x, gui.Label(labelItem).transform.position.y - gui.Label(labelItem).GetSize().y / 2.0f, gui.Container(scrollableContainer).GetZLevel() + 1.0f), gui.GetUVPixel1(Game.GUI_UV_LABEL), 4);
 
 
 		//ITEM
@@ -272,7 +272,7 @@ public class Preferences : MonoBehaviour {
 
 		//LABEL
 		int labelItem = gui.AddLabel("Label "+label, boxTitle, Game.FontSizer(0.00017f), TextAlignment.Left, TextAnchor.UpperLeft, scrollableContainer, MyGUI.NO_LINE_BREAK);
-		int labelItem_bg = gui.AddImage("Background Label "+label, scrollableContainer, new Vector3(fullSize.x, gui.Label(labelItem).GetSize().y + Mathf.Abs(spacing.y) * 2.0f, 1.0f), MyGUI.GUIImageType.NinePatch, new Vector3(screenCenter.x, gui.Label(labelItem).transform.position.y - gui.Label(labelItem).GetSize().y / 2.0f, gui.Container(scrollableContainer).GetZLevel() + 1.0f), gui.GetUVPixel1(Game.GUI_UV_LABEL), 4);
+		gui.AddImage("Background Label "+label, scrollableContainer, new Vector3(fullSize.x, gui.Label(labelItem).GetSize().y + Mathf.Abs(spacing.y) * 2.0f, 1.0f), MyGUI.GUIImageType.NinePatch, new Vector3(screenCenter.x, gui.Label(labelItem).transform.position.y - gui.Label(labelItem).GetSize().y / 2.0f, gui.Container(scrollableContainer).GetZLevel() + 1.0f), gui.GetUVPixel1(Game.GUI_UV_LABEL), 4);
 		
 
 		//ITEM
@@ -426,8 +426,8 @@ public class Preferences : MonoBehaviour {
 
 		gui.AddImage("Dim Background", dialogContainer, gui.GetSize(), MyGUI.GUIImageType.Quad, MyGUI.GUIAlignment.Center, 0.0f, MyGUI.GUIAlignment.Center, 0.0f, gui.GetUVPixel1(Game.GUI_UV_DIM), 4);
 
-		TouchDelegateInfo nullEvent = new TouchDelegateInfo(this.CloseDialog);
-		gui.AddButton("Close Dialog Button", dialogContainer, nullEvent, fullSize, MyGUI.GUIAlignment.Center, 0.0f, MyGUI.GUIAlignment.Center, 0.0f, Game.SOUND_GROUP_NONE);
+		TouchDelegateInfo closeDialogDelegate = new TouchDelegateInfo(this.CloseDialog);
+		gui.AddButton("Close Dialog Button", dialogContainer, closeDialogDelegate, fullSize, MyGUI.GUIAlignment.Center, 0.0f, MyGUI.GUIAlignment.Center, 0.0f, Game.SOUND_GROUP_NONE);
 
 		gui.Container(dialogContainer).AddZLevel();
 	}

@@ -104,9 +104,9 @@ public class State : MonoBehaviour
 
 			// The object needs at least two AudioSource components, in this order: index 0 plays
 			// one-shot effects and index 1 plays music. With fewer, this throws.
-			AudioSource[] ass = GetComponents<AudioSource>();
-			sounds = ass[0];
-			music = ass[1];
+			AudioSource[] audioSources = GetComponents<AudioSource>();
+			sounds = audioSources[0];
+			music = audioSources[1];
 			jniBridge = GetComponent<JNIBridge>();
 			// The bridge is initialized before its locale is read to set up Languages.
 			jniBridge.Initialize();
@@ -143,9 +143,9 @@ public class State : MonoBehaviour
 	/// <summary>
 	/// The text comes from Languages, which was set up in Awake with the bridge's locale.
 	/// </summary>
-	public string GetDialog(int taskID)
+	public string GetDialog(int id)
 	{
-		return languages.GetDialog(taskID);
+		return languages.GetDialog(id);
 	}
 
 	public int GetLanguage()
